@@ -1,0 +1,22 @@
+using System;
+using Zenrovan.Collections.InventorySystem;
+using Zenrovan.FauxPhysics;
+using Zenrovan.Audio;
+using DG.Tweening;
+using UnityEngine;
+
+namespace Zenrovan
+{
+	[Serializable]
+	public class BlockUnselectedState : BaseBlockState
+	{
+		public override void IntervalUpdate ()
+		{
+			blockController.CheckBlockStability();
+		}
+
+		public override void OnDestroy() {
+			blockController.OnDestroyBlock();
+		}
+	}
+}

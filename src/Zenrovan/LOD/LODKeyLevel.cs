@@ -1,0 +1,54 @@
+/*
+ * Extends LODLevel with a static registry that maps a key to listener components, so that entering
+ * or exiting this level also fires the events of every LODKeyLevelListener registered under the
+ * same key. The registry is shared by all instances, and listeners are only ever added to it.
+ */
+using UnityEngine;
+using UnityEngine.Events;
+using System.Collections.Generic;
+using System;
+
+namespace Zenrovan.LOD {
+	[Serializable]
+	public class LODKeyLevel : LODLevel {
+		static Dictionary<string, List<LODKeyLevelListener>> keyLODLevels = new Dictionary<string, List<LODKeyLevelListener>>();
+
+		public static void Register(LODKeyLevelListener listener) {
+			if(!keyLODLevels.ContainsKey(listener.key)) {
+                keyLODLevels.Add(listener.key, new List<LODKeyLevelListener>());
+            }
+
+            keyLODLevels[listener.key].Add(listener);
+		}
+
+		#region Overridden Methods
+		/// <summary>
+		/// Does not call the base method, so the OnEnter and OnExit C# events of LODLevel are not
+		/// raised here; only the inspector events and the registered listeners fire.
+		/// </summary>
+		protected override void EnterLOD() {
+			active = true;
+			
+			onLevelEnter.Invoke();
+			
+			if(keyLODLevels.ContainsKey(key)) {
+				for(int i = 0; i < keyLODLevels[key].Count; i++) {
+                    keyLODLevels[key][i].EnterLOD();
+                }
+			}
+		}
+
+		protected override void ExitLOD() {
+			active = false;
+			
+			onLevelExit.Invoke();
+			
+			if(keyLODLevels.ContainsKey(key)) {
+				for(int i = 0; i < keyLODLevels[key].Count; i++) {
+                    keyLODLevels[key][i].ExitLOD();
+                }
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zenrovan
+{
+	public class ReadOnlyAttribute : PropertyAttribute
+	{
+		public ReadOnlyAttribute ()
+		{
+		}
+	}
+}
