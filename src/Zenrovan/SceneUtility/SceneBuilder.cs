@@ -44,11 +44,15 @@ namespace Zenrovan.SceneUtility
                 return;
             }
 
+            GetSceneObjects();
             ValidateSceneLoaders();
 
             for (int i = 0; i < sceneLoaders.Length; i++)
             {
-                additiveScenes.AddRange(sceneLoaders[i].LoadingScenes);
+                if (sceneLoaders[i] != null)
+                {
+                    additiveScenes.AddRange(sceneLoaders[i].LoadingScenes);
+                }
             }
 
             SceneControls.RegisterScene(this);
@@ -96,6 +100,7 @@ namespace Zenrovan.SceneUtility
         }
         private void GetSceneObjects()
         {
+            sceneObjects = gameObject.scene.GetRootGameObjects();
         }
         private void ValidateSceneLoaders()
         {

@@ -69,7 +69,13 @@ namespace Zenrovan.Utility
                 // does nothing. When the next orientation is not allowed, the method recurses as
                 // if already there. For example, starting from LandscapeLeft with only
                 // allowLandscapeLeft set, it skips LandscapeRight and PortraitUpsideDown and lands
-                // on LandscapeLeft.
+                // on LandscapeLeft. With none of the three allowed there is nowhere to step to, so
+                // it returns at once and leaves the orientation as it is.
+                if (!allowLandscapeLeft && !allowLandscapeRight && !allowPortraitUpsideDown)
+                {
+                    return;
+                }
+
                 switch (currentOrientation)
                 {
                     case ScreenOrientation.LandscapeLeft:

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Base of the tests: a fresh stand-in engine booted on the game's assembly, the host's scenes
+    /// registered, and PlayerPrefs kept in a new temporary folder.
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected EngineTest()
+        {
+            StandIn.Reset();
+            Directory.CreateDirectory(DataPath);
+            Application.SetPersistentDataPath(DataPath);
+            PlayerPrefs.Reload();
+            OpeningSceneLoader.opened = false;
+            StandIn.Boot(typeof(GameSaveManager).Assembly);
+            GameScenes.Register();
+        }
+
+        /// <summary>Loads a scene of the host by name and runs the frame that loads it.</summary>
+        protected static void Load(string scene)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+            StandIn.Step();
+        }
+
+        public void Dispose()
+        {
+            StandIn.Reset();
+            Directory.Delete(DataPath, true);
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zenrovan.SceneUtility;
+
+namespace Game.Tests
+{
+    /// <summary>The start: the first scene, the prologue opener and the scene builders (01.2-01.5).</summary>
+    public class StartTests : EngineTest
+    {
+        private static bool IsLoaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
+
+        [Fact]
+        public void HostStartsLoadsTheOpenerAndExits()
+        {
+            string hostDll = typeof(Program).Assembly.Location;
+            var start = new ProcessStartInfo("dotnet", "\"" + hostDll + "\" --frames 30 --data \"" + DataPath + "\"") { RedirectStandardOutput = true };
+            using (Process host = Process.Start(start))
+            {
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Equal(0, host.ExitCode);
+                Assert.Contains("Ran 30 frames; active scene: Start; loaded: Start, PrologueOpener", output);
+            }
+        }
+
+        [Fact]
+        public void OpenerLoadsOnlyOncePerRun()
+        {
+            Load("Start");
+            StandIn.Step();
+            Assert.True(IsLoaded("PrologueOpener"));
+            Assert.True(OpeningSceneLoader.opened);
+
+            Load("Start");
+            StandIn.Step();
+            Assert.False(IsLoaded("PrologueOpener"));
+        }
+
+        private static void ClickOpener()
+        {
+            GameObject opener = GameObject.Find("Canvas/PrologueOpener");
+            ExecuteEvents.Execute(opener, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            StandIn.Step();
+        }
+
+        [Fact]
+        public void OpenerSkipsWhenShownOrAlreadySeen()
+        {
+            Load("Start");
+            StandIn.Step();
+            var controller = Object.FindObjectOfType<PrologueOpenerController>();
+            controller.image.color = new Color(1f, 1f, 1f, 0.5f);
+            ClickOpener();
+            Assert.NotNull(GameObject.Find("Canvas/PrologueOpener"));
+            Assert.Equal(0, PlayerPrefs.GetInt("PrologueOpenerCanSkip"));
+
+            controller.image.color = Color.white;
+            ClickOpener();
+            Assert.Null(GameObject.Find("Canvas/PrologueOpener"));
+            Assert.Equal(1, PlayerPrefs.GetInt("PrologueOpenerCanSkip"));
+        }
+
+        [Fact]
+        public void OpenerSkipsAtOnceOnceSeen()
+        {
+            PlayerPrefs.SetInt("PrologueOpenerCanSkip", 1);
+            Load("Start");
+            StandIn.Step();
+            Object.FindObjectOfType<PrologueOpenerController>().image.color = Color.clear;
+            ClickOpener();
+            Assert.Null(GameObject.Find("Canvas/PrologueOpener"));
+        }
+
+        private class Loader : MonoBehaviour, ISceneLoader
+        {
+            public System.Collections.Generic.IEnumerable<string> LoadingScenes { get { return new[] { "PrologueOpener" }; } }
+        }
+
+        [Fact]
+        public void BuilderLoadsItsLoadersScenesAndKeepsItsObjects()
+        {
+            int started = 0;
+            SceneControls.onSceneStart += () => started++;
+            SceneManager.AddToBuild("Extra", () =>
+            {
+                var loader = new GameObject("Loader").AddComponent<Loader>();
+                new GameObject("Plain");
+                new GameObject("Builder").AddComponent<SceneBuilder>().Set("sceneName", "Extra").Set("dontDestroyOnLoad", true)
+                    .Set("sceneLoaderObjects", new Object[] { loader, new GameObject("NotALoader") });
+            });
+            Load("Extra");
+            SceneBuilder builder = Object.FindObjectOfType<SceneBuilder>();
+            Assert.Null(((Object[])builder.Get("sceneLoaderObjects"))[1]);
+            Assert.Equal(new[] { "PrologueOpener" }, builder.AdditiveScenes);
+            Assert.Equal(1, started);
+            StandIn.Step();
+            Assert.True(IsLoaded("PrologueOpener"));
+
+            Load("Start");
+            Assert.NotNull(GameObject.Find("Plain"));
+            builder.Unload();
+            StandIn.Step();
+            Assert.Null(GameObject.Find("Plain"));
+            Assert.Null(GameObject.Find("Loader"));
+        }
+
+        [Fact]
+        public void BuilderAddsAndLoadsANewScene()
+        {
+            OpeningSceneLoader.opened = true;
+            Load("Start");
+            SceneBuilder builder = Object.FindObjectOfType<SceneBuilder>();
+            builder.AddNewScene("PrologueOpener");
+            StandIn.Step();
+            Assert.Contains("PrologueOpener", builder.AdditiveScenes);
+            Assert.Equal(2, SceneManager.sceneCount);
+        }
+    }
+}
