@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenrovan;
+using Zenrovan.Events;
 using Zenrovan.SceneUtility;
 
 namespace Host
@@ -15,29 +16,79 @@ namespace Host
     /// </summary>
     public static class GameScenes
     {
-        /// <summary>The scenes of the build, in build order.</summary>
-        public static readonly string[] Names = { "Start", "PrologueOpener" };
+        /// <summary>The menu scenes at the head of the build; the levels follow, chapter by chapter.</summary>
+        private static readonly string[] MenuScenes = { "Start", "PrologueOpener", "Hub", "MainMenu", "Credits", "PrologueLevel" };
 
         /// <summary>The shared assets the scenes refer to, made anew by each Register.</summary>
         public static SceneControls SceneControls { get; private set; }
+        public static LevelLoader LevelLoader { get; private set; }
+
+        /// <summary>The scene name of level n (1..8) of a chapter (1..9), as ButtonLoader builds it.</summary>
+        public static string LevelScene(int chapter, int n) { return "C" + chapter + "Level" + n; }
 
         public static void Register()
         {
             SceneControls = CreateSceneControls();
+            LevelLoader = CreateLevelLoader();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
+            for (int i = 2; i < MenuScenes.Length; i++)
+            {
+                string name = MenuScenes[i];
+                SceneManager.AddToBuild(name, () => BuildPlain(name));
+            }
+            for (int chapter = 1; chapter <= 9; chapter++)
+            {
+                for (int n = 1; n <= 8; n++)
+                {
+                    string name = LevelScene(chapter, n);
+                    SceneManager.AddToBuild(name, () => BuildPlain(name));
+                }
+            }
+        }
+
+        private static T Asset<T>(string name) where T : ScriptableObject
+        {
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
+        }
+
+        private static LevelLoader CreateLevelLoader()
+        {
+            LevelLoader loader = Asset<LevelLoader>("LevelLoader");
+            loader.sceneControls = SceneControls;
+            loader.preEnterLevelEvent = Asset<GlobalEvent>("PreEnterLevel");
+            loader.enterLevelEvent = Asset<GlobalEvent>("EnterLevel");
+            loader.transitionEvent = Asset<GlobalEvent>("Transition");
+            loader.enterDelay = 0.5f;
+            loader.transitionDelay = 0.25f;
+            loader.openLevelDelay = 1f;
+            return loader;
         }
 
         private static SceneControls CreateSceneControls()
         {
             var scenes = new List<SceneData>();
-            for (int i = 0; i < Names.Length; i++)
+            for (int i = 0; i < MenuScenes.Length; i++)
             {
-                scenes.Add(CreateSceneData(Names[i], i, new Dictionary<string, int>()));
+                var properties = new Dictionary<string, int>();
+                if (MenuScenes[i] == "PrologueLevel")
+                {
+                    properties["Chapter"] = 0;
+                    properties["LevelNumber"] = 8;
+                }
+                scenes.Add(CreateSceneData(MenuScenes[i], i, properties));
             }
-            SceneControls controls = ScriptableObject.CreateInstance<SceneControls>();
-            controls.name = "SceneControls";
-            return controls.Set("scenes", scenes);
+            for (int chapter = 1; chapter <= 9; chapter++)
+            {
+                for (int n = 1; n <= 8; n++)
+                {
+                    var properties = new Dictionary<string, int> { { "Chapter", chapter }, { "LevelNumber", 8 * chapter + n } };
+                    scenes.Add(CreateSceneData(LevelScene(chapter, n), scenes.Count, properties));
+                }
+            }
+            return Asset<SceneControls>("SceneControls").Set("scenes", scenes);
         }
 
         private static SceneData CreateSceneData(string sceneName, int buildIndex, Dictionary<string, int> properties)
@@ -47,9 +98,7 @@ namespace Host
             {
                 list.Add(new SceneData.SceneProperty { key = property.Key, value = property.Value.ToString() });
             }
-            SceneData data = ScriptableObject.CreateInstance<SceneData>();
-            data.name = sceneName;
-            return data.Set("sceneName", sceneName).Set("buildIndex", buildIndex).Set("properties", list);
+            return Asset<SceneData>(sceneName).Set("sceneName", sceneName).Set("buildIndex", buildIndex).Set("properties", list);
         }
 
         /// <summary>The first scene: the managers, the scene's builder, the opener's loader and the splash screen.</summary>
@@ -60,6 +109,12 @@ namespace Host
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", "Start");
             new GameObject("OpeningSceneLoader").AddComponent<OpeningSceneLoader>();
             new GameObject("SplashScreen").AddComponent<SplashScreen>();
+        }
+
+        /// <summary>A scene whose own objects come with the parts of the game still to be joined: only its builder.</summary>
+        private static void BuildPlain(string sceneName)
+        {
+            new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

@@ -26,7 +26,7 @@ namespace Host
                 }
             }
 
-            StandIn.Boot(typeof(GameSaveManager).Assembly);
+            StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();
             if (scene != null)
             {

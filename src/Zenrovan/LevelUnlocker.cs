@@ -109,6 +109,7 @@ namespace Zenrovan
         public void UnlockLevel()
         {
             int levelnumber = sceneControls.GetSceneProperty<int>(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex, "LevelNumber");
+            RecordTimeSpent(levelnumber);
 
             if (GetUnlockedLevel() < levelnumber)
             {

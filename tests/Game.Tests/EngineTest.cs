@@ -23,7 +23,7 @@ namespace Game.Tests
             Application.SetPersistentDataPath(DataPath);
             PlayerPrefs.Reload();
             OpeningSceneLoader.opened = false;
-            StandIn.Boot(typeof(GameSaveManager).Assembly);
+            StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();
         }
 

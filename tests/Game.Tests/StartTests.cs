@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,11 +7,12 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Zenrovan.Events;
 using Zenrovan.SceneUtility;
 
 namespace Game.Tests
 {
-    /// <summary>The start: the first scene, the prologue opener and the scene builders (01.2-01.5).</summary>
+    /// <summary>The start: loading a level, the first scene, the prologue opener and the scene builders (01.1-01.5).</summary>
     public class StartTests : EngineTest
     {
         private static bool IsLoaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
@@ -27,6 +29,34 @@ namespace Game.Tests
                 Assert.Equal(0, host.ExitCode);
                 Assert.Contains("Ran 30 frames; active scene: Start; loaded: Start, PrologueOpener", output);
             }
+        }
+
+        private static EventHandlerBasic Listen(GlobalEvent key, List<string> log)
+        {
+            var handler = new EventHandlerBasic { eventKey = key };
+            handler.Initialize(null);
+            handler.onInvoke += () => log.Add(key.name + "@" + Time.time.ToString("0.00"));
+            return handler;
+        }
+
+        [Fact]
+        public void LoadLevelRaisesItsEventsOnTimeThenLoadsTheLevel()
+        {
+            Load("Start");
+            LevelLoader loader = GameScenes.LevelLoader;
+            var log = new List<string>();
+            Listen(loader.preEnterLevelEvent, log);
+            Listen(loader.enterLevelEvent, log);
+            Listen(loader.transitionEvent, log);
+            float start = Time.time;
+            loader.LoadLevel(GameScenes.LevelScene(1, 2));
+            Assert.Equal(new[] { "PreEnterLevel@" + start.ToString("0.00") }, log);
+            Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "C1Level2", 120));
+            Assert.Equal(new[] { "PreEnterLevel", "Transition", "EnterLevel" }, log.Select(l => l.Split('@')[0]));
+            Assert.InRange(float.Parse(log[1].Split('@')[1]) - start, 0.25f, 0.27f);
+            Assert.InRange(float.Parse(log[2].Split('@')[1]) - start, 0.5f, 0.52f);
+            Assert.InRange(Time.time - start, 1f, 1.04f);
+            Assert.Equal(10, GameScenes.SceneControls.GetSceneProperty<int>(GameScenes.SceneControls.CurrentScene, "LevelNumber"));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Zenrovan.Context {
           print(gameObject.name + " selected and is in context");
         }
       }
-      else if (InContext) {
+      else if (InContext && !contextManager.IsInContext(ContextObject)) {
         InContext = false;
         onDeselected.Invoke();
       }

@@ -76,7 +76,7 @@ namespace Zenrovan.Context {
     }
 
     public void Add(string obj) {
-      Set(obj);
+      Add((object)obj);
     }
 
     public void Set(GameObject gameObject) {

@@ -79,7 +79,7 @@ namespace Zenrovan.Events
             object value;
             if (!memory.TryGetValue(key, out value))
             {
-                return Activator.CreateInstance(type);
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             return value;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 
 namespace Zenrovan.Events
@@ -20,7 +19,7 @@ namespace Zenrovan.Events
 
         private int lockCount;
 
-        private List<Timer> timers = new List<Timer>();
+        private List<Coroutine> timers = new List<Coroutine>();
         private List<Coroutine> routines = new List<Coroutine>();
         #endregion
 
@@ -28,9 +27,10 @@ namespace Zenrovan.Events
         #region Setup
         public void Stop()
         {
-            for (int i = 0; i < timers.Count; i++)
+            for (int i = timers.Count - 1; i >= 0; i--)
             {
-                timers[i].Dispose();
+                ApplicationManager.Instance.StopCoroutine(timers[i]);
+                timers.RemoveAt(i);
             }
 
             for (var i = routines.Count - 1; i >= 0; i--)
@@ -76,21 +76,7 @@ namespace Zenrovan.Events
                         lockCount++;
                         routines.Add(routine);
 
-                        Timer timer = null;
-                        timer = new Timer((object obj) =>
-                        {
-                            Unlock();
-                            timer.Dispose();
-                            if (timers.Contains(timer))
-                            {
-                                timers.Remove(timer);
-                            }
-                            if (routines.Contains(routine))
-                            {
-                                routines.Remove(routine);
-                            }
-                        }, null, (int)(events[i].time * 1000), Timeout.Infinite);
-                        timers.Add(timer);
+                        timers.Add(ApplicationManager.Instance.StartCoroutine(Release(routine, events[i].time)));
                     }
                 }
             }
@@ -99,6 +85,13 @@ namespace Zenrovan.Events
         private void Unlock()
         {
             lockCount--;
+        }
+
+        private System.Collections.IEnumerator Release(Coroutine routine, float time)
+        {
+            yield return new WaitForSeconds(time);
+            Unlock();
+            routines.Remove(routine);
         }
         #endregion
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 
 namespace Zenrovan.Events
@@ -53,15 +52,13 @@ namespace Zenrovan.Events
         {
             var invoke = ApplicationManager.Instance.StartCoroutine(DelayedInvoke(seconds));
             invokes.Add(invoke);
-            Timer timer = null;
-            timer = new Timer((object obj) =>
-            {
-                timer.Dispose();
-                if (invokes.Contains(invoke))
-                {
-                    invokes.Remove(invoke);
-                }
-            }, null, (int)(seconds * 1000), Timeout.Infinite);
+            ApplicationManager.Instance.StartCoroutine(ForgetInvoke(invoke, seconds));
+        }
+
+        private IEnumerator ForgetInvoke(Coroutine invoke, float seconds)
+        {
+            yield return new WaitForSeconds(seconds);
+            invokes.Remove(invoke);
         }
 
         public void InvokeGlobal(bool obj)

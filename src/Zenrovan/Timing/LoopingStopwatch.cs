@@ -1,6 +1,6 @@
 /*
  * A Stopwatch that starts again whenever it is stopped. Because Awake calls StopTimer, it starts
- * running as soon as it awakes.
+ * running as soon as it awakes, and it is stopped (so started again) each time the countdown ends.
  */
 using UnityEngine;
 
@@ -12,6 +12,13 @@ namespace Zenrovan.Timing
         [SerializeField]
         private float randomRange;
         
+        protected override void Update() {
+            base.Update();
+            if(Value < 0) {
+                StopTimer();
+            }
+        }
+
         public override void StopTimer() {
             base.StopTimer();
             StartTimer();

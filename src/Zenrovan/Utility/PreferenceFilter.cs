@@ -42,10 +42,9 @@ namespace Zenrovan.Utility
 				{
 					if(value.Value is bool)
 					{
-						// A bool filter passes whenever the stored int is nonzero. It does not
-						// look at the configured bool or at compareMode, and a missing key reads
-						// as 0, so it fails.
-						return PlayerPrefs.GetInt(key) == 0 ? false : true;
+						// A bool filter reads the stored int as a bool (nonzero is true, a missing
+						// key reads as 0, false) and compares it with the configured bool.
+						return value.Compare(PlayerPrefs.GetInt(key) != 0, compareMode);
 					}
 					else if(value.Value is int)
 					{
@@ -59,8 +58,8 @@ namespace Zenrovan.Utility
 					}
 					else if(value.Value is string)
 					{
-						// A string filter uses exact equality and ignores compareMode.
-						return PlayerPrefs.GetString(key).Equals(value.Value);
+						// A string filter compares the stored string for equality with compareMode.
+						return value.Compare(PlayerPrefs.GetString(key), compareMode);
 					}
 
 					return false;

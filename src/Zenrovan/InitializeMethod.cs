@@ -1,0 +1,12 @@
+namespace Zenrovan
+{
+    /// <summary>
+    /// The Unity message on which a component initializes itself
+    /// </summary>
+    public enum InitializeMethod
+    {
+        AWAKE,
+        START,
+        ENABLE
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenrovan.Timing
+{
+    /// <summary>
+    /// A source of the current time
+    /// </summary>
+    public interface ITimeKeeper
+    {
+        float Time { get; }
+    }
+}
