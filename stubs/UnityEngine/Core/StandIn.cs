@@ -117,7 +117,9 @@ namespace UnityEngine
             SendToAll("Update", false);
             RunInvokes();
             ResumeCoroutines(Coroutine.Wait.Frame);
+            ParticleSystem.StepAll();
             SendToAll("LateUpdate", false);
+            Camera.RenderFrame();
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             ProcessDestroyQueue();
         }
@@ -209,6 +211,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             Input.Clear();
+            SystemInfo.Reset();
             Resources.ClearCache();
             Application.QuitRequested = false;
         }

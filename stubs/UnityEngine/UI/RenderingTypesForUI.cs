@@ -58,6 +58,7 @@ namespace UnityEngine
             name = source.name;
             m_Color = source.m_Color;
             mainTexture = source.mainTexture;
+            CopyProperties(source);
         }
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
