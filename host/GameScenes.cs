@@ -22,6 +22,8 @@ namespace Host
         /// <summary>The shared assets the scenes refer to, made anew by each Register.</summary>
         public static SceneControls SceneControls { get; private set; }
         public static LevelLoader LevelLoader { get; private set; }
+        /// <summary>Raised when the character finishes a level: LevelUnlocker saves it and ChapterControl goes on.</summary>
+        public static GlobalEvent FinishLevel { get; private set; }
 
         /// <summary>The scene name of level n (1..8) of a chapter (1..9), as ButtonLoader builds it.</summary>
         public static string LevelScene(int chapter, int n) { return "C" + chapter + "Level" + n; }
@@ -30,19 +32,21 @@ namespace Host
         {
             SceneControls = CreateSceneControls();
             LevelLoader = CreateLevelLoader();
+            FinishLevel = Asset<GlobalEvent>("FinishLevel");
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
-            for (int i = 2; i < MenuScenes.Length; i++)
+            for (int i = 2; i < MenuScenes.Length - 1; i++)
             {
                 string name = MenuScenes[i];
                 SceneManager.AddToBuild(name, () => BuildPlain(name));
             }
+            SceneManager.AddToBuild("PrologueLevel", () => BuildLevel("PrologueLevel"));
             for (int chapter = 1; chapter <= 9; chapter++)
             {
                 for (int n = 1; n <= 8; n++)
                 {
                     string name = LevelScene(chapter, n);
-                    SceneManager.AddToBuild(name, () => BuildPlain(name));
+                    SceneManager.AddToBuild(name, () => BuildLevel(name));
                 }
             }
         }
@@ -115,6 +119,27 @@ namespace Host
         private static void BuildPlain(string sceneName)
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
+        }
+
+        /// <summary>
+        /// A level: its builder, and the level's progress keeping: LevelUnlocker saves the level when
+        /// FinishLevel is raised and ChapterControl, through an EventAgent, goes on to the next level
+        /// or to the menu after the chapter's last. The level's start time is taken as it initializes.
+        /// </summary>
+        private static void BuildLevel(string sceneName)
+        {
+            BuildPlain(sceneName);
+            var level = new GameObject("Level");
+            LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
+            ChapterControl chapter = level.AddComponent<ChapterControl>();
+            chapter.sceneControls = SceneControls;
+            var next = new EventHandlerAdvanced { eventKey = FinishLevel, eventHandler = new UnityEngine.Events.UnityEvent() };
+            next.eventHandler.AddPersistentListener(chapter, "TryLoadNext");
+            level.AddComponent<EventAgent>().Set("handlers", new[] { next });
+            LifecycleEvents lifecycle = level.AddComponent<LifecycleEvents>();
+            lifecycle.onInitialize = new UnityEngine.Events.UnityEvent();
+            lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
+            lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

@@ -23,6 +23,8 @@ namespace Game.Tests
             Application.SetPersistentDataPath(DataPath);
             PlayerPrefs.Reload();
             OpeningSceneLoader.opened = false;
+            Zenrovan.LevelUnlocker.DeleteUnlockedLevel(false);
+            Social.Active = null;
             StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();
         }

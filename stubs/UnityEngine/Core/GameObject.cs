@@ -140,6 +140,7 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parent)
                 t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (GameObject go in SelfAndDescendants(false).ToArray())
