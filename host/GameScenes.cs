@@ -14,7 +14,7 @@ namespace Host
     /// the project's own components and the field values and event wiring the inspector gives them.
     /// The order of registration is the build order.
     /// </summary>
-    public static class GameScenes
+    public static partial class GameScenes
     {
         /// <summary>The menu scenes at the head of the build; the levels follow, chapter by chapter.</summary>
         private static readonly string[] MenuScenes = { "Start", "PrologueOpener", "Hub", "MainMenu", "Credits", "PrologueLevel" };
