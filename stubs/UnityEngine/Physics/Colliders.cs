@@ -58,9 +58,12 @@ namespace UnityEngine
         internal override Bounds WorldBounds() { return BoxBounds(transform, m_Center, m_Size); }
     }
 
-    /// <summary>Without a mesh, the stand-in treats the collider as a unit box.</summary>
+    /// <summary>The box around the mesh's bounds; without a mesh, the stand-in treats the collider as a unit box.</summary>
     public class MeshCollider : Collider
     {
+        [SerializeField] private Mesh m_Mesh;
+        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+        internal override Bounds WorldBounds() { return m_Mesh != null ? BoxBounds(transform, m_Mesh.bounds.center, m_Mesh.bounds.size) : base.WorldBounds(); }
     }
 
     [System.Serializable]

@@ -1,0 +1,10 @@
+namespace Zenrovan.FauxPhysics
+{
+    /// <summary>
+    /// An object that adds mass
+    /// </summary>
+    public interface IMassObject
+    {
+        float Mass { get; }
+    }
+}

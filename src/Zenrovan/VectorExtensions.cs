@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace Zenrovan
+{
+    /// <summary>
+    /// Extensions for vectors
+    /// </summary>
+    public static class VectorExtensions
+    {
+        /// <summary>
+        /// The angle in degrees (-180 to 180) from one vector to the other about the world up axis
+        /// </summary>
+        public static float SignedAngle(this Vector3 from, Vector3 to)
+        {
+            return Vector3.SignedAngle(from, to, Vector3.up);
+        }
+
+        /// <summary>
+        /// The vector with each component clamped between those of min and max
+        /// </summary>
+        public static Vector3 Clamp(this Vector3 vector, Vector3 min, Vector3 max)
+        {
+            return new Vector3(Mathf.Clamp(vector.x, min.x, max.x), Mathf.Clamp(vector.y, min.y, max.y), Mathf.Clamp(vector.z, min.z, max.z));
+        }
+    }
+}
