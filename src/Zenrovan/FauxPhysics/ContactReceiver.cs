@@ -1,5 +1,5 @@
 /*
- * Shows, hides or moves this GameObject based on another object's contact state. The inspector
+ * Shows, hides or moves a target GameObject based on another object's contact state. The inspector
  * field holds any Object, which Validate resolves to an IContactControl on inspector edits and in
  * Awake. Each physics step then applies the chosen action using Contacting or ContactPoint.
  */
@@ -13,6 +13,7 @@ namespace Zenrovan.FauxPhysics
         #region Fields
         [SerializeField] [Tooltip("The object that is checking for contact info")] Object contactControl;
         [SerializeField] [Tooltip("The action that we want to take with raycast info")] ContactAction contactAction = ContactAction.ENABLE;
+        [SerializeField] [Tooltip("The object the action is taken on")] GameObject target;
         #endregion
 
         #region Properties
@@ -45,16 +46,14 @@ namespace Zenrovan.FauxPhysics
             switch (contactAction)
             {
                 case ContactAction.ENABLE:
-                // Once this deactivates its own GameObject its FixedUpdate stops running, so
-                // something else must activate it again.
-                this.gameObject.SetActive(this.ContactContol.Contacting);
+                target.SetActive(this.ContactContol.Contacting);
                 break;
                 case ContactAction.DISABLE:
-                this.gameObject.SetActive(!ContactContol.Contacting);
+                target.SetActive(!ContactContol.Contacting);
                 break;
                 case ContactAction.MOVE_TO:
                 // Copies ContactPoint every step, whether or not Contacting is set.
-                this.transform.position = ContactContol.ContactPoint;
+                target.transform.position = ContactContol.ContactPoint;
                 break;
             }
         }

@@ -25,7 +25,8 @@ namespace Zenrovan.FauxPhysics
         {
             for (int i = 0; i < receivers.Length; i++)
             {
-                receivers[i].ApplyForce(position, force);
+                if (receivers[i] != (IForceReceiver)this)
+                    receivers[i].ApplyForce(position, force);
             }
         }
     }

@@ -80,7 +80,7 @@ namespace Zenrovan.FauxPhysics
                     if (!matchTargetDirection)
                     {
                         var relativeMovementPosition = transform.InverseTransformPoint(TargetObject.Position);
-                        targetAngle = Mathf.Atan2(relativeMovementPosition.x, relativeMovementPosition.z);
+                        targetAngle = Mathf.Atan2(relativeMovementPosition.x, relativeMovementPosition.z) * Mathf.Rad2Deg;
                     }
                     else
                         targetAngle = transform.forward.SignedAngle(Vector3.ProjectOnPlane(TargetObject.Forward, transform.up));

@@ -60,7 +60,8 @@ namespace Zenrovan.FauxPhysics
             if (connectedBody)
                 connectedBodyDefaultPosition = connectedBody.localPosition;
 
-            rBody.Sleep();
+            if (rBody)
+                rBody.Sleep();
         }
 
         private void Update()

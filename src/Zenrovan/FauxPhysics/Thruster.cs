@@ -34,7 +34,12 @@ namespace Zenrovan.FauxPhysics
             if (rBody)
             {
                 if (!mustBeGrounded || groundedControl == null || groundedControl.Contacting)
-                    rBody.AddForce(transform.TransformVector(force));
+                {
+                    if (forcePoint)
+                        rBody.AddForceAtPosition(transform.TransformVector(force), forcePoint.position);
+                    else
+                        rBody.AddForce(transform.TransformVector(force));
+                }
             }
 
             fuel -= Time.deltaTime * fuelRate;

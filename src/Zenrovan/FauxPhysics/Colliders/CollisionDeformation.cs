@@ -1,10 +1,10 @@
 /*
  * Dents meshes and shifts or tilts chosen transforms where this rigidbody is hit, and can move
  * them back. Awake snapshots every target's vertices and local pose. OnCollisionEnter drops weak
- * hits by impulse, ProcessContacts averages the impact point and velocity into running local-space
- * sums, and the Deform methods push vertices and nodes away from that point while adding to the
- * damage totals. ProcessRepair steps each target toward its snapshot while m_repairing is set, and
- * OnDestroy restores the snapshots at once.
+ * hits by impulse, ProcessContacts averages the hit's impact point and velocity in local space,
+ * and the Deform methods push vertices and nodes away from that point while adding to the
+ * damage totals. The repair key sets m_repairing, ProcessRepair then steps each target toward its
+ * snapshot each frame, and OnDestroy restores the snapshots at once.
  */
 namespace Zenrovan.FauxPhysics.Colliders
 {
@@ -38,7 +38,7 @@ namespace Zenrovan.FauxPhysics.Colliders
 		/// </summary>
 		public float minSqrImpulse = 100f;
 		/// <summary>
-		/// Scales the summed impact velocity into a dent velocity; an impact velocity of 10 units
+		/// Scales the impact velocity into a dent velocity; an impact velocity of 10 units
 		/// per second times 0.02 gives 0.2.
 		/// </summary>
 		public float multiplier = 0.02f;
@@ -49,8 +49,8 @@ namespace Zenrovan.FauxPhysics.Colliders
 		public float impactThreshold = 0.6f;
 		public float impactMinSpeed = 2f;
 		/// <summary>
-		/// Running totals written by ProcessContacts in this object's local space; OnCollisionEnter
-		/// converts them back to world space on each hit.
+		/// The impact of the latest hit, written by ProcessContacts in this object's local space;
+		/// OnCollisionEnter converts it back to world space.
 		/// </summary>
 		int m_sumImpactCount = 0;
 		Vector3 m_sumImpactPosition = Vector3.zero;
@@ -154,7 +154,7 @@ namespace Zenrovan.FauxPhysics.Colliders
 			{
 				ProcessContacts(collision, true);
 
-				// The summed impact velocity is in local space; it is turned into world space and
+				// The impact velocity is in local space; it is turned into world space and
 				// scaled to the dent velocity.
 				Vector3 relativeVelocity = transform.TransformDirection(m_sumImpactVelocity) * multiplier;
 
@@ -178,6 +178,7 @@ namespace Zenrovan.FauxPhysics.Colliders
 
 		private void ProcessContacts(Collision col, bool forceImpact)
 		{
+			m_sumImpactVelocity = Vector3.zero;
 			// Contacts are sorted into impact candidates and others, and only the candidates'
 			// averages are stored.
 			int candidates = 0;
@@ -228,8 +229,7 @@ namespace Zenrovan.FauxPhysics.Colliders
 				}
 			}
 
-			// The candidates are averaged, then the result is added in local space to the running
-			// sums.
+			// The candidates are averaged, then the result is stored in local space.
 			if (candidates > 0)
 			{
 				float inv = 1.0f / candidates;
@@ -237,8 +237,8 @@ namespace Zenrovan.FauxPhysics.Colliders
 				candidateLocalVelocity *= inv;
 
 				m_sumImpactCount ++;
-				m_sumImpactPosition += transform.InverseTransformPoint(candidatePoint);
-				m_sumImpactVelocity += transform.InverseTransformDirection(candidateLocalVelocity);
+				m_sumImpactPosition = transform.InverseTransformPoint(candidatePoint);
+				m_sumImpactVelocity = transform.InverseTransformDirection(candidateLocalVelocity);
 				m_sumImpactHardness += candidateHardness;
 			}
 				
@@ -272,9 +272,10 @@ namespace Zenrovan.FauxPhysics.Colliders
 					// Displacement falls off with the squared distance: a local velocity of (0, 0,
 					// -0.2) at squared distance 0.25 with multiplier 1 gives (0, 0, -0.8).
 					Vector3 displacement = contactVelocityLocal / sqrDistance * displacementMultiplier;
-					// The original vertex position is subtracted, then Clamp gets ±maxDisplacement
-					// on every axis as bounds before the result is added.
-					displacement = (displacement - originalMesh[j]).Clamp(-maxDisplacementVec, maxDisplacementVec);
+					// The vertex's total offset from its original position is clamped to
+					// ±maxDisplacement on every axis; displacement is what this hit moves it.
+					Vector3 offset = (vertices[j] + displacement - originalMesh[j]).Clamp(-maxDisplacementVec, maxDisplacementVec);
+					displacement = originalMesh[j] + offset - vertices[j];
 
 					vertices[j] += displacement;
 
@@ -366,6 +367,13 @@ namespace Zenrovan.FauxPhysics.Colliders
 
 			return Angles;
 		}
+		void Update()
+		{
+			if(enableRepairKey && Input.GetKeyDown(repairKey))
+				m_repairing = true;
+			ProcessRepair();
+		}
+
 		private float DeformColliders(Vector3 contactPoint, Vector3 impactVelocity)
 		{
 			return 0.0f;

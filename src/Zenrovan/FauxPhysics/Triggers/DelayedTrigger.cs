@@ -11,8 +11,9 @@ namespace Zenrovan.FauxPhysics.Triggers
         [Tooltip("The delayed enter event")]
         [SerializeField] public UnityComponentEvent onDelayedEnter;
 
-        private void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             monitorColliders = true;
         }
 

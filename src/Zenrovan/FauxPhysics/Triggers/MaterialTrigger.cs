@@ -38,7 +38,10 @@ namespace Zenrovan.FauxPhysics.Triggers
             if (!CheckFilters(collider.gameObject))
                 return false;
 
-            var collision = (Collider)collider;
+            var collision = collider as Collider;
+            if (collision == null)
+                return false;
+
             if (collision.sharedMaterial != null && materialEvents.ContainsKey(collision.sharedMaterial))
                 materialEvents[collision.sharedMaterial].onMaterialEntered.Invoke();
 

@@ -61,7 +61,7 @@ namespace Zenrovan.FauxPhysics.Triggers
         /// <summary>
         /// Awake is called when the object is created
         /// </summary>
-        private void Awake()
+        protected virtual void Awake()
         {
             // find out what type of trigger we have (3d or 2d)
             trigger = GetTrigger();

@@ -1,7 +1,7 @@
 /*
  * Prepares a physics chunk of a fractured object and gives it impact and motion effects. Awake
  * caches the chunk's components. Initialize activates the chunk, records its starting position,
- * starts a timer that disables its colliders and schedules destruction, and starts a loop that
+ * starts a timer that disables its colliders and schedules its return to its pool, and starts a loop that
  * emits debris whenever the chunk moves far enough between ticks. Meanwhile, collisions stronger
  * than minCollisionForce play a random world sound, with volume scaled by force up to
  * maxVolumeForce, and emit dust.
@@ -255,16 +255,16 @@ namespace Zenrovan.Generation.Demolition
                 MeshColl.enabled = false;
             }
 
-            // Destruction is scheduled a second aliveTime later, so the chunk lives for twice
-            // aliveTime in total; for example, 5 gives 5 s with colliders and then 5 s without.
-            // StopAllCoroutines then also ends the debris loop.
+            // The return to the pool is scheduled a second aliveTime later, so the chunk lives for
+            // twice aliveTime in total; for example, 5 gives 5 s with colliders and then 5 s
+            // without. StopAllCoroutines then also ends the debris loop.
             if (BoxColl)
             {
                 BoxColl.enabled = false;
             }
 
-            // destroy the object
-            Destroy(gameObject, aliveTime);
+            // return the object to its pool
+            GetComponent<Poolable>().Invoke(nameof(Poolable.Kill), aliveTime);
 
             // stop this coroutine
             StopAllCoroutines();

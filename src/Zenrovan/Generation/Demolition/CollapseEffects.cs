@@ -102,7 +102,7 @@ namespace Zenrovan.Generation.Demolition
             fractureMesh.onFracture += PlayEffects;
 
             // if we need to play strain sounds
-            if (strainSounds != null)
+            if (strainSounds != null && health != null)
             {
                 // The loop checks health on its first pass before any wait, so a structure that
                 // starts below strainHealth begins straining at once.

@@ -167,6 +167,8 @@ namespace Zenrovan.Generation.Demolition
 
             OnValidate();
 
+            if (rigidbodyData) RecalculateChunkPhysics();
+
             if (health != null) health.OnHealthChanged += RecalculateChunkConnections;
         }
 
@@ -215,6 +217,23 @@ namespace Zenrovan.Generation.Demolition
             {
                 return;
             }
+        }
+
+        /// <summary>
+        /// Makes a chunk of each child mesh filter and merges them into this mesh
+        /// </summary>
+        public void BakeChunks()
+        {
+            chunks.Clear();
+            foreach (MeshFilter filter in GetComponentsInChildren<MeshFilter>(true))
+            {
+                if (filter == MeshFilter) continue;
+                MeshChunk chunk = new MeshChunk(this, filter, rigidbodyData, filter.sharedMesh.bounds);
+                chunk.Initialize(this);
+                chunks.Add(chunk);
+            }
+
+            MergeChunks();
         }
 
 		public void MergeChunks(bool updateMesh = true)
@@ -335,10 +354,7 @@ namespace Zenrovan.Generation.Demolition
                 if (initializer.Rigidbody) initializer.Rigidbody.AddForceAtPosition(force, position, ForceMode.Impulse);
             }
 
-            ThreadPool.QueueUserWorkItem((state) =>
-            {
-                RemoveChunks(true, seperateChunks);
-            });
+            RemoveChunks(true, seperateChunks);
         }
 
         public void SeperateAllAsObjects()

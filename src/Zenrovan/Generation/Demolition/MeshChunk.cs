@@ -75,7 +75,7 @@ namespace Zenrovan.Generation.Demolition
             this.fractureMesh = fractureMesh;
             this.rigidbodyData = rigidbodyData;
             localScale = chunk.transform.localScale;
-            localRotation = chunk.transform.rotation;
+            localRotation = chunk.transform.localRotation;
             localPosition = chunk.transform.localPosition;
 
             mesh = chunk.sharedMesh;
@@ -102,6 +102,7 @@ namespace Zenrovan.Generation.Demolition
 
         public void Initialize(FractureMesh fractureMesh)
         {
+            fractureMesh.onChunkRemoved -= OnChunkRemoved;
             fractureMesh.onChunkRemoved += OnChunkRemoved;
         }
 

@@ -118,11 +118,10 @@ namespace Zenrovan.Generation.MapBuilding
 
         void UpdateMesh()
         {
-            renderMesh.Clear();
-
             if (mapVersion < mapMesh.Version)
             {
                 mapVersion = mapMesh.Version;
+                renderMesh.Clear();
 
                 renderMesh.SetVertices(mapMesh.vertices);
                 renderMesh.SetTriangles(mapMesh.triangles, 0);
@@ -135,10 +134,10 @@ namespace Zenrovan.Generation.MapBuilding
 
         void UpdateCollider()
         {
-            colliderMesh.Clear();
             if (colliderVersion < mapCollider.Version)
             {
                 colliderVersion = mapCollider.Version;
+                colliderMesh.Clear();
 
                 colliderMesh.SetVertices(mapCollider.vertices);
                 colliderMesh.SetTriangles(mapCollider.triangles, 0);

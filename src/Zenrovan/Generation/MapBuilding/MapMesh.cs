@@ -24,10 +24,7 @@ namespace Zenrovan.Generation.MapBuilding
 
         public MapMesh(BuildTile[] tiles, BuildVertex[] vertices, int size)
         {
-            ThreadPool.QueueUserWorkItem(state =>
-            {
-                Initialize(tiles, vertices, size);
-            });
+            Initialize(tiles, vertices, size);
         }
 
         public void Generate(List<int> indexes)
@@ -40,8 +37,6 @@ namespace Zenrovan.Generation.MapBuilding
 
         private void Initialize(BuildTile[] tiles, BuildVertex[] vertices, int size)
         {
-            Thread.CurrentThread.IsBackground = false;
-
             lock (threadLock)
             {
                 this.vertices = new List<Vector3>(size * 12);

@@ -81,6 +81,55 @@ namespace Zenrovan.Generation.MapBuilding
 
         public override void GenerateRandomMap()
         {
+            TileStyle[] mapTiles = new TileStyle[Count];
+            map = new MapBit[Count];
+            psuedoRandom = new System.Random(seed);
+
+            CreateMap(mapTiles);
+            for (int i = 0; i < smoothPasses; i++)
+                SmoothMap(mapTiles);
+            RemoveIsolatedRegions(mapTiles);
+
+            for (int i = 0; i < Count; i++)
+                AddMapPiece((byte)System.Array.IndexOf(tileStyles, mapTiles[i]), GetCoordinates(i));
+
+            if (heightMap)
+            {
+                editedHeightMap = new Texture2D(heightMap.width, heightMap.height);
+                for (int x = 0; x < heightMap.width; x++)
+                    for (int y = 0; y < heightMap.height; y++)
+                        editedHeightMap.SetPixel(x, y, heightMap.GetPixel(x, y));
+                SetEdgeHeights();
+            }
+
+            BuildQuadTiles();
+        }
+
+        /// <summary>
+        /// Builds a flat quad at each cell's position, used for both rendering and collision
+        /// </summary>
+        private void BuildQuadTiles()
+        {
+            float half = cellSize / 2;
+            buildTiles = new BuildTile[Count];
+            buildVertices = new BuildVertex[Count * 4];
+
+            for (int i = 0; i < Count; i++)
+            {
+                Int2 coordinates = GetCoordinates(i);
+                Vector3 position = GetPosition(coordinates.x, coordinates.y);
+                BuildTile tile = buildTiles[i] = new BuildTile();
+
+                tile.vertices.Add(tile.topLeft = new BuildVertex(i * 4, position + new Vector3(-half, 0, half), new Vector2(0, 1)));
+                tile.vertices.Add(tile.topRight = new BuildVertex(i * 4 + 1, position + new Vector3(half, 0, half), new Vector2(1, 1)));
+                tile.vertices.Add(tile.bottomRight = new BuildVertex(i * 4 + 2, position + new Vector3(half, 0, -half), new Vector2(1, 0)));
+                tile.vertices.Add(tile.bottomLeft = new BuildVertex(i * 4 + 3, position + new Vector3(-half, 0, -half), new Vector2(0, 0)));
+                tile.vertices.CopyTo(buildVertices, i * 4);
+                tile.AddQuad();
+            }
+
+            colliderTiles = buildTiles;
+            colliderVertices = buildVertices;
         }
 
         private void CreateMap(TileStyle[] mapTiles)
