@@ -1,6 +1,6 @@
 /*
- * Extends AIDriver to drive through an ArcadeVehicleController, which steers and brakes, and a
- * Motor, which receives power, instead of the IDriverControllable interface. It keeps its own
+ * Extends AIDriver to drive through an ArcadeVehicleController, which steers, brakes and drives
+ * with the power a Motor calculates, instead of the IDriverControllable interface. It keeps its own
  * copies of the per-step logic, reading speed and spin from the ArcadeVehicleController. It also
  * adds the Pursue and Attack styles, which set speed from a followed RigidbodyExtension. The
  * caller must set PursueTarget, PursueFollowDistance and PursueTargetOffset before using those
@@ -70,9 +70,9 @@ namespace Zenrovan.Vehicle
                 else
                 {
                     desiredSpeed = GetDesiredSpeed();
-                    // The aim point always starts from TargetWaypoint, even in Pursue, so the
-                    // waypoint has to be set for every driving style.
-                    Vector3 offsetTargetPos = TargetWaypoint.position;
+                    // The aim point starts from TargetWaypoint, or from PursueTarget when there is
+                    // no waypoint.
+                    Vector3 offsetTargetPos = TargetWaypoint != null ? TargetWaypoint.position : PursueTarget.transform.position;
 
                     ApplyEvasion( ref desiredSpeed, ref offsetTargetPos);
 
@@ -85,17 +85,17 @@ namespace Zenrovan.Vehicle
                     if ( AccelerationEnabled )
                     {
                         accel = GetAccelerationBraking(desiredSpeed);
-                        // Positive output becomes motor power scaled against the current speed
+                        // Positive output drives with motor power scaled against the current speed
                         // ratio, with no brake release sent. Negative output brakes and cuts motor
                         // power to 0.
                         if ( accel >= 0 )
                         {
-                            motorSimulator.CalculatePower(accel, locomotiveSimulator.SpeedRatio);
+                            locomotiveSimulator.Accelerate(motorSimulator.CalculatePower(accel, locomotiveSimulator.SpeedRatio));
                         }
                         else
                         {
                             locomotiveSimulator.Brake(accel);
-                            motorSimulator.CalculatePower(0, locomotiveSimulator.SpeedRatio);
+                            locomotiveSimulator.Accelerate(motorSimulator.CalculatePower(0, locomotiveSimulator.SpeedRatio));
                         }
                     }
                 }
@@ -129,9 +129,6 @@ namespace Zenrovan.Vehicle
             }
         }
 
-        /// <summary>
-        /// NeverBrake has no case in this override, so it yields a desired speed of 0.
-        /// </summary>
         private float GetDesiredSpeed()
         {
             desiredSpeed = 0;
@@ -139,6 +136,10 @@ namespace Zenrovan.Vehicle
 
             switch (drivingStyle)
             {
+                case DrivingStyle.NeverBrake:
+                    desiredSpeed = maxSpeed;
+                    break;
+
                 case DrivingStyle.TargetDirectionDifference:
                 case DrivingStyle.Cruise:
                 {
@@ -190,8 +191,9 @@ namespace Zenrovan.Vehicle
                     break;
 
                 case DrivingStyle.Attack:
-                    // Matches the target's speed. PursueTarget is not checked here, so it has to
-                    // be set.
+                    // Matches the target's speed; without a target it acts as Pursue.
+                    if (PursueTarget == null)
+                        goto case DrivingStyle.Pursue;
                     desiredSpeed = PursueTarget.Speed;
                     break;
             }
@@ -236,11 +238,13 @@ namespace Zenrovan.Vehicle
         }
 
         /// <summary>
-        /// Shifts the aim point along the waypoint's right axis as in AIDriver: the collision
-        /// offset and slowdown within the window, and Perlin wander otherwise.
+        /// Shifts the aim point along the waypoint's right axis (the car's own without a waypoint)
+        /// as in AIDriver: the collision offset and slowdown within the window, and Perlin wander
+        /// otherwise.
         /// </summary>
         private void ApplyEvasion(ref float desiredSpeed, ref Vector3 offsetTargetPos)
         {
+            Vector3 right = TargetWaypoint != null ? TargetWaypoint.right : transform.right;
             if (Time.time < evasionTime)
             {
                 // slow down if another car is in front of this one
@@ -248,12 +252,12 @@ namespace Zenrovan.Vehicle
 
                 // when the other car is to the left or right of this car switch the target position 
                 // to be offset to the left or right of the waypoint
-                offsetTargetPos += (TargetWaypoint.right * avoidPathOffset);
+                offsetTargetPos += (right * avoidPathOffset);
             }
             else
             {
                 // add some lateral wander to target out the edges of the track on straights
-                offsetTargetPos += (TargetWaypoint.right * (Mathf.PerlinNoise(Time.time * lateralWanderSpeed, randomPerlin) * 2 - 1) * lateralWanderDistance);
+                offsetTargetPos += (right * (Mathf.PerlinNoise(Time.time * lateralWanderSpeed, randomPerlin) * 2 - 1) * lateralWanderDistance);
             }
         }
     }

@@ -117,7 +117,7 @@ namespace Zenrovan.Vehicle
         public void Accelerate(float power)
         {
             this.power = power;
-            power = gearbox.GetAppliedPower(power, 1, 0);
+            if (gearbox) power = Mathf.Sign(power) * gearbox.GetAppliedPower(Mathf.Abs(power), 1, 0);
             if (CanMove)
             {
                 rBody.AddForceAtPosition(accelerationPoint.forward * power * Time.deltaTime, accelerationPoint.position, ForceMode.Force);

@@ -234,7 +234,7 @@ namespace Zenrovan.Vehicle
         public void UpdateAudio()
         {
             //get our input
-            input = Mathf.Clamp(Input.GetAxis(accelerationAxis), 0, 1f);
+            input = motor.Input != null ? Mathf.Clamp(motor.Input.GetAxis(accelerationAxis), 0, 1f) : 0f;
             //for each audio
             for (int i = 0; i < rpmAudios.Length; i++)
             {

@@ -160,6 +160,7 @@ namespace Zenrovan.Vehicle
 				this.CurrentGear = this.reverseGear;
 
 				this.speedMonitor.MaxSpeed = this.CurrentGear.maxSpeed;
+				this.onGearChanged.Invoke();
 			}
 		}
 
@@ -179,6 +180,7 @@ namespace Zenrovan.Vehicle
 				this.CurrentGear = this.neutralGear;
 
 				this.speedMonitor.MaxSpeed = this.CurrentGear.maxSpeed;
+				this.onGearChanged.Invoke();
 			}
 		}
 
@@ -187,7 +189,7 @@ namespace Zenrovan.Vehicle
 		/// </summary>
 		public void ChangeUpGear()
 		{
-			if (this.currentForwardGear != this.forwardGears.Length - 1)
+			if (this.CurrentGear == this.neutralGear || this.CurrentGear == this.reverseGear || this.currentForwardGear != this.forwardGears.Length - 1)
 			{
 				if (this.InvokeGearChange("ChangeUpGear"))
 				{
@@ -219,6 +221,7 @@ namespace Zenrovan.Vehicle
 		{
 			this.CurrentGear = this.forwardGears[this.currentForwardGear];
 			this.speedMonitor.MaxSpeed = this.CurrentGear.maxSpeed;
+			this.onGearChanged.Invoke();
 		}
 
 		/// <summary>
@@ -273,8 +276,6 @@ namespace Zenrovan.Vehicle
 			{
 				this.CancelInvoke();
 				this.Invoke(changeGearMethod, this.shiftDelay);
-
-				this.onGearChanged.Invoke();
 
 				return this.changingGear = true;
 			}

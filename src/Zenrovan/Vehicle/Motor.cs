@@ -129,7 +129,7 @@ namespace Zenrovan.Vehicle
 
 		private void Update() 
 		{
-			if (this.BoostLevel > 0f && this.Input.GetButton(this.boostInputName))
+			if (this.Input != null && this.BoostLevel > 0f && this.Input.GetButton(this.boostInputName))
 			{
 				this.BoostLevel -= Time.deltaTime;
 				this.BoostPower(this.boostPower);

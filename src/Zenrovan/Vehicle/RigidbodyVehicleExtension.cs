@@ -1,6 +1,7 @@
 namespace Zenrovan.Vehicle
 {
 	using UnityEngine;
+	using Zenrovan.FauxPhysics;
 
 	/// <summary>
 	/// Supports a rigidbody with a vehicle, adding some additional methods.
@@ -34,6 +35,7 @@ namespace Zenrovan.Vehicle
 		#region Fields
 
 		private WheelCollider[] wheels;
+		private RaycastSpring[] springs;
 
 		#endregion Fields
 
@@ -44,6 +46,7 @@ namespace Zenrovan.Vehicle
 			base.Awake();
 
 			wheels = this.GetComponentsInChildren<WheelCollider>();
+			springs = this.GetComponentsInChildren<RaycastSpring>();
 		}
 
 		protected override void FixedUpdate()
@@ -74,7 +77,15 @@ namespace Zenrovan.Vehicle
 				}
 			}
 
-			this.GroundedAll = groundedWheelsCount == this.wheels.Length;
+			for (int springIndex = 0; springIndex < this.springs.Length; springIndex++)
+			{
+				if (this.springs[springIndex].Grounded)
+				{
+					++groundedWheelsCount;
+				}
+			}
+
+			this.GroundedAll = groundedWheelsCount == this.wheels.Length + this.springs.Length;
 			this.Grounded = groundedWheelsCount > 0;
 		}
 

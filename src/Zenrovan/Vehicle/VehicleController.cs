@@ -47,6 +47,10 @@ namespace Zenrovan.Vehicle
 		[SerializeField]
 		private WheelCollider[] steerWheels;
 
+		[Tooltip("The steer angle of the steering wheels at full input")]
+		[SerializeField]
+		private float maxSteerAngle = 30f;
+
 		[SerializeField]
 		[Tooltip("The wheels that will be used for braking")]
 		private BrakeWheel[] brakingWheels;
@@ -194,7 +198,7 @@ namespace Zenrovan.Vehicle
 		{
 			for (int wheelIndex = 0; wheelIndex < this.steerWheels.Length; wheelIndex++)
 			{
-				print(this.steerWheels[wheelIndex] + " not steering! :p");
+				this.steerWheels[wheelIndex].steerAngle = input * this.maxSteerAngle;
 			}
 		}
 

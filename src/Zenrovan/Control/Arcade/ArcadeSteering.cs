@@ -278,13 +278,13 @@ namespace Zenrovan.Control.Arcade
                 speedEffects[i].system.SetEmissionRate(Mathf.Clamp01(Rigidbody.velocity.magnitude / HIGH_SPEED) * speedEffects[i].maxEmission);
             }
             //update slide left particles
-            float left = Mathf.Clamp01(SteerAngle);
+            float left = Mathf.Clamp01(SteerAngle / maxSteerAngle);
             for (int i = 0; i < leftSlideEffects.Length; i++)
             {
                 leftSlideEffects[i].system.SetEmissionRate(left * SlideValue * CruiseValue * leftSlideEffects[i].maxEmission);
             }
             //update slide right particles
-            float right = Mathf.Clamp01(-SteerAngle);
+            float right = Mathf.Clamp01(-SteerAngle / maxSteerAngle);
             for (int i = 0; i < rightSlideEffects.Length; i++)
             {
                 rightSlideEffects[i].system.SetEmissionRate(right * SlideValue * CruiseValue * rightSlideEffects[i].maxEmission);

@@ -90,7 +90,7 @@ namespace Zenrovan.Control.Movement
             float x = invertX ? -rotation.x : rotation.x;
             float y = invertY ? -rotation.y : rotation.y;
 
-            rotation = swapXY ? new Vector3(y, x) : new Vector3(x, y);
+            rotation = swapXY ? new Vector3(y, x, rotation.z) : new Vector3(x, y, rotation.z);
 
             rBody.AddRelativeTorque(rotation);
         }

@@ -34,6 +34,8 @@ namespace Zenrovan.Control.Movement
         [Tooltip("The friction to apply to momentum after movement stops")]
         private float drag = 0.05f;
 
+        private Vector3 lastTranslation;
+
         public override void ElectedUpdate()
         {
             PivotDistance = Vector3.Distance(transform.position, Pivot.position);
@@ -52,8 +54,10 @@ namespace Zenrovan.Control.Movement
             }
             else
             {
-                translation = EaseMovement(translation);
+                translation = EaseMovement(lastTranslation);
             }
+
+            lastTranslation = translation;
 
             transform.Translate(translation, Pivot);
         }
