@@ -416,7 +416,7 @@ public class ButtonLoader : MonoBehaviour
         }
     }
 
-    private bool IsChapterPurchased(int chapterNumber)
+    public bool IsChapterPurchased(int chapterNumber)
     {
         var lastPurchasedLevel = GameSaveManager.Instance.GetInt( "PurchasedLevel", 24 );
         var levelCutOff = chapterNumber * 8 + levelsPerChapter;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenrovan.Events;
 using Zenrovan.SceneUtility;
-using Zenrovan.AudioUtility;
 using Zenrovan;
 using Rewired;
 

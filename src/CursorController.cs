@@ -562,7 +562,7 @@ public class CursorController : Singleton<CursorController>
             {
                 if (Time.unscaledTime > cursorController.rotateTriggerTime + AxisRepeatInterval)
                 {
-                    if (cursorController.tutorialData.CurrentStep < TutorialData.TutorialStepName.Prologue2_1 && cursorController.tutorialData.CurrentStep != TutorialData.TutorialStepName.Tutorial_0)
+                    if (cursorController.tutorialData.CurrentStep < TutorialData.TutorialStepName.Prologue2_1 && cursorController.tutorialData.CurrentStep != TutorialData.TutorialStepName.Default)
                     {
                         return;
                     }
@@ -772,8 +772,7 @@ public class CursorController : Singleton<CursorController>
             }
             else if(controllerInput.buttonX)
             {
-                cursorController.hubNextLevel.GoToNextLevel();
-                enteringLevel = true;
+                enteringLevel = cursorController.hubNextLevel.GoToNextLevel();
             }
         }
     }

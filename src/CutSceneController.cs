@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenrovan.AudioUtility;
 using Zenrovan;
 using UnityEngine.Events;
 

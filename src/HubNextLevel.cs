@@ -36,7 +36,10 @@ public class HubNextLevel : MonoBehaviour
         enterHubFromMenu = false;
     }
 
-    public void GoToNextLevel()
+    /// <summary>
+    /// Selects the next level to play; true when a paid level is being entered
+    /// </summary>
+    public bool GoToNextLevel()
     {
         var unlockedLevel = LevelUnlocker.GetUnlockedLevel() + 1;
         var allLevelCompleted = unlockedLevel > maxLevel;
@@ -53,17 +56,17 @@ public class HubNextLevel : MonoBehaviour
 
         if (selectedChapter > latestChapter)
         {
-            return;
+            return false;
         }
         else if (selectedChapter != lastChapterPlayed)
         {
             if (selectedChapter == latestChapter && !allLevelCompleted)
             {
-                levelButtons[latestLevel].Select();
+                return Select(levelButtons[latestLevel]);
             }
             else
             {
-                levelButtons[selectedChapter * levelsPerChapter].Select();
+                return Select(levelButtons[selectedChapter * levelsPerChapter]);
             }
         }
         else
@@ -72,18 +75,18 @@ public class HubNextLevel : MonoBehaviour
             {
                 if (selectedChapter == latestChapter)
                 {
-                    levelButtons[latestLevel].Select();
+                    return Select(levelButtons[latestLevel]);
                 }
                 else
                 {
-                    levelButtons[selectedChapter * levelsPerChapter].Select();
+                    return Select(levelButtons[selectedChapter * levelsPerChapter]);
                 }
             }
             else if (lastLevelCompleted)
             {
                 if (lastLevelPlayed + 1 < ((selectedChapter + 1) * levelsPerChapter + levelsPerChapter))
                 {
-                    levelButtons[(lastLevelPlayed + 1 - prologueLevels)].Select();
+                    return Select(levelButtons[(lastLevelPlayed + 1 - prologueLevels)]);
                 }
                 else if (selectedChapter + 1 < maxChapter)
                 {
@@ -92,18 +95,28 @@ public class HubNextLevel : MonoBehaviour
                     if (selectedChapter + 16 + prologueLevels <= purchasedLevel)
                     {
                         StartCoroutine(DelaySelectLevel(levelButtons[lastLevelPlayed + 1 - prologueLevels]));
+                        return true;
                     }
                 }
                 else
                 {
-                    levelButtons[(lastLevelPlayed - prologueLevels)].Select();
+                    return Select(levelButtons[(lastLevelPlayed - prologueLevels)]);
                 }
             }
             else
             {
-                levelButtons[(lastLevelPlayed - prologueLevels)].Select();
+                return Select(levelButtons[(lastLevelPlayed - prologueLevels)]);
             }
         }
+
+        return false;
+    }
+
+    // Selects the level button; true when its chapter is paid, so the level loads
+    private bool Select(ButtonLoader button)
+    {
+        button.Select();
+        return button.IsChapterPurchased(button.chapterNumber);
     }
 
     public IEnumerator HighlightNextLevel()

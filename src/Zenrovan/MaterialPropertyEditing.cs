@@ -65,6 +65,17 @@ namespace Zenrovan
 		}
 
 		/// <summary>
+		/// Sets the alpha.
+		/// </summary>
+		/// <value>The alpha.</value>
+		public float Alpha {
+			set {
+				Color current = material.GetColor (property);
+				material.SetColor (property, new Color (current.r, current.g, current.b, value));
+			}
+		}
+
+		/// <summary>
 		/// Sets the color value.
 		/// </summary>
 		/// <value>The color value.</value>

@@ -41,7 +41,7 @@ namespace Zenrovan.LOD {
 		}
 
 		[Header("Levels"), SerializeField, Tooltip("The detail levels that will be checked, we use a dictionary so that other scripts can subscribe to events by the key")]
-		LODLevel[] detailLevels;
+		LODKeyLevel[] detailLevels;
 
 		float distance;
 

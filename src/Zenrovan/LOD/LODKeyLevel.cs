@@ -23,13 +23,10 @@ namespace Zenrovan.LOD {
 
 		#region Overridden Methods
 		/// <summary>
-		/// Does not call the base method, so the OnEnter and OnExit C# events of LODLevel are not
-		/// raised here; only the inspector events and the registered listeners fire.
+		/// Raises the level's own events, then those of the registered listeners.
 		/// </summary>
 		protected override void EnterLOD() {
-			active = true;
-			
-			onLevelEnter.Invoke();
+			base.EnterLOD();
 			
 			if(keyLODLevels.ContainsKey(key)) {
 				for(int i = 0; i < keyLODLevels[key].Count; i++) {
@@ -39,9 +36,7 @@ namespace Zenrovan.LOD {
 		}
 
 		protected override void ExitLOD() {
-			active = false;
-			
-			onLevelExit.Invoke();
+			base.ExitLOD();
 			
 			if(keyLODLevels.ContainsKey(key)) {
 				for(int i = 0; i < keyLODLevels[key].Count; i++) {

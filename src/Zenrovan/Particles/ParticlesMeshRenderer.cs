@@ -113,7 +113,7 @@ namespace Zenrovan.Particles
 
 		public void Emit (Vector3[] positions, Quaternion[] rotations, Mesh[] meshes)
 		{
-			if (positions.Length != rotations.Length && rotations.Length != meshes.Length)
+			if (positions.Length != rotations.Length || rotations.Length != meshes.Length)
 				throw new Exception ("Positions, rotations, and meshes lengths need to be equal");
 
 			for (int i = 0; i < meshes.Length; i++)

@@ -39,6 +39,8 @@ namespace Zenrovan.Recording
 					return new TransformRecord ((Transform)component, Time.time - startTime);
 				else if (component is Rigidbody)
 					return new RigidbodyRecord ((Rigidbody)component, Time.time - startTime);
+				else if (component is Rigidbody2D)
+					return new Rigidbody2DRecord ((Rigidbody2D)component, Time.time - startTime);
 				else
 					throw new Exception ("Component " + component.GetType () + " is not supported for recording");
 			}
@@ -90,7 +92,7 @@ namespace Zenrovan.Recording
 		private void Record ()
 		{
 			for (int i = 0; i < recordingStates.Length; i++) {
-				IRecord state = recordingStates [i].CreateState (startTime);
+				IRecord state = recordingStates [i].GetRecording (startTime);
 				if (state != null)
 					recordedStates.Add (state);
 			}

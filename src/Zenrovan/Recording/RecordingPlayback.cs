@@ -18,17 +18,6 @@ namespace Zenrovan.Recording
 
 		private Dictionary<System.Type, Component> components = new Dictionary<System.Type, Component> ();
 
-		private void Awake ()
-		{
-			// Loop through all of the recorded events
-			for (int i = 0; i < recording.Count; i++) {
-				// If the components dictionary does not contain the component type
-				if (!components.ContainsKey (recording [i].ComponentType))
-					// Add the type to the dictionary with the component returned
-					components.Add (recording [i].ComponentType, GetComponent (recording [i].ComponentType));
-			}
-		}
-
 		private void Update ()
 		{
 			if (Playing)
@@ -76,12 +65,12 @@ namespace Zenrovan.Recording
 				// The time since we started playing the recording
 				float playTime = Time.time - startTime;
 
-				// The index of the latest state left to play
-				int index = recording.Count - 1;
+				// The index of the earliest state left to play
+				int index = 0;
 
-				// If the latest state has passed
-				if (recording [index].Time > playTime) {
-					// Load the latest state
+				// If the earliest state has passed
+				if (recording [index].Time <= playTime) {
+					// Load the earliest state
 					LoadState (recording [index]);
 
 					// Remove it from the list
@@ -99,7 +88,11 @@ namespace Zenrovan.Recording
 		/// </summary>
 		private void LoadState (IRecord state)
 		{
-			state.Load (components [state.ComponentType]);
+			Component component;
+			// Find the component of the recorded type on first use
+			if (!components.TryGetValue (state.ComponentType, out component))
+				components.Add (state.ComponentType, component = GetComponent (state.ComponentType));
+			state.Load (component);
 		}
 	}
 }

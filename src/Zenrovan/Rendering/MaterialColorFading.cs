@@ -19,9 +19,20 @@ namespace Zenrovan.Rendering
 
 		[Tooltip("The color we are lerping to")]
 		[SerializeField]
-		public Color desiredColor = Color.white;
+		private Color desiredColor = Color.white;
 
 		private float lerpTimer;
+
+		/// <summary>
+		/// The color we are lerping to; setting it starts a new fade
+		/// </summary>
+		public Color DesiredColor {
+			get { return desiredColor; }
+			set {
+				desiredColor = value;
+				lerpTimer = 0;
+			}
+		}
 
 		protected override void IntervalUpdate ()
 		{

@@ -25,8 +25,8 @@ namespace Zenrovan.UI {
         private float doubleTapTime = 0.1f;
 
         /// <summary>
-        /// Unity's event system reports the mouse as -1, and Update then reads Input.mousePosition;
-        /// any other id is used as an index into Input.touches.
+        /// Unity's event system reports the mouse buttons as -1, -2 and -3, and Update then reads
+        /// Input.mousePosition; any other id is the fingerId of the touch to follow.
         /// </summary>
         private int pointerID;
         /// <summary>
@@ -44,8 +44,12 @@ namespace Zenrovan.UI {
             // hidden.
             RectTransform activeDisplay = (doubleTapPositionDisplay && !positionDisplay.gameObject.activeSelf) ? doubleTapPositionDisplay : positionDisplay;
             if(activeDisplay.gameObject.activeSelf) {
-                if(pointerID != -1) {
-                    activeDisplay.position = Input.touches[pointerID].position;
+                if(pointerID >= 0) {
+                    foreach(Touch touch in Input.touches) {
+                        if(touch.fingerId == pointerID) {
+                            activeDisplay.position = touch.position;
+                        }
+                    }
                 }
                 else {
                     activeDisplay.position = Input.mousePosition;

@@ -247,7 +247,7 @@ namespace Zenrovan.UserInput {
                 }
 
                 //Calculate how much the angle changed if we were already monitoring it
-                float deltaAngle = rotationGesture.monitoring ? angle - (float)rotationGesture.information[ROTATION] : 0;
+                float deltaAngle = rotationGesture.monitoring ? Mathf.DeltaAngle((float)rotationGesture.information[ROTATION], angle) : 0;
                 //Starting to monitor the gesture
                 rotationGesture.Set(touches[0], touches[1]);
                 //Update the rotation and delta rotation
@@ -268,6 +268,7 @@ namespace Zenrovan.UserInput {
             //If the gesture conditions are not met but we are still monitoring it
             else if (rotationGesture.monitoring) {
                 rotationGesture.monitoring = false;
+                CrossPlatformInputManager.SetAxis(rotationInputKey, 0);
             }
         }
 
@@ -289,6 +290,7 @@ namespace Zenrovan.UserInput {
 
                         //Set the axis to use the gesture
                         CrossPlatformInputManager.SetAxis(panInputKey, Input.touches[0].deltaPosition.sqrMagnitude);
+                        panGesture.monitoring = true;
                         return;
                     }
                 }
@@ -296,6 +298,7 @@ namespace Zenrovan.UserInput {
             //If we are not still meeting the pan conditions but we are monitoring it currently
             if(panGesture.monitoring) {
                 panGesture.monitoring = false;
+                CrossPlatformInputManager.SetAxis(panInputKey, 0);
             }
         }
 
@@ -329,6 +332,7 @@ namespace Zenrovan.UserInput {
             //If we are not still meeting the pinch conditions but we are monitoring it currently
             else if (pinchGesture.monitoring) {
                 pinchGesture.monitoring = false;
+                CrossPlatformInputManager.SetAxis(pinchInputKey, 0);
             }
         }
 
@@ -391,9 +395,12 @@ namespace Zenrovan.UserInput {
         /// </summary>
         /// <param name="id"></param>
         private void BeginTouch(int id) {
-            if (id < CommonInput.fireKeys.Length && id == 0) {
+            if (id == 0) {
                 CrossPlatformInputManager.SetVirtualMousePositionX(Input.touches[id].position.x);
                 CrossPlatformInputManager.SetVirtualMousePositionY(Input.touches[id].position.y);
+            }
+            if (id < CommonInput.fireKeys.Length) {
+                CrossPlatformInputManager.SetButtonDown(CommonInput.fireKeys[id]);
             }
         }
 
@@ -402,6 +409,9 @@ namespace Zenrovan.UserInput {
         /// </summary>
         /// <param name="id"></param>
         private void EndTouch(int id) {
+            if (id < CommonInput.fireKeys.Length) {
+                CrossPlatformInputManager.SetButtonUp(CommonInput.fireKeys[id]);
+            }
         }
 
         /// <summary>

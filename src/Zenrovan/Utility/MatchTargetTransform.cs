@@ -99,9 +99,9 @@ namespace Zenrovan.Utility
 			if(maintainOffset)
 			{
 				// Example: target starts at (5,0,0) and this object at (2,0,0), so the offset is
-				// (3,0,0). When the target moves to (6,0,0), this object is placed at (3,0,0). The
-				// offset is subtracted on every axis, including axes that are not matched.
-				pos -= positionOffset;
+				// (3,0,0). When the target moves to (6,0,0), this object is placed at (3,0,0). Axes
+				// that are not matched keep this object's value.
+				pos -= Vector3.Scale(positionOffset, new Vector3(positionAxis.x ? 1 : 0, positionAxis.y ? 1 : 0, positionAxis.z ? 1 : 0));
 			}
 
 			transform.position = pos;

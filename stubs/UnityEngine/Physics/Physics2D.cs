@@ -62,6 +62,8 @@ namespace UnityEngine
         public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
+        /// <summary>In degrees about the z axis.</summary>
+        public float rotation { get { return transform.eulerAngles.z; } set { transform.rotation = Quaternion.Euler(0f, 0f, value); } }
 
         public void MovePosition(Vector2 position) { this.position = position; }
         /// <summary>A sleeping body stands still; a force or a new velocity wakes it.</summary>

@@ -8,6 +8,8 @@ namespace UnityEngine
         [SerializeField] private float m_Mass = 1f;
         [SerializeField] private float m_Drag;
         [SerializeField] private bool m_IsKinematic;
+        [SerializeField] private float m_AngularDrag = 0.05f;
+        [SerializeField] private bool m_UseGravity = true;
 
         public Vector3 velocity { get; set; }
         /// <summary>In radians per second.</summary>
@@ -15,6 +17,8 @@ namespace UnityEngine
         public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public float drag { get { return m_Drag; } set { m_Drag = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
+        public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = value; } }
+        public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         /// <summary>In local space; the stand-in starts it at the object's origin.</summary>
         public Vector3 centerOfMass { get; set; }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }

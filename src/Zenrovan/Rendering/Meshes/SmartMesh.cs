@@ -26,17 +26,21 @@ namespace Zenrovan.Rendering.Meshes
         {
             int[] triangles = mesh.GetTriangles(0);
             Vector3[] vertices = mesh.vertices;
+            Vector2[] uv = mesh.uv;
 
             int[] newTriangles = new int[triangles.Length];
             Vector3[] newVertices = new Vector3[triangles.Length];
+            Vector2[] newUV = new Vector2[triangles.Length];
 
             for (int i = 0; i < triangles.Length; i++)
             {
                 newTriangles[i] = i;
                 newVertices[i] = vertices[triangles[i]];
+                newUV[i] = uv[triangles[i]];
             }
 
             mesh.vertices = newVertices;
+            mesh.uv = newUV;
             mesh.SetTriangles(newTriangles, 0);
             mesh.RecalculateBounds();
             mesh.RecalculateNormals();
@@ -46,7 +50,9 @@ namespace Zenrovan.Rendering.Meshes
 
         public void MergeSharedVertices(float vectorTolerance = 0.01f, bool compareNormals = true)
         {
-            Vector3[] normals = Mesh.normals;
+            Vector3[] meshNormals = Mesh.normals;
+            // Each vertex's normal by the index it had before any merge
+            Dictionary<SmartVertex, Vector3> normals = SmartVertices.ToDictionary(vertex => vertex, vertex => meshNormals[vertex.index]);
 
             for (int x = 0; x < SmartVertices.Count; x++)
             {
@@ -56,7 +62,7 @@ namespace Zenrovan.Rendering.Meshes
                     SmartVertex jVertex = sv.jointVertices[i];
                     if (x != jVertex.index)
                     {
-                        if (!compareNormals || normals[x].EqualsVector(normals[jVertex.index], vectorTolerance))
+                        if (!compareNormals || normals[sv].EqualsVector(normals[jVertex], vectorTolerance))
                         {
                             for (int v = 0; v < SmartVertices.Count; v++)
                             {
@@ -150,9 +156,11 @@ namespace Zenrovan.Rendering.Meshes
 
         public void ExtrudeEdges(SmartEdge[] edges, Vector3 amount, bool reverse)
         {
-            Stack<Vector3> newVertices = new Stack<Vector3>();
-            Stack<int> newTriangles = new Stack<int>();
-            Stack<Vector2> newUVs = new Stack<Vector2>();
+            List<Vector3> newVertices = new List<Vector3>();
+            List<int> newTriangles = new List<int>();
+            List<Vector2> newUVs = new List<Vector2>();
+            // The winding of the two new triangles of each quad
+            int[] quad = reverse ? new int[] { 0, 1, 2, 0, 2, 3 } : new int[] { 2, 1, 0, 3, 2, 0 };
 
             int s = 0;
             for (int e = 0; e < edges.Length; e++)
@@ -160,22 +168,18 @@ namespace Zenrovan.Rendering.Meshes
                 int av = edges[e].vertexX.index;
                 int bv = edges[e].vertexY.index;
 
-                newVertices.Push(SmartVertices[av].point);
-                newVertices.Push(SmartVertices[bv].point);
-                newVertices.Push(SmartVertices[bv].point + amount);
-                newVertices.Push(SmartVertices[av].point + amount);
+                newVertices.Add(SmartVertices[av].point);
+                newVertices.Add(SmartVertices[bv].point);
+                newVertices.Add(SmartVertices[bv].point + amount);
+                newVertices.Add(SmartVertices[av].point + amount);
 
-                newUVs.Push(SmartVertices[av].uv);
-                newUVs.Push(SmartVertices[av].uv);
-                newUVs.Push(SmartVertices[bv].uv);
-                newUVs.Push(SmartVertices[bv].uv);
+                newUVs.Add(SmartVertices[av].uv);
+                newUVs.Add(SmartVertices[bv].uv);
+                newUVs.Add(SmartVertices[bv].uv);
+                newUVs.Add(SmartVertices[av].uv);
 
-                newTriangles.Push(s + 2);
-                newTriangles.Push(s + 1);
-                newTriangles.Push(s + 0);
-                newTriangles.Push(s + 3);
-                newTriangles.Push(s + 2);
-                newTriangles.Push(s + 0);
+                for (int t = 0; t < quad.Length; t++)
+                    newTriangles.Add(s + quad[t]);
                 
                 s += 4;
             }
@@ -230,7 +234,9 @@ namespace Zenrovan.Rendering.Meshes
             List<SmartTriangle> result = new List<SmartTriangle>();
             result.Add(SmartTriangles[triangleIndex / 3]);
 
-            result.AddRange(result[0].adjacentTriangles);
+            // Add the neighbours of the triangles found so far, once per step of spread
+            for (int step = 0; step < spread; step++)
+                result.AddRange(result.SelectMany(triangle => triangle.adjacentTriangles).Where(triangle => !result.Contains(triangle)).Distinct().ToList());
 
             return result;
         }

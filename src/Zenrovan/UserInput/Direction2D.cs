@@ -1,0 +1,12 @@
+namespace Zenrovan.UserInput {
+
+    /// <summary>
+    /// A direction on the screen
+    /// </summary>
+    public enum Direction2D {
+        UP,
+        DOWN,
+        LEFT,
+        RIGHT
+    }
+}
