@@ -22,5 +22,13 @@ namespace Zenrovan
         {
             return new Vector3(Mathf.Clamp(vector.x, min.x, max.x), Mathf.Clamp(vector.y, min.y, max.y), Mathf.Clamp(vector.z, min.z, max.z));
         }
+
+        /// <summary>
+        /// If each component of the two vectors is within the tolerance of the other
+        /// </summary>
+        public static bool EqualsVector(this Vector3 a, Vector3 b, float tolerance)
+        {
+            return Mathf.Abs(a.x - b.x) <= tolerance && Mathf.Abs(a.y - b.y) <= tolerance && Mathf.Abs(a.z - b.z) <= tolerance;
+        }
     }
 }
