@@ -56,7 +56,7 @@ namespace Zenrovan.Behavioural
 
             if (!memory.TryGetValue(key, out output))
             {
-                return Activator.CreateInstance(type);
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
 
             return output;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Zenrovan.Behavioural
@@ -26,8 +27,9 @@ namespace Zenrovan.Behavioural
 
         #region Unity Methods
 
-        private void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             colliders = new Collider[maxColliders];
         }
 
@@ -55,7 +57,7 @@ namespace Zenrovan.Behavioural
 
             int hitCount = Physics.OverlapSphereNonAlloc(transform.position, damageRadius, colliders, damageMask);
 
-            Array.Sort(colliders, CompareColliderDistances);
+            Array.Sort(colliders, 0, hitCount, Comparer<Collider>.Create(CompareColliderDistances));
 
             if (hitCount > colliders.Length)
                 Debug.LogWarning(name + " colliders array cannot take the handle of colliders that were found " + hitCount);

@@ -98,7 +98,7 @@ namespace Zenrovan.Behavioural
 
         #region Unity Methods
 
-        private void Awake()
+        protected virtual void Awake()
         {
             damageSchedule = new List<DamageAction>((int)attackData.Get<float>(ATTACK_RATE_KEY, DEFAULT_ATTACK_RATE) * SCHEDULE_COUNT_MULTIPLIER);
             Delay = attackData.Get<float>(DAMAGE_DELAY_KEY, DEFAULT_DAMAGE_DELAY);
@@ -124,6 +124,8 @@ namespace Zenrovan.Behavioural
                         damageSchedule[i].Execute();
                         damageSchedule.RemoveAt(i);
                         i--;
+                        if (onDamage != null)
+                            onDamage();
                     }
                 }
             }

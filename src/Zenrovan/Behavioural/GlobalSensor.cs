@@ -21,7 +21,15 @@ namespace Zenrovan.Behavioural
         protected override void Awake()
         {
             base.Awake();
-            sensors.Add(key, this);
+            sensors[key] = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (sensors.TryGetValue(key, out GlobalSensor sensor) && sensor == this)
+            {
+                sensors.Remove(key);
+            }
         }
 
         public static IIdentity GetClosestInterest(UnityEngine.Object key, Vector3 position)
@@ -35,7 +43,7 @@ namespace Zenrovan.Behavioural
 
                 IIdentity closestIdentity = null;
 
-                for (int i = 0; i < detections.Length; i++)
+                for (int i = 0; i < sensors[key].DetectionCount; i++)
                 {
                     float distance = Vector3.Distance(position, detections[i].identity.RepresentedObject.transform.position);
 

@@ -102,8 +102,8 @@ namespace Zenrovan.Behavioural
                         
                     dead = true;
                 }
-                health = Mathf.Clamp(health, 0, fullHealth);
             }
+            health = Mathf.Clamp(health, 0, fullHealth);
 
             if (OnHealthChanged != null)
                 OnHealthChanged();

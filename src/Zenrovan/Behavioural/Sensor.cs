@@ -111,9 +111,9 @@ namespace Zenrovan.Behavioural
 
         public bool IsMonitoringIdentity(IIdentity identity)
         {
-            if (Detections.Length > 0)
+            if (DetectionCount > 0)
             {
-                return Detections.Any((InterestObject item) => { return item.identity.RepresentedObject == identity.RepresentedObject; });
+                return Detections.Take(DetectionCount).Any((InterestObject item) => { return item.identity.RepresentedObject == identity.RepresentedObject; });
             }
 
             return false;
@@ -126,7 +126,7 @@ namespace Zenrovan.Behavioural
 
             int maxValues = Detections.Length;
 
-            for (int i = 0; i < Detections.Length; i++)
+            for (int i = 0; i < DetectionCount; i++)
             {
                 if (Detections[i].identity.RepresentedObject != null)
                 {
@@ -156,7 +156,7 @@ namespace Zenrovan.Behavioural
 
         public IIdentity GetClosestInterest()
         {
-            if (Detections.Length > 0)
+            if (DetectionCount > 0)
             {
                 return Detections[0].identity;
             }
@@ -177,7 +177,7 @@ namespace Zenrovan.Behavioural
         {
             if (interests != null && Detections != null)
             {
-                if (Detections.Length > 0 && OnInterestFound != null)
+                if (DetectionCount > 0 && OnInterestFound != null)
                 {
                     OnInterestFound();
 
@@ -218,11 +218,11 @@ namespace Zenrovan.Behavioural
             
             sensorResults.SortByDistanceFromPosition(transform.position, true, DetectionCount);
 
-            for (int i = 0; i < sensorResults.Length; i++)
+            for (int i = 0; i < DetectionCount; i++)
             {
-                if (!sensorResults[i]) { return; }
+                if (!sensorResults[i]) { break; }
 
-                if (!string.IsNullOrEmpty(tagMask) && gameObject.CompareTag(tagMask)) {
+                if (!string.IsNullOrEmpty(tagMask) && !sensorResults[i].CompareTag(tagMask)) {
                     continue;
                 }
 
@@ -236,12 +236,13 @@ namespace Zenrovan.Behavioural
                         newTarget++;
                     }
                 }
-                else
+                else if (identity != null && identity.RepresentedObject != gameObject)
                 {
                     AddInterest(identity, newTarget, 0);
                     newTarget++;
                 }
             }
+            Array.Clear(Detections, newTarget, Detections.Length - newTarget);
             DetectionCount = newTarget;
         }
 

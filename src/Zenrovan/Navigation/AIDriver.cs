@@ -82,7 +82,7 @@ namespace Zenrovan.Navigation {
         protected float GetSteeringTowardsTarget() {
             Vector3 loc = transform.InverseTransformPoint(target.position);
             float angle = Mathf.Atan2(loc.x, loc.z) * Mathf.Rad2Deg;
-            return Mathf.Clamp(angle * steerSensitivity, -1, 1) * Mathf.Sign(rBodyExtension.Speed);
+            return Mathf.Clamp(angle * steerSensitivity, -1, 1) * Mathf.Sign(rBodyExtension.ForwardSpeed);
         }
 
         protected float GetSteeringTowardsTargetRaw() {

@@ -25,10 +25,8 @@ namespace Zenrovan.Navigation
 
         public void Avoid(Vector3 target, float avoidDistance = 2f)
         {
-            var t = Target;
-            // Picks the point avoidDistance units from this object, directly away from target, and
-            // passes it to Set on the value read from Target.
-            t.Set(transform.position + (-(target - transform.position).normalized) * avoidDistance);
+            // The point avoidDistance units from this object, directly away from target
+            Target = new Target(transform.position + (-(target - transform.position).normalized) * avoidDistance);
         }
 
         protected override void UpdateRotation()
@@ -44,11 +42,10 @@ namespace Zenrovan.Navigation
 
         protected override void UpdateMovement()
         {
-            if (CanMove && RemainingDistance >= stoppingDistance)
+            if (CanMove && !Target.IsEmpty && RemainingDistance >= stoppingDistance)
             {
-                // Adds the full acceleration per call, not per second. With acceleration 10 and
-                // maxSpeed 2, the clamp reaches maxSpeed on the first call.
-                Speed = Mathf.Clamp(Speed + acceleration, 0, maxSpeed);
+                // Acceleration is per second, as in TransformMovement.
+                Speed = Mathf.Clamp(Speed + acceleration * Time.deltaTime, 0, maxSpeed);
                 transform.Translate(transform.forward * Speed * Time.deltaTime, Space.World);
             }
         }

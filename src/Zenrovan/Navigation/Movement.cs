@@ -43,9 +43,7 @@ namespace Zenrovan.Navigation
         {
             get
             {
-                // Needs both a non-empty target and permission. This reads the canMove field
-                // directly, so a subclass override of CanMove does not change the result.
-                return !Target.IsEmpty && canMove;
+                return !Target.IsEmpty && CanMove && RemainingDistance > StoppingDistance;
             }
         }
 

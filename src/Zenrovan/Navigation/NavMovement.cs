@@ -159,8 +159,7 @@ namespace Zenrovan.Navigation
 
         public void Avoid(Vector3 target, float avoidDistance = 2f)
         {
-            var t = Target;
-            t.Set(transform.position + (-(target - transform.position).normalized) * avoidDistance);
+            Move(new Target(transform.position + (-(target - transform.position).normalized) * avoidDistance));
         }
 
         /// <summary>

@@ -60,9 +60,9 @@ namespace Zenrovan.Behavioural.UtilityMachine
 
         private void SetRandomTarget(IMovement movement)
         {
-            Vector3 dir = UnityEngine.Random.rotation.eulerAngles.normalized * UnityEngine.Random.Range(range.x, range.y);
+            Vector2 dir = UnityEngine.Random.insideUnitCircle.normalized * UnityEngine.Random.Range(range.x, range.y);
 
-            movement.Move(new Target(dir));
+            movement.Move(new Target(machine.transform.position + new Vector3(dir.x, 0f, dir.y)));
         } 
         #endregion
     }

@@ -149,12 +149,12 @@ namespace Zenrovan.Navigation.AStar {
 		}
 
 		public Node GetNode(Vector3 position) {
-			// Positions are measured against a rectangle of size dimensions centred at the world
-			// origin. Example: with dimensions.x of 20 and sizeX of 20, x of -10 gives 0 percent
-			// and column 0, and x of 10 gives column 19. Positions outside the rectangle clamp to
-			// the edge node.
-			float percentX = Mathf.Clamp01((position.x + dimensions.x/2) / dimensions.x);
-			float percentY = Mathf.Clamp01((position.z + dimensions.y/2) / dimensions.y);
+			// Positions are measured against a rectangle of size dimensions centred on the map.
+			// Example: with the map at the origin, dimensions.x of 20 and sizeX of 20, x of -10
+			// gives 0 percent and column 0, and x of 10 gives column 19. Positions outside the
+			// rectangle clamp to the edge node.
+			float percentX = Mathf.Clamp01((position.x - transform.position.x + dimensions.x/2) / dimensions.x);
+			float percentY = Mathf.Clamp01((position.z - transform.position.z + dimensions.y/2) / dimensions.y);
 
 			int x = Mathf.RoundToInt((sizeX - 1) * percentX);
 			int y = Mathf.RoundToInt((sizeY - 1) * percentY);
@@ -192,7 +192,7 @@ namespace Zenrovan.Navigation.AStar {
 						continue;
 					}
 					
-					int newMovementCost = current.gCost + GetDistance(current, neighbour);
+					int newMovementCost = current.gCost + GetDistance(current, neighbour) + neighbour.weight;
 					// h and parent are set before Add or UpdateItem so the heap orders the node by
 					// its new f cost.
 					if(newMovementCost < neighbour.gCost || !open.Contains(neighbour)) {
@@ -213,8 +213,15 @@ namespace Zenrovan.Navigation.AStar {
 		}
 
 		/// <summary>
-		/// Walks parent links back from the end node; the start node itself is not added, so when
-		/// start and end are the same node the result is empty.
+		/// Marks the grid as changed, so agents search their paths again
+		/// </summary>
+		public void UpdateVersion() {
+			Version++;
+		}
+
+		/// <summary>
+		/// Walks parent links back from the end node to the start node, which only gives the first
+		/// step its direction, so when start and end are the same node the result is empty.
 		/// </summary>
 		public Vector3[] RetracePath(Node startNode, Node endNode) {
 			List<Node> path = new List<Node>();
@@ -224,6 +231,7 @@ namespace Zenrovan.Navigation.AStar {
 				path.Add(currentNode);
 				currentNode = currentNode.parent;
 			}
+			path.Add(startNode);
 
 			Vector3[] waypoints = SimplifyPath(path);
 			Array.Reverse(waypoints);
@@ -334,10 +342,10 @@ namespace Zenrovan.Navigation.AStar {
 		}
 
 		/// <summary>
-		/// Keeps a node's position only where the step direction differs from the previous step, so
-		/// straight runs collapse to their turning points. The input list runs from the end node
-		/// back toward the start. Example: nodes at x 5, 4, 3 along one row give a single waypoint
-		/// at node 4.
+		/// Keeps a node's position only where the step direction differs from the next step's, so
+		/// straight runs collapse to their turning points and the end node is always kept. The input
+		/// list runs from the end node back to the start. Example: nodes at x 5, 4, 3 along one row
+		/// give a single waypoint at node 5.
 		/// </summary>
 		Vector3[] SimplifyPath(List<Node> path) {
 			List<Vector3> waypoints = new List<Vector3>();
@@ -347,7 +355,7 @@ namespace Zenrovan.Navigation.AStar {
 				Vector2 newDirection = new Vector2(path[i-1].x - path[i].x, path[i-1].y - path[i].y);
 				
 				if(newDirection != oldDirection) {
-					waypoints.Add(path[i].position);
+					waypoints.Add(path[i-1].position);
 				}
 				
 				oldDirection = newDirection;

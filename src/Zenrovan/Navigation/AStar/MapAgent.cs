@@ -89,10 +89,14 @@ namespace Zenrovan.Navigation.AStar {
 				
 				if(waypoints != null) {
 					// updatedVersion changes only when a path is found, so a failed search is
-					// tried again on every interval.
+					// tried again on every interval. An empty path means the target is in our cell.
+					updatedVersion = map.Version;
+					if(waypoints.Length == 0) {
+						ReachedTarget();
+						return;
+					}
 					path = new Path(waypoints, transform.position, turnDistance, movement.StoppingDistance);
 					movement.Move(new Target(path.points[0]));
-					updatedVersion = map.Version;
 				} else if(debug) {
 					Debug.Log(this.name + " could not find path to " + OurTarget.Position);
 				}
@@ -104,6 +108,7 @@ namespace Zenrovan.Navigation.AStar {
 		}
 
 		void ReachedTarget() {
+			path = null;
 			movement.CanMove = false;
 			if(onTargetReached != null) {
 				onTargetReached();

@@ -2,7 +2,9 @@
  * Builds a map's node grid by dividing dimensions into square cells whose side is twice
  * nodeRadius, placing each node at its cell centre around the map's position, and passing the grid
  * to Map.SetGrid, which computes neighbours. Example: dimensions of 10 by 6 with radius 0.5 give a
- * 10 by 6 grid. A leftover width smaller than a cell is dropped by the integer cast.
+ * 10 by 6 grid. A leftover width smaller than a cell is dropped by the integer cast. It runs in
+ * Awake, then each node takes its terrain weight and the weights are blurred; obstacles mark the
+ * grid from their OnEnable, so the generator must be created before them.
  */
 using UnityEngine;
 
@@ -18,6 +20,7 @@ namespace Zenrovan.Navigation.AStar {
 		float nodeRadius = .5f;
 		
 		void Awake() {
+			GenerateMap();
 		}
 
 		void OnDrawGizmos() {
@@ -48,6 +51,10 @@ namespace Zenrovan.Navigation.AStar {
 			}
 			
 			map.SetGrid(grid, dimensions, nodeCountX, nodeCountY);
+			foreach(Node node in grid) {
+				node.CalculateWeight(map);
+			}
+			map.BlurNodeWeights();
 		}
 	}
 }

@@ -55,6 +55,7 @@ namespace Zenrovan.Navigation.AStar {
 				// flag, so disabling either one makes that cell available.
 				node.available = available;
 			}
+			map.UpdateVersion();
 		}
 
 		void CheckMap() {

@@ -65,9 +65,9 @@ namespace Zenrovan.Navigation.Avoidance
         private void CheckForObstacles()
         {
             bool checkHit = false;
-            // Steering is rebuilt from zero each step. Only slowDownSteering carries over from the
-            // previous step.
-            SteeringInput = 0f;
+            // Steering is rebuilt from zero each step in a local. Only slowDownSteering carries over
+            // from the previous step.
+            float input = 0f;
             float negativeControlSum = 0f;
             float positiveControlSum = 0f;
             float fullAutoControlSum = 0f;
@@ -114,22 +114,22 @@ namespace Zenrovan.Navigation.Avoidance
                 // -0.8, so steering is -0.8.
                 if (positiveControlSum == 0f && negativeControlSum == 0f)
                 {
-                    SteeringInput = fullAutoControlSum;
+                    input = fullAutoControlSum;
                 }
                 else
                 {
-                    SteeringInput += positiveControlSum > -negativeControlSum ? positiveControlSum : negativeControlSum;
+                    input += positiveControlSum > -negativeControlSum ? positiveControlSum : negativeControlSum;
                 }
             }
             else if(target)
             {
                 DesiredDirection = GetSteeringTowardsTargetRaw();
-                SteeringInput = GetSteeringTowardsTarget();
+                input = GetSteeringTowardsTarget();
             }
             else
             {
                 CreateRandomEvasionDirection();
-                SteeringInput = SteeringInput > 0f ? SteeringInput + fullAutoControlSum : SteeringInput - fullAutoControlSum;
+                input = input > 0f ? input + fullAutoControlSum : input - fullAutoControlSum;
             }
 
             // Extra speed consideration
@@ -139,15 +139,17 @@ namespace Zenrovan.Navigation.Avoidance
                 {
                     slowDownSteering = DesiredDirection;
                 }
-                SteeringInput = slowDownSteering;
+                input = slowDownSteering;
             }
             // Clean check should happen if we don't want to skid
             else
             {
                 slowDownSteering = 0f;
                 // Clamped so that several strong probes cannot push the axis past ±1.
-                SteeringInput = Mathf.Clamp(SteeringInput, -1f, 1f);                
+                input = Mathf.Clamp(input, -1f, 1f);                
             }
+            // Assigned once, so pressure simulation eases toward the final value only.
+            SteeringInput = input;
         }        
     }
 }
