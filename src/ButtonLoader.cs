@@ -46,6 +46,7 @@ public class ButtonLoader : MonoBehaviour
     private Button button;
 
     private bool nextAnimationPlayed = false;
+    private Coroutine flyout, flyin;
     private bool lastLevelCompleted = false;
 
     private Vector3 originalPosition = new Vector3();
@@ -244,7 +245,7 @@ public class ButtonLoader : MonoBehaviour
 
     public void AnimateFlyout()
     {
-        StartCoroutine(DelayAnimateFlyout());
+        flyout = StartCoroutine(DelayAnimateFlyout());
     }
 
     IEnumerator DelayAnimateFlyout()
@@ -256,9 +257,9 @@ public class ButtonLoader : MonoBehaviour
     
     public void AnimateFlyin()
     {
-        StopCoroutine(DelayAnimateFlyout());
-        StopCoroutine(DelayAnimateFlyin());
-        StartCoroutine(DelayAnimateFlyin());
+        if (flyout != null) StopCoroutine(flyout);
+        if (flyin != null) StopCoroutine(flyin);
+        flyin = StartCoroutine(DelayAnimateFlyin());
     }
 
     IEnumerator DelayAnimateFlyin()

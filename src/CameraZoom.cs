@@ -36,7 +36,7 @@ public class CameraZoom : MonoBehaviour
         zoomCamera.transform.position += character.transform.position;
 
         // Wait for delay
-        yield return new WaitForSeconds(1f);
+        yield return new WaitForSeconds(delayStart);
 
         DOTween.To(()=>zoomCamera.fieldOfView, x=>zoomCamera.fieldOfView=x, originalFOV, duration).SetEase(easeType);
         DOTween.To(()=>zoomCamera.transform.position, x=>zoomCamera.transform.position=x, originalPosition, duration).SetEase(easeType);

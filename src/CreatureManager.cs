@@ -26,7 +26,7 @@ public class CreatureManager : MonoBehaviour
 
         //only have 1 active creature, so both animations dont run
         //and choose at random which one to spawn
-        RandomNumber = Random.Range(0, 5);
+        RandomNumber = Random.Range(0, 6);
 
         // A draw of 0 spawns nothing, so some levels have no creature at all. A draw whose prefab
         // slot is unassigned also spawns nothing, because of the null checks.

@@ -7,7 +7,7 @@ public class FallingPlatformTrigger : Trigger
 
     protected override bool OnExit(Component collider)
     {
-        if (base.OnEnter(collider))
+        if (base.OnExit(collider))
         {
             target.isStatic = false;
             target.AddComponent<Rigidbody2D>();

@@ -11,7 +11,6 @@ using UnityEngine.Events;
 using Rewired;
 using Zenrovan.Audio;
 using UnityEngine.SceneManagement;
-using Zenrovan.Translation;
 
 public class HintsManager : MonoBehaviour, IConfirmButtonHandler, IDismissButtonHandler, IShowHintHandler
 {
@@ -545,7 +544,7 @@ public class HintsManager : MonoBehaviour, IConfirmButtonHandler, IDismissButton
 
 	public void CheckHint (System.Action correctCallback, System.Action<int, BlockPlacement> incorrectCallback)
 	{
-		if (blockPrefabs == null)
+		if (blockPrefabs == null || currentHintData.blockPlacements == null)
 		{
 			return;
 		}

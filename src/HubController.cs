@@ -2,7 +2,6 @@ using Zenrovan;
 using Zenrovan.Control;
 using Zenrovan.Control.Movement;
 using Zenrovan.UserInput;
-using Zenrovan.X2D.Control.Movement;
 using Rewired;
 using System;
 using UnityEngine;

@@ -89,7 +89,7 @@ public class HubNextLevel : MonoBehaviour
                 {
                     var purchasedLevel = Singleton<GameSaveManager>.Instance.GetInt("PurchasedLevel", 24);
 
-                    if (selectedChapter + 16 + prologueLevels <= purchasedLevel)
+                    if (selectedChapter * levelsPerChapter + 16 + prologueLevels <= purchasedLevel)
                     {
                         StartCoroutine(DelaySelectLevel(levelButtons[lastLevelPlayed + 1 - prologueLevels]));
                     }

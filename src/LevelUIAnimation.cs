@@ -64,7 +64,7 @@ public class LevelUIAnimation : MonoBehaviour
 
         yield return new WaitForSeconds((transform.GetSiblingIndex() + 1) * delayBetweenButtons);
 
-        transform.DOLocalMoveX(originalPosX, duration).SetEase(easeType);
+        transform.DOLocalMoveX(originalPosX, duration).SetEase(easeType).OnComplete(() => onEnterTweenComplete.Invoke());
     }
 
     public void StartExit()

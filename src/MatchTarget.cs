@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-using Zenrovan.Input;
 using Zenrovan.Control;
 using NodeCanvas.StateMachines;
 using NodeCanvas.Framework;
@@ -34,6 +33,7 @@ public class MatchTarget : MonoBehaviour
     private MatchTarget target;
     private DragableSnapping dragableSnapping;
     private Zenrovan.BlockController blockController;
+    private Coroutine rotationCheck;
 
     private void Awake()
     {
@@ -175,8 +175,9 @@ public class MatchTarget : MonoBehaviour
 
     public void CheckRotation()
     {
-        StopCoroutine(DelayCheckRotation());
-        StartCoroutine(DelayCheckRotation());
+        if (rotationCheck != null)
+            StopCoroutine(rotationCheck);
+        rotationCheck = StartCoroutine(DelayCheckRotation());
     }
 
     IEnumerator DelayCheckRotation()

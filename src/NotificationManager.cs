@@ -21,7 +21,7 @@ public class NotificationManager : MonoBehaviour
 
 	private void Start()
 	{
-		notificationService = new NotificationServiceAndroid();
+		notificationService = Application.platform == RuntimePlatform.Android ? new NotificationServiceAndroid() : new NotificationServiceEditor();
 
 		title = LocalizationManager.Instance.GetLocalizedString(NotificationTitleStringID);
 		body1 = LocalizationManager.Instance.GetLocalizedString(NotificationBody1StringID);

@@ -33,10 +33,10 @@ public class RateAppManager : Singleton<RateAppManager> {
         PlayerPrefs.SetInt(RateAppPrefsKey2, 1);
         rateAppUI.SetActive(false);
 
-            // The block always runs, so the market URL is opened on every platform.
+            // The market URL is built from the app's package name and opened on every platform.
             string appPath = string.Empty;
             {
-                appPath = "market://details?id=" + androidPackageName;
+                appPath = "market://details?id=" + Application.identifier;
             }
             Application.OpenURL(appPath);
     }

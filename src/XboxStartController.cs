@@ -16,6 +16,7 @@ public class XboxStartController : MonoBehaviour
     private void Start()
     {
         controllerInput = CursorController.Controller;
+        actualButton = CursorController.UsingController ? AButton : playButton;
     }
 
     private void Update()

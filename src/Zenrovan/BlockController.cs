@@ -958,7 +958,7 @@ namespace Zenrovan
 				transform.position.y >= GridMinY - 0.5f;
 		}
 
-		public static GameObject GetNextBlock(MoveDirection direction, Transform fromTransform)
+		public static GameObject GetNextBlock(MoveDirection direction, Transform fromTransform = null)
 		{
 			GameObject closestGameObject = null;
 			float closestPosition = 0f;

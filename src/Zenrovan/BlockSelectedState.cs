@@ -144,7 +144,7 @@ namespace Zenrovan
 			blockController.BlockRenderer.sortingLayerName = "Block";
 			blockController.BlockRenderer.sortingOrder = UnselectedSortingOrder;
 
-			if (blockController.BlockType == BlockType.Standard) {
+			if (blockController.BlockType == BlockController.BlockBehaviour.Mirrored) {
 				if (mirrorRBody != null) {
 					mirrorRBody.isKinematic = false;
 				}

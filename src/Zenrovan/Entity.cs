@@ -27,7 +27,7 @@ namespace Zenrovan
 		public string description = "Entities can be anything, ranging from a score type, to a character type, this class is just used to define who/what they are.";
         #endregion
 
-        private static List<IIdentity> entities = new List<IIdentity>();
+        private List<IIdentity> entities = new List<IIdentity>();
 
 		#region Functionality
 		/// <summary>

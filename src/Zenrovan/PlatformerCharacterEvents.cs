@@ -58,7 +58,7 @@ namespace Zenrovan
 
         public void StopSlideAudio()
         {
-            audioPlayer.FadeAudio(slideHash);
+            audioPlayer.FadeAudio(slideHash, 0);
         }
 
         public void PlayImpactAudio()

@@ -106,8 +106,10 @@ namespace Zenrovan
             }
             SpawnPoint = new Target(spawnPoint);
             // Passes the serialized prefab through the pooling check so that poolablePrefab is
-            // filled before the first Spawn.
-            SetSpawnObject(prefabToSpawn);
+            // filled before the first Spawn; a collection spawner has no prefab yet.
+            if(prefabToSpawn) {
+                SetSpawnObject(prefabToSpawn);
+            }
         }
 
         #region Spawn_Method_Overrides
@@ -138,7 +140,7 @@ namespace Zenrovan
             }
             else {
                 for(int i = 0; i < positions.Length; i++) {
-                    SpawnPoint.Set(positions[i]);
+                    SpawnPoint = new Target(positions[i]);
                     Spawn();
                 }
             }            
@@ -252,7 +254,7 @@ namespace Zenrovan
 
         private IEnumerator SpawnAtPostionsWithDelay(Vector3[] positions, float delay) {
             for(int i = 0; i < positions.Length; i++) {
-                SpawnPoint.Set(positions[i]);
+                SpawnPoint = new Target(positions[i]);
                 Spawn();
                 // The wait also follows the last spawn, so the coroutine ends one delay after the
                 // final object.

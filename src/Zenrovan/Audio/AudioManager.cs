@@ -34,11 +34,13 @@ namespace Zenrovan.Audio {
 
     private Dictionary<AudioSetting, Pool> pools = new Dictionary<AudioSetting, Pool>();
     /// <summary>
-    /// Live sounds by key; a second play under the same key replaces the earlier entry.
+    /// Live sounds by key; a second play under the same key takes the entry over: a replaced
+    /// looping sound is killed, a replaced one-shot ends on its own timer.
     /// </summary>
     private Dictionary<int, Poolable> aliveAudios = new Dictionary<int, Poolable>();
     /// <summary>
-    /// Pending end-of-clip kill coroutines by key, so that KillAudio can stop them.
+    /// Pending end-of-clip kill coroutines of the sounds in aliveAudios by key, so that KillAudio
+    /// can stop them.
     /// </summary>
     private Dictionary<int, Coroutine> scheduledKills = new Dictionary<int, Coroutine>();
     /// <summary>
@@ -183,11 +185,17 @@ namespace Zenrovan.Audio {
         }
 
         AudioSource source = poolable.GetCachedComponent<AudioSource>();
+        Poolable replaced = GetAudio(key);
+        if (replaced && replaced.GetCachedComponent<AudioSource>().loop) {
+          KillAudio(key);
+        }
+        scheduledKills.Remove(key);
         aliveAudios[key] = poolable;
-        // ApplyFast sets only clip, start time and volume. Looping, distances, mixer group and
-        // effects must already be on the pooled source, either from the inspector prefab or from
-        // Apply in GetPool.
+        // ApplyFast sets only clip, start time and volume, then the setting's effects vary this
+        // play. Looping, distances and mixer group must already be on the pooled source, either
+        // from the inspector prefab or from Apply in GetPool.
         setting.ApplyFast(source, clip);
+        setting.ApplyEffects(source);
         source.Play();
 
         // Looping sources get no timer and keep playing until KillAudio or a fade to zero.
@@ -214,12 +222,12 @@ namespace Zenrovan.Audio {
       yield return Yielder.Get(delay + AUDIO_KILL_OFFSET);
       poolable.Kill();
 
-      // Removal is conditional because KillAudio may already have removed the key.
-      if (IsPlaying(key)) {
+      // The key is removed only while it still holds this poolable: KillAudio may already have
+      // removed it, or a later play under the same key may have taken it over.
+      if (GetAudio(key) == poolable) {
         aliveAudios.Remove(key);
+        scheduledKills.Remove(key);
       }
-
-      scheduledKills.Remove(key);
     }
 
     /// <summary>
@@ -255,8 +263,8 @@ namespace Zenrovan.Audio {
         }
 
         // Fading to silence ends the sound: the keyed poolable is killed and removed from
-        // aliveAudios.
-        if (toVolume == 0) {
+        // aliveAudios, unless a later play under the key has taken it over.
+        if (toVolume == 0 && GetAudioSource(key) == audio) {
           KillAudio(key);
         }
       }
@@ -284,7 +292,7 @@ namespace Zenrovan.Audio {
       pool.poolablePrefab.gameObject.SetActive(false);
       pool.poolablePrefab.transform.SetParent(transform);
       // The full Apply runs once on the prefab, without a clip; this is where this pool's loop,
-      // distance, mixer, blend and effect values are set.
+      // distance, mixer and blend values are set. Effects run on each play instead.
       key.Apply(pool.poolablePrefab.GetCachedComponent<AudioSource>(), null);
       pools.Add(key, pool);
       return pool;

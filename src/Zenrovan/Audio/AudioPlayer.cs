@@ -116,14 +116,16 @@ namespace Zenrovan.Audio {
     }
 
     /// <summary>
-    /// Fades to a certain audio clip after fading out the current clip
+    /// Fades a certain audio clip in from silence
     /// </summary>
     /// <param name="audio">the clip to fade in</param>
     public void FadeToAudio(AudioClip audio) {
       int key = audio.GetInstanceID();
-      // Plays the clip locally under its instance ID key, then fades the returned source toward
-      // setting.volume over fadeTime.
-      AudioManager.Instance.FadeAudio(AudioManager.Instance.PlayLocalAudio(audio, transform, setting, key), key, setting.volume, fadeTime);
+      // Plays the clip locally under its instance ID key, then fades the returned source from 0
+      // toward setting.volume over fadeTime.
+      AudioSource source = AudioManager.Instance.PlayLocalAudio(audio, transform, setting, key);
+      source.volume = 0;
+      AudioManager.Instance.FadeAudio(source, key, setting.volume, fadeTime);
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 /*
  * Asset describing how a pooled AudioSource should play: mixer group, looping, volume, distances,
- * spatial blend and extra effects. Apply writes all of these and runs the effects. ApplyFast
- * writes only clip, start time and volume, for sources that are already configured.
+ * spatial blend and extra effects. Apply writes all of these and, given a clip, runs the effects.
+ * ApplyFast writes only clip, start time and volume, for sources that are already configured;
+ * ApplyEffects then runs the effects on each play.
  */
 namespace Zenrovan.Audio {
   using UnityEngine;
@@ -83,7 +84,17 @@ namespace Zenrovan.Audio {
       audioSource.spatialBlend = spatialBlend;
 
       // Effects run last so they can override fields set above; RandomizeAudio, for one, replaces
-      // volume and start time.
+      // volume and start time, so it needs the clip (a pool's prefab has none).
+      if (clip != null) {
+        ApplyEffects(audioSource);
+      }
+    }
+
+    /// <summary>
+    /// Runs the effects on the audio source, which holds its clip
+    /// </summary>
+    /// <param name="audioSource">the audio source to apply the effects to</param>
+    public void ApplyEffects(AudioSource audioSource) {
       for (int i = 0; i < effectObjects.Length; i++) {
         effectObjects[i].Apply(audioSource);
       }

@@ -32,11 +32,11 @@ namespace Zenrovan.Utility
 
 		/// <summary>
 		/// Passed straight to DateTime.ToString, so standard .NET custom specifiers apply: mm means
-		/// minutes and hh the 12-hour hour.
+		/// minutes, MM the month and HH the 24-hour hour.
 		/// </summary>
 		[SerializeField]
 		[Tooltip("The time stamp format to apply")]
-		private string timeStampFormat = "ssmmhhddmmyyyy";
+		private string timeStampFormat = "ssmmHHddMMyyyy";
 
 		#endregion
 

@@ -40,17 +40,18 @@ namespace Zenrovan.Utility
             get
             {
                 // The first read loads the stored folder, or the persistent data path if no folder
-                // was stored.
+                // was stored or the stored one no longer exists.
                 if (string.IsNullOrEmpty(_workingFolderURL))
                 {
                     _workingFolderURL = PlayerPrefs.GetString(WORKING_FOLDER_KEY, Application.persistentDataPath);
+                    if (!Directory.Exists(_workingFolderURL))
+                        _workingFolderURL = Application.persistentDataPath;
                 }
                 return _workingFolderURL;
             }
             set
             {
-                // A folder that does not exist is rejected, and both the previous value and the
-                // stored preference are kept.
+                // A folder that does not exist is rejected, and the previous folder stays in use.
                 if (!Directory.Exists(value))
                 {
                     Debug.Log("Screenshot working folder " + value + " does not exist, reverting to previous folder " + workingFolderURL);
@@ -186,8 +187,6 @@ namespace Zenrovan.Utility
             {
                 OnNewScreenCapture(screenGrab);
             }
-            // This line is reached only if the steps above did not throw, so a failed save leaves
-            // the objects hidden.
             ShowObjects();
         }
     }

@@ -208,6 +208,13 @@ namespace DG.Tweening
             return new ValueTweener<Vector3>(() => target.localPosition, v => target.localPosition = Snap(v, snapping), s => new Vector3(s.x, endValue, s.z), Vector3.LerpUnclamped, duration).Link(target);
         }
 
+        /// <summary>Fades the source's volume to the end value, kept within 0..1.</summary>
+        public static Tweener DOFade(this AudioSource target, float endValue, float duration)
+        {
+            endValue = Mathf.Clamp01(endValue);
+            return new ValueTweener<float>(() => target.volume, v => target.volume = v, s => endValue, Mathf.LerpUnclamped, duration).Link(target);
+        }
+
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return new ValueTweener<Vector3>(() => target.localScale, v => target.localScale = v, s => endValue, Vector3.LerpUnclamped, duration).Link(target);

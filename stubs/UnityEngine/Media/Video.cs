@@ -28,6 +28,7 @@ namespace UnityEngine.Video
         public VideoClip clip;
         public string url = "";
         public VideoRenderMode renderMode;
+        public Camera targetCamera;
         public VideoAspectRatio aspectRatio = VideoAspectRatio.FitHorizontally;
         public bool isLooping;
         public bool skipOnDrop = true;

@@ -72,6 +72,7 @@ namespace Zenrovan.Collections.InventorySystem {
     private void OnEnable() {
       if (save && PlayerPrefs.HasKey(ITEMS_KEY + ID)) {
         items = (List<InventoryItem>)Serialize.Load(ITEMS_KEY + ID);
+        sortedItems = items.ToDictionary(item => item.id);
       }
 
       if (emptyOnEnable) {
@@ -81,6 +82,7 @@ namespace Zenrovan.Collections.InventorySystem {
 
     private void OnDisable() {
       if (save) {
+        items = sortedItems.Values.ToList();
         Serialize.Save(ITEMS_KEY + ID, items);
       }
     }

@@ -81,7 +81,7 @@ namespace Zenrovan.Collections.InventorySystem
             for (int i = 0; i < displays.Count; i++)
             {
                 Selectable currentPrefabSelectable = displays[i].GetComponent<Selectable>();
-                Navigation currentPrefabNavigation = currentPrefabSelectable.navigation;
+                UnityEngine.UI.Navigation currentPrefabNavigation = currentPrefabSelectable.navigation;
 
                 if (i == 0)
                 {
