@@ -203,11 +203,6 @@ namespace DG.Tweening
             return new ValueTweener<Vector3>(() => target.position, v => target.MovePosition(Snap(v, snapping)), s => endValue, Vector3.LerpUnclamped, duration).Link(target);
         }
 
-        public static Tweener DOFade(this AudioSource target, float endValue, float duration)
-        {
-            return new ValueTweener<float>(() => target.volume, v => target.volume = v, s => endValue, Mathf.LerpUnclamped, duration).Link(target);
-        }
-
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
             return new ValueTweener<Vector3>(() => target.localPosition, v => target.localPosition = Snap(v, snapping), s => new Vector3(endValue, s.y, s.z), Vector3.LerpUnclamped, duration).Link(target);
