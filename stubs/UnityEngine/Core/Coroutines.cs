@@ -131,6 +131,7 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                if (Done) return; // stopped from inside its own step
                 if (!moved)
                 {
                     stack.Pop();
