@@ -134,7 +134,7 @@ namespace Game.Tests
         [Fact]
         public void AreaDamagerHurtsEveryoneInReachThenPushesThem()
         {
-            AudioCollection thud = Asset<AudioCollection>("Thud").Set("audios", new[] { AudioClip.Create("Thud", 44100, 1, 44100, false) });
+            AudioCollection thud = Asset<AudioCollection>("Thud").Set("audios", new[] { AudioClip.Create("Thud", 44100, 1, 44100, false) }).Set("setting", Asset<AudioSetting>("World"));
             AreaDamager slam = Make<AreaDamager>("Slam", Vector3.zero, d => d.Set("damageRadius", 3f).Set("maxColliders", 4).Set("damageMask", (LayerMask)~0)
                 .Set("attackData", Data("Damage", "5", "Force", "10", "DamageDelay", "0.5")).Set("attackSounds", thud).Set("particleEffect", d.gameObject.AddComponent<ParticleSystem>()));
             Health[] near = { Victim("A", 1), Victim("B", 1.5f), Victim("C", 2.5f) };

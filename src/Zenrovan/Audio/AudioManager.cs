@@ -16,6 +16,7 @@ namespace Zenrovan.Audio {
   /// <summary>
   /// Manager for all audio in the game
   /// </summary>
+  [AutoCreatedSingleton]
   public class AudioManager : Singleton<AudioManager> {
 
     #region Constants

@@ -108,8 +108,11 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.fixedUnscaledTime += Time.fixedDeltaTime;
                 Time.inFixedTimeStep = true;
+                float frameDelta = Time.deltaTime;
+                Time.deltaTime = Time.fixedDeltaTime;
                 SendToAll("FixedUpdate", false);
                 FixedStep?.Invoke();
+                Time.deltaTime = frameDelta;
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             }
