@@ -72,6 +72,7 @@ namespace UnityEngine
                         if (required != null && !required.IsAbstract && GetComponent(required) == null)
                             AddComponentInternal(required, sendMessages);
             var component = (Component)Activator.CreateInstance(componentType, true);
+            SerializationRules.FillNulls(component);
             component.name = name;
             component.gameObjectValue = this;
             if (component is Transform t) transform = t;

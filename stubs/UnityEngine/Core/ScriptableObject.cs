@@ -24,6 +24,7 @@ namespace UnityEngine
         internal static ScriptableObject Construct(Type type)
         {
             var asset = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializationRules.FillNulls(asset);
             StandIn.Register(asset);
             return asset;
         }

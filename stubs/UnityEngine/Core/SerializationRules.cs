@@ -33,6 +33,31 @@ namespace UnityEngine
             });
         }
 
+        /// <summary>
+        /// Gives every serialized field left null a value, as Unity's serializer does for a new component or asset:
+        /// an empty string, array or list, or a new instance of a [Serializable] class (to a limited depth).
+        /// </summary>
+        public static void FillNulls(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo field in SerializedFields(target.GetType()))
+            {
+                Type type = field.FieldType;
+                object value = field.GetValue(target);
+                if (value == null)
+                {
+                    if (type == typeof(string)) value = "";
+                    else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+                    else if (typeof(Object).IsAssignableFrom(type)) continue;
+                    else if (type.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(type);
+                    else continue;
+                    field.SetValue(target, value);
+                }
+                if (!type.IsValueType && !type.IsArray && !(value is string) && !(value is System.Collections.IList) && !typeof(Object).IsAssignableFrom(type))
+                    FillNulls(value, depth + 1);
+            }
+        }
+
         /// <summary>Whether Unity serializes a field of this type.</summary>
         public static bool IsSerializableType(Type type)
         {
