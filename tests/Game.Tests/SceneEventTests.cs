@@ -10,7 +10,7 @@ using Zenrovan.Utility;
 
 namespace Game.Tests
 {
-    /// <summary>Events reaching objects in the scene: by overlap, through the context, from animator states; preferences from events (02.12, 02.16, 02.22, 02.24, 02.25, 02.28).</summary>
+    /// <summary>Events reaching objects in the scene: by overlap, through the context, from animator states; the level transition; preferences from events (02.12, 02.16, 02.17, 02.22, 02.24, 02.25, 02.28).</summary>
     public class SceneEventTests : EngineTest
     {
         public class Receiver : MonoBehaviour
@@ -113,6 +113,26 @@ namespace Game.Tests
                 prologueVines.AddBehaviour(ScriptableObject.CreateInstance<EvilVineStateMachine>().Set("sceneControls", GameScenes.SceneControls));
             });
             Assert.False(prologueVines.GetComponentInChildren<SpriteRenderer>().enabled);
+        }
+
+        [Fact]
+        public void TransitionShowsTheChapterCardForAChaptersFirstLevel()
+        {
+            ContextManager context = ScriptableObject.CreateInstance<ContextManager>();
+            TransitionController transition = new GameObject("Transition").AddComponent<TransitionController>();
+            transition.sceneControls = GameScenes.SceneControls;
+            transition.contextManager = context;
+            foreach (string card in new[] { "Chapter", "Load" })
+            {
+                var go = new GameObject(card, typeof(DeviceOrientationUIFlip), typeof(Animator));
+                go.SetActive(false);
+                if (card == "Chapter") transition.chapterTransition = go; else transition.loadTransition = go;
+            }
+            context.Set(GameScenes.SceneControls.Get("scenes") is List<Zenrovan.SceneUtility.SceneData> scenes ? scenes.Find(s => s.name == "C3Level1") : null);
+            transition.Show();
+            Assert.True(transition.chapterTransition.activeSelf);
+            Assert.True(transition.chapterTransition.GetComponent<Animator>().GetBool("Show"));
+            Assert.False(transition.loadTransition.activeSelf);
         }
 
         [Fact]
