@@ -33,6 +33,7 @@ namespace Host
             SceneControls = CreateSceneControls();
             LevelLoader = CreateLevelLoader();
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
+            CreateCharacterAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -109,6 +110,7 @@ namespace Host
         private static void BuildStart()
         {
             new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
+            AddLocalization();
             new GameObject("GameSaveManager").AddComponent<GameSaveManager>();
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", "Start");
             new GameObject("OpeningSceneLoader").AddComponent<OpeningSceneLoader>();
@@ -140,6 +142,7 @@ namespace Host
             lifecycle.onInitialize = new UnityEngine.Events.UnityEvent();
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
+            BuildCharacterLevel();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

@@ -1,0 +1,161 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityStandardAssets._2D;
+using Zenrovan;
+using Zenrovan.AnalyticData;
+using Zenrovan.Audio;
+using Zenrovan.Events;
+using Zenrovan.FauxPhysics.Triggers;
+using Zenrovan.Recording;
+
+namespace Host
+{
+    /// <summary>
+    /// The character and the level's objects (area 04): the runner with its sprites, effects, tap control and event
+    /// handlers, the ground, a portal, a spring floor, a falling platform, an ambient creature and the level's end.
+    /// </summary>
+    public static partial class GameScenes
+    {
+        /// <summary>Layers: the character, its collider object, its falling layer and the ground.</summary>
+        public const int PlayerLayer = 8, ColliderLayer = 9, FallingLayer = 10, GroundLayer = 11;
+
+        /// <summary>The character's shared assets: move, move-start and rewind events, death count, music and sounds.</summary>
+        public static GlobalEvent MoveEvent { get; private set; }
+        public static GlobalEvent MoveStartEvent { get; private set; }
+        public static GlobalEvent RewindEvent { get; private set; }
+        public static AudioClip Music { get; private set; }
+        public static AudioCollection Footsteps { get; private set; }
+
+        private static CustomAnalytics deathAnalytics;
+        private static AudioSetting musicSetting, effectSetting;
+
+        private static void CreateCharacterAssets()
+        {
+            MoveEvent = Asset<GlobalEvent>("Move");
+            MoveStartEvent = Asset<GlobalEvent>("MoveStart");
+            RewindEvent = Asset<GlobalEvent>("Rewind");
+            deathAnalytics = Asset<CustomAnalytics>("Deaths").Set("analyticsManagers", new AnalyticsManager[0]);
+            musicSetting = Asset<AudioSetting>("Music");
+            musicSetting.looping = true;
+            effectSetting = Asset<AudioSetting>("Effects");
+            Music = AudioClip.Create("Music", 44100 * 60, 2, 44100, false);
+            Footsteps = Asset<AudioCollection>("Footsteps").Set("setting", effectSetting)
+                .Set("audios", new[] { AudioClip.Create("Step1", 22050, 1, 44100, false), AudioClip.Create("Step2", 22050, 1, 44100, false) });
+        }
+
+        private static GameObject Child(GameObject parent, string name, Vector3 position, int layer = 0)
+        {
+            var child = new GameObject(name) { layer = layer };
+            child.transform.SetParent(parent ? parent.transform : null, false);
+            child.transform.localPosition = position;
+            return child;
+        }
+
+        private static T Box<T>(GameObject owner, Vector2 size, bool isTrigger) where T : Collider2D
+        {
+            T collider = owner.AddComponent<T>();
+            collider.isTrigger = isTrigger;
+            if (collider is BoxCollider2D box) box.size = size;
+            return collider;
+        }
+
+        /// <summary>A 2D trigger that reacts to the character's layer.</summary>
+        private static T AddTrigger<T>(GameObject owner, Vector2 size) where T : Trigger
+        {
+            Box<BoxCollider2D>(owner, size, true);
+            T trigger = owner.AddComponent<T>().Set("is2D", true).Set("layerFilter", (LayerMask)(1 << PlayerLayer));
+            trigger.OnTriggerEntered = new UnityComponentEvent();
+            trigger.OnTriggerExited = new UnityComponentEvent();
+            return trigger;
+        }
+
+        private static EventHandlerAdvanced Handler(GlobalEvent key, Object target, string method)
+        {
+            var handler = new EventHandlerAdvanced { eventKey = key, eventHandler = new UnityEvent() };
+            handler.eventHandler.AddPersistentListener(target, method);
+            return handler;
+        }
+
+        /// <summary>The character and the level's objects, placed along the ground from x 0 to the end at x 12.</summary>
+        private static void BuildCharacterLevel()
+        {
+            Child(null, "Ground", new Vector3(6f, -1f, 0f), GroundLayer).AddComponent<BoxCollider2D>().size = new Vector2(30f, 1.2f);
+
+            var character = Child(null, "Character", Vector3.zero, PlayerLayer);
+            character.tag = "Player Good";
+            Rigidbody2D body = character.AddComponent<Rigidbody2D>();
+            body.isKinematic = true;
+            Box<CircleCollider2D>(character, Vector2.zero, true);
+            character.AddComponent<ComponentSnapshot>().Set("snapshotStates", new[] { Snapshot(character.transform), Snapshot(body) });
+            GameObject front = Child(character, "Front", Vector3.zero), side = Child(character, "Side", Vector3.zero);
+            front.AddComponent<SpriteRenderer>();
+            front.AddComponent<Animator>();
+            side.AddComponent<SpriteRenderer>();
+            side.AddComponent<Animator>();
+            AudioPlayer player = character.AddComponent<AudioPlayer>().Set("setting", musicSetting);
+            side.AddComponent<AudioPlayer>().Set("setting", effectSetting);
+            PlatformerCharacterEvents sounds = side.AddComponent<PlatformerCharacterEvents>().Set("footstepAudio", Footsteps)
+                .Set("slideAudio", Footsteps).Set("impactAudio", Footsteps).Set("squashAudio", Footsteps).Set("onExitPortal", new UnityEvent());
+            var tap = Child(null, "TapControl", Vector3.zero, 5);
+            tap.AddComponent<RectTransform>();
+            tap.AddComponent<Image>();
+            var deathEffects = Child(character, "FallDeathEffects", Vector3.zero);
+            deathEffects.SetActive(false);
+            var vine = Child(character, "DeathVine", Vector3.zero);
+            vine.SetActive(false);
+            var colliderObject = Child(character, "Collider", Vector3.zero, ColliderLayer);
+            Box<BoxCollider2D>(colliderObject, new Vector2(0.5f, 1f), false);
+            colliderObject.SetActive(false);
+            var move = new CharacterMoveState().Set("whatIsGround", (LayerMask)(1 << GroundLayer)).Set("groundCheck", Child(character, "GroundCheck", new Vector3(0f, -0.5f, 0f)).transform)
+                .Set("reverseTrigger", Child(character, "ReverseTrigger", Vector3.zero)).Set("colliderObject", colliderObject)
+                .Set("runningEffects", new[] { Child(character, "Running", Vector3.zero).AddComponent<ParticleSystem>() })
+                .Set("dirtEffect", Child(character, "Dirt", Vector3.zero).AddComponent<ParticleSystem>())
+                .Set("fallDeathEffects", new[] { Child(deathEffects, "Effect", Vector3.zero).transform }).Set("deathVineObject", vine).Set("fallingLayer", FallingLayer);
+            PlatformerCharacter2D runner = character.AddComponent<PlatformerCharacter2D>().Set("tapControlObject", tap).Set("frontCharacter", front)
+                .Set("sideCharacterRenderer", side.GetComponent<SpriteRenderer>()).Set("inverseGlowEffect", Child(character, "Glow", Vector3.zero).AddComponent<ParticleSystem>())
+                .Set("sideController", new RuntimeAnimatorController()).Set("frontController", new RuntimeAnimatorController())
+                .Set("inverseSideController", new RuntimeAnimatorController()).Set("inverseFrontController", new RuntimeAnimatorController())
+                .Set("deathAnalytics", deathAnalytics).Set("moveEvent", MoveEvent).Set("moveStartEvent", MoveStartEvent).Set("rewindEvent", RewindEvent)
+                .Set("sceneControls", SceneControls).Set("audioPlayer", player).Set("characterIdleState", new CharacterIdleState()).Set("characterMoveState", move)
+                .Set("characterExitPortalState", new CharacterExitPortalState()).Set("characterFallOutState", new CharacterFallOutState())
+                .Set("characterEnterHubPortalState", new CharacterEnterHubPortalState());
+            runner.PlayMusic = Music;
+            tap.AddComponent<Button>().onClick.AddPersistentListener(runner, "TryMove");
+            sounds.Set("audioPlayer", side.GetComponent<AudioPlayer>());
+            ((UnityEvent)sounds.Get("onExitPortal")).AddPersistentListener(runner, "OnExitPortal");
+            character.AddComponent<EventAgent>().Set("handlers", new[] { Handler(MoveEvent, runner, "OnMove"), Handler(MoveStartEvent, runner, "OnMoveStart"),
+                Handler(RewindEvent, runner, "OnRewind"), Handler(FinishLevel, runner, "OnLevelFinished") });
+
+            // The level's objects: a portal that opens its mask on the side the runner comes from, a spring floor, a
+            // falling platform whose trigger the runner crosses, an ambient creature and the end of the level.
+            var portal = Child(null, "Portal", new Vector3(3f, 0f, 0f));
+            PortalController portalController = portal.AddComponent<PortalController>();
+            portalController.maskLeft = Child(portal, "MaskLeft", Vector3.zero);
+            portalController.maskRight = Child(portal, "MaskRight", Vector3.zero);
+            portalController.maskLeft.SetActive(false);
+            portalController.maskRight.SetActive(false);
+            AddTrigger<Trigger>(Child(portal, "Entry", Vector3.zero), Vector2.one).OnTriggerEntered.AddPersistentListener(portalController, "EnablePortalMaskBasedOnTargetPositionDelay");
+            AddTrigger<SpringFloorTrigger>(Child(null, "SpringFloor", new Vector3(6f, 0f, 0f)), Vector2.one).Set("springForce", new Vector2(0f, 500f)).Set("triggerOnceOnly", true);
+            var platform = Child(null, "FallingPlatform", new Vector3(8f, -0.3f, 0f), GroundLayer);
+            platform.isStatic = true;
+            platform.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.4f);
+            AddTrigger<FallingPlatformTrigger>(Child(null, "FallingPlatformTrigger", new Vector3(8f, 0f, 0f)), Vector2.one).Set("target", platform);
+            var creatures = new GameObject[5];
+            for (int i = 0; i < creatures.Length; i++)
+            {
+                (creatures[i] = Child(null, "Creature" + (i + 1), Vector3.zero)).SetActive(false);
+            }
+            Child(null, "CreatureManager", new Vector3(5f, 4f, 0f)).AddComponent<CreatureManager>().Set("Prefab1", creatures[0]).Set("Prefab2", creatures[1])
+                .Set("Prefab3", creatures[2]).Set("Prefab4", creatures[3]).Set("Prefab5", creatures[4]);
+            Trigger end = AddTrigger<Trigger>(Child(null, "LevelEnd", new Vector3(12f, 0f, 0f)), Vector2.one);
+            end.OnTriggerEntered.AddPersistentListener(runner, "Portal");
+            end.OnTriggerEntered.AddPersistentListener(FinishLevel, "InvokeGlobalAfter", 1f);
+        }
+
+        private static ComponentSnapshot.SnapshotState Snapshot(Component component)
+        {
+            return new ComponentSnapshot.SnapshotState().Set("component", component);
+        }
+    }
+}

@@ -1,0 +1,298 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.SocialPlatforms;
+using UnityStandardAssets._2D;
+using Xunit;
+using Zenrovan;
+using Zenrovan.Audio;
+
+namespace Game.Tests
+{
+    /// <summary>The character and the level's objects as a level holds them (04).</summary>
+    public class CharacterTests : EngineTest
+    {
+        private static readonly int MusicKey = "Music".GetHashCode();
+        private static string[] Reports() { return ((SignedOutPlatform)Social.Active).Reports.Select(r => r.Key).ToArray(); }
+        private static PlatformerCharacter2D Runner() { return Object.FindObjectOfType<PlatformerCharacter2D>(); }
+        private static GameObject Part(string name) { return Runner().transform.Find(name).gameObject; }
+        private static Animator Side() { return Part("Side").GetComponent<Animator>(); }
+        private static Renderer Sprite(string name) { return Part(name).GetComponent<Renderer>(); }
+        private static Rigidbody2D Body() { return Runner().GetComponent<Rigidbody2D>(); }
+
+        /// <summary>Loads a level, lets the character leave its portal and presses the start button until the run starts.</summary>
+        private static PlatformerCharacter2D Run(string level = "C1Level1")
+        {
+            Load(level);
+            StandIn.Step(70);
+            Runner().OnExitPortal();
+            Runner().OnStartMoveButton(null);
+            StandIn.Step(2);
+            Runner().OnWaitingAnimationComplete();
+            StandIn.Step(2);
+            return Runner();
+        }
+
+        /// <summary>Moves the character to x on the ground line and runs a fixed step or two so triggers see it.</summary>
+        private static void MoveTo(float x, float y = 0f)
+        {
+            Runner().transform.position = new Vector3(x, y, 0f);
+            StandIn.Step(2);
+        }
+
+        [Fact]
+        public void TheCharacterLeavesItsPortalInALevelAndStandsIdleInThePrologue()
+        {
+            Load("C1Level1");
+            Assert.False(Sprite("Side").enabled);
+            Assert.False(Sprite("Front").enabled);
+            StandIn.Step(62);
+            Assert.True(Sprite("Side").enabled);
+            Assert.True(Side().GetBool("ExitingPortal"));
+            Runner().OnExitPortal();
+            Assert.True(Sprite("Front").enabled);
+            Assert.Equal(0.45f, Runner().GetComponent<CircleCollider2D>().radius);
+            Load("PrologueLevel");
+            Assert.True(Sprite("Front").enabled);
+            Assert.False(Part("Glow").activeSelf);
+        }
+
+        [Fact]
+        public void TheStartButtonWaitsForTheWaitingAnimationThenRunsWithMusic()
+        {
+            Load("C1Level1");
+            StandIn.Step(70);
+            Runner().OnExitPortal();
+            Runner().OnStartMoveButton(null);
+            Assert.False(GameObject.Find("TapControl"));
+            StandIn.Step(10);
+            Assert.True(Part("Front").GetComponent<Animator>().GetBool("Waiting"));
+            Assert.False(Sprite("Side").enabled);
+            Assert.True(AudioManager.Instance.IsPlaying(MusicKey));
+            Assert.Equal(GameScenes.Music, AudioManager.Instance.GetAudioSource(MusicKey).clip);
+            Runner().OnWaitingAnimationComplete();
+            StandIn.Step(2);
+            Assert.True(Sprite("Side").enabled);
+            Assert.False(Body().isKinematic);
+            Assert.True(Part("Collider").activeSelf);
+            Assert.Equal(0.15f, Runner().GetComponent<CircleCollider2D>().radius);
+            Assert.True(Part("Running").GetComponent<ParticleSystem>().isEmitting);
+            Assert.Equal(4f, Body().velocity.x);
+            Assert.True(Side().GetBool("Ground"));
+            Assert.Equal(1f, Side().GetFloat("Speed"));
+        }
+
+        [Fact]
+        public void AStuckRunnerIsRewoundToItsStartAndIdle()
+        {
+            Run();
+            Runner().transform.position = new Vector3(0.5f, 0f, 0f);
+            StandIn.Step(60 * 3 + 10);
+            Assert.Contains("ACH_STUCK", Reports());
+            Assert.Equal(Vector3.zero, Runner().transform.position);
+            Assert.True(Body().isKinematic);
+            Assert.False(Part("Collider").activeSelf);
+            Assert.True(GameObject.Find("TapControl").activeSelf);
+            Assert.True(Sprite("Front").enabled);
+        }
+
+        [Fact]
+        public void LeavingTheGroundTurnsOnFallingModeUntilTheRewind()
+        {
+            Run();
+            MoveTo(0f, 5f);
+            Assert.Equal(GameScenes.FallingLayer, Runner().gameObject.layer);
+            Assert.Equal(GameScenes.FallingLayer, Part("Collider").layer);
+            Assert.False(Part("ReverseTrigger").activeSelf);
+            GameScenes.RewindEvent.InvokeGlobal();
+            Assert.Equal(GameScenes.PlayerLayer, Runner().gameObject.layer);
+            Assert.True(Part("ReverseTrigger").activeSelf);
+        }
+
+        [Fact]
+        public void AFallDeathFlingsTheCharacterAndRewindsTwoSecondsLater()
+        {
+            Run();
+            Runner().OnFallDeath(5f);
+            Assert.Equal(new Vector2(0f, -4.9f), Body().velocity);
+            Assert.Equal(0f, Body().gravityScale);
+            Assert.True(Side().GetBool("FallDeath"));
+            Assert.True(Part("FallDeathEffects").activeSelf);
+            Assert.Equal(-1f, Part("FallDeathEffects").transform.GetChild(0).localScale.x);
+            StandIn.Step(60);
+            Assert.InRange(Body().velocity.y, -2.1f, -1.6f);
+            Assert.Equal(new[] { "ACH_DEATH_BY_GRAVITY" }, Reports().Distinct());
+            Assert.False(AudioManager.Instance.IsPlaying(MusicKey));
+            StandIn.Step(70);
+            Assert.True(GameObject.Find("TapControl").activeSelf);
+            Assert.False(Side().GetBool("FallDeath"));
+            Assert.False(Part("FallDeathEffects").activeSelf);
+            Assert.Equal(1f, Body().gravityScale);
+        }
+
+        [Fact]
+        public void EachDeathKindLeavesItsMarkAndTwoBeforeARewindAreADoubleWipeOut()
+        {
+            Run();
+            Runner().OnVineDeath();
+            Assert.True(Part("DeathVine").activeSelf);
+            Assert.True(Body().isKinematic);
+            StandIn.Step(30);
+            Assert.True(Side().GetBool("VineDeath"));
+            Runner().OnSquashDeath();
+            Assert.True(Side().GetBool("SquashDeath"));
+            Assert.Equal(new[] { "ACH_STRANGLED", "ACH_DOUBLE_WIPE_OUT" }, Reports());
+            Runner().OnRewind();
+            Run();
+            Runner().OnWrongPortalDeath();
+            Assert.False(Sprite("Side").enabled);
+            Assert.False(Sprite("Front").enabled);
+            Assert.Equal(2, Reports().Length);
+        }
+
+        [Fact]
+        public void SwitchingGravityFlipsTheCharacterAndTheFifteenthSwitchReportsPortalBuddies()
+        {
+            Run();
+            for (int i = 0; i < 14; i++)
+            {
+                Runner().SwitchDimension();
+            }
+            Assert.Empty(Reports());
+            Assert.Equal(1f, Body().gravityScale);
+            Runner().SwitchDimension();
+            Assert.Equal(new[] { "ACH_PORTAL_BUDDIES" }, Reports());
+            Assert.Equal(-1f, Body().gravityScale);
+            Assert.Equal(-1f, Runner().transform.localScale.y);
+            Assert.Equal(-1f, Part("Dirt").GetComponent<ParticleSystem>().main.gravityModifier.constant);
+            Runner().Reverse();
+            StandIn.Step();
+            Assert.Equal(-4f, Body().velocity.x);
+            Assert.Equal(-1f, Runner().transform.localScale.x);
+        }
+
+        [Fact]
+        public void APortalPrewarmSlowsTheRunToAStopThenRestoresTheSpeed()
+        {
+            Run();
+            Runner().PortalPrewarm();
+            Assert.True(Side().GetBool("EnteringPortal"));
+            Assert.False(Part("Running").GetComponent<ParticleSystem>().isEmitting);
+            StandIn.Step(15);
+            Assert.Equal(0f, Body().velocity.x, 3);
+            StandIn.Step(20);
+            Assert.Equal(4f, Body().velocity.x, 3);
+            Runner().LastPortalPrewarm();
+            StandIn.Step(30);
+            Assert.Equal(0f, Side().speed);
+            Runner().Portal();
+            Assert.Equal(1f, Side().speed);
+            StandIn.Step(60);
+            Assert.Equal(0f, Body().velocity.x);
+        }
+
+        [Fact]
+        public void TheSkinFollowsTheChapterOnlyFromLevelFortyOn()
+        {
+            Load("PrologueLevel");
+            Animator side = Side();
+            RuntimeAnimatorController normal = side.runtimeAnimatorController;
+            Runner().OnHubChangeChapter(4);
+            Assert.Same(normal, side.runtimeAnimatorController);
+            LevelUnlocker.SetUnlockedLevel(40);
+            Runner().OnHubChangeChapter(4);
+            Assert.NotSame(normal, side.runtimeAnimatorController);
+            Assert.True(Part("Glow").activeSelf);
+            Runner().OnHubChangeChapter(3);
+            Assert.False(Part("Glow").activeSelf);
+        }
+
+        [Fact]
+        public void CharacterSoundsPlayFromTheSideSprite()
+        {
+            Load("C1Level1");
+            var sounds = Part("Side").GetComponent<PlatformerCharacterEvents>();
+            StandIn.Step();
+            sounds.PlayFootstepAudio();
+            AudioSource step = Part("Side").GetComponentInChildren<AudioSource>();
+            Assert.True(step.isPlaying);
+            int slide = "CharacterSlide".GetHashCode();
+            sounds.PlaySlideAudio();
+            Assert.True(AudioManager.Instance.IsPlaying(slide));
+            sounds.StopSlideAudio();
+            StandIn.Step(150);
+            Assert.False(AudioManager.Instance.IsPlaying(slide));
+            sounds.OnExitPortal();
+            Assert.True(Sprite("Front").enabled);
+        }
+
+        [Fact]
+        public void RunningThroughThePortalOpensTheMaskFacingTheCharacter()
+        {
+            Run();
+            MoveTo(2.6f);
+            var portal = Object.FindObjectOfType<PortalController>();
+            Assert.False(portal.maskRight.activeSelf);
+            StandIn.Step(15);
+            Assert.True(portal.maskRight.activeSelf);
+            Assert.False(portal.maskLeft.activeSelf);
+            portal.Reset();
+            Assert.False(portal.maskRight.activeSelf);
+        }
+
+        [Fact]
+        public void TheSpringFloorThrowsTheRunnerOnce()
+        {
+            Run();
+            MoveTo(6f);
+            Assert.True(Body().velocity.y > 0f);
+            Assert.False(GameObject.Find("SpringFloor").GetComponent<Collider2D>().enabled);
+        }
+
+        [Fact]
+        public void LeavingTheFallingPlatformsTriggerDropsThePlatform()
+        {
+            Run();
+            var trigger = GameObject.Find("FallingPlatformTrigger").GetComponent<FallingPlatformTrigger>();
+            var seen = new List<string>();
+            trigger.OnTriggerEntered.AddListener(c => seen.Add("enter"));
+            trigger.OnTriggerExited.AddListener(c => seen.Add("exit"));
+            MoveTo(8f);
+            GameObject platform = GameObject.Find("FallingPlatform");
+            Assert.Null(platform.GetComponent<Rigidbody2D>());
+            MoveTo(9.5f);
+            Assert.Equal(new[] { "enter", "exit" }, seen);
+            Assert.NotNull(platform.GetComponent<Rigidbody2D>());
+            Assert.False(platform.isStatic);
+            Assert.False(trigger.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ReachingTheLevelsEndFinishesItAndOpensTheNext()
+        {
+            Run();
+            MoveTo(12f);
+            StandIn.Step(140);
+            Assert.Equal("C1Level2", SceneManager.GetActiveScene().name);
+            Assert.Equal(9, LevelUnlocker.GetUnlockedLevel());
+        }
+
+        [Fact]
+        public void TheCreatureDrawCoversEveryPrefabAndNone()
+        {
+            var drawn = new HashSet<int>();
+            for (int seed = 0; seed < 40 && drawn.Count < 6; seed++)
+            {
+                Random.InitState(seed);
+                Load("C1Level1");
+                GameObject[] clones = Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).Where(g => g.name.EndsWith("(Clone)")).ToArray();
+                Assert.True(clones.Length <= 1);
+                drawn.Add(clones.Length == 0 ? 0 : clones[0].name[8] - '0');
+                Assert.All(clones, c => Assert.Equal(new Vector3(5f, 4f, 0f), c.transform.position));
+            }
+            Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, drawn.OrderBy(d => d));
+        }
+    }
+}
