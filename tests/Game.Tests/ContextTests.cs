@@ -106,7 +106,7 @@ namespace Game.Tests
                     .Set("chapterNumber", number).Set("chapterName", title).Set("chapterIcon", icon).Set("icons", icons);
             });
             chosen.Set(Level(2, 3));
-            Assert.Equal(("Chapter2", "ChapterName2"), (number.text, title.text));
+            Assert.Equal(("Chapter 2", "Chapter 2"), (number.text, title.text));
             Assert.Same(icons[1], icon.sprite);
             chosen.Set(Level(9, 1));
             Assert.Same(icons[2], icon.sprite);
