@@ -121,6 +121,7 @@ namespace Host
         private static void BuildPlain(string sceneName)
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
+            if (sceneName == "Hub") BuildHubCharacter();
         }
 
         /// <summary>
@@ -142,7 +143,7 @@ namespace Host
             lifecycle.onInitialize = new UnityEngine.Events.UnityEvent();
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
-            BuildCharacterLevel();
+            BuildCharacterLevel(sceneName);
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Spine.Unity;
 using UnityStandardAssets._2D;
 using Zenrovan;
 using Zenrovan.AnalyticData;
@@ -77,8 +78,20 @@ namespace Host
             return handler;
         }
 
-        /// <summary>The character and the level's objects, placed along the ground from x 0 to the end at x 12.</summary>
-        private static void BuildCharacterLevel()
+        /// <summary>The hub's menu character, with the hub's portal fall and get-in effects on its front sprite.</summary>
+        private static void BuildHubCharacter()
+        {
+            PlatformerCharacter2D runner = BuildCharacter(true);
+            GameObject front = runner.FrontCharacter;
+            front.AddComponent<AudioPlayer>().Set("setting", effectSetting);
+            front.AddComponent<HubCharacterEvents>().Set("fallLandAudio", AudioClip.Create("Land", 22050, 1, 44100, false))
+                .Set("dustOffAudio", AudioClip.Create("DustOff", 22050, 1, 44100, false)).Set("vineSwipeAudio", Footsteps)
+                .Set("dustOffEffect", Child(front, "DustOff", Vector3.zero)).Set("portalMask", Child(null, "PortalMask", Vector3.zero))
+                .Set("mirrorCharacterGlowEffect", Child(front, "MirrorGlow", Vector3.zero).AddComponent<ParticleSystem>());
+        }
+
+        /// <summary>The character, idle on the ground at the origin; the menu character runs only for show.</summary>
+        private static PlatformerCharacter2D BuildCharacter(bool menu)
         {
             Child(null, "Ground", new Vector3(6f, -1f, 0f), GroundLayer).AddComponent<BoxCollider2D>().size = new Vector2(30f, 1.2f);
 
@@ -118,7 +131,7 @@ namespace Host
                 .Set("inverseSideController", new RuntimeAnimatorController()).Set("inverseFrontController", new RuntimeAnimatorController())
                 .Set("deathAnalytics", deathAnalytics).Set("moveEvent", MoveEvent).Set("moveStartEvent", MoveStartEvent).Set("rewindEvent", RewindEvent)
                 .Set("sceneControls", SceneControls).Set("audioPlayer", player).Set("characterIdleState", new CharacterIdleState()).Set("characterMoveState", move)
-                .Set("characterExitPortalState", new CharacterExitPortalState()).Set("characterFallOutState", new CharacterFallOutState())
+                .Set("isMenuCharacter", menu).Set("characterExitPortalState", new CharacterExitPortalState()).Set("characterFallOutState", new CharacterFallOutState())
                 .Set("characterEnterHubPortalState", new CharacterEnterHubPortalState());
             runner.PlayMusic = Music;
             tap.AddComponent<Button>().onClick.AddPersistentListener(runner, "TryMove");
@@ -126,6 +139,16 @@ namespace Host
             ((UnityEvent)sounds.Get("onExitPortal")).AddPersistentListener(runner, "OnExitPortal");
             character.AddComponent<EventAgent>().Set("handlers", new[] { Handler(MoveEvent, runner, "OnMove"), Handler(MoveStartEvent, runner, "OnMoveStart"),
                 Handler(RewindEvent, runner, "OnRewind"), Handler(FinishLevel, runner, "OnLevelFinished") });
+            return runner;
+        }
+
+        /// <summary>
+        /// A level: the character and the level's objects, placed along the ground from x 0 to the end at x 12; a UFO
+        /// that abducts the good character in chapter 5, and in a chapter's last level the vines that grow at its end.
+        /// </summary>
+        private static void BuildCharacterLevel(string sceneName)
+        {
+            PlatformerCharacter2D runner = BuildCharacter(false);
 
             // The level's objects: a portal that opens its mask on the side the runner comes from, a spring floor, a
             // falling platform whose trigger the runner crosses, an ambient creature and the end of the level.
@@ -135,7 +158,14 @@ namespace Host
             portalController.maskRight = Child(portal, "MaskRight", Vector3.zero);
             portalController.maskLeft.SetActive(false);
             portalController.maskRight.SetActive(false);
-            AddTrigger<Trigger>(Child(portal, "Entry", Vector3.zero), Vector2.one).OnTriggerEntered.AddPersistentListener(portalController, "EnablePortalMaskBasedOnTargetPositionDelay");
+            PortalAnimationEventHandler portalSounds = portal.AddComponent<PortalAnimationEventHandler>();
+            portalSounds.audioPlayer = portal.AddComponent<AudioPlayer>().Set("setting", effectSetting);
+            portalSounds.portalOpenAudio = portalSounds.portalCloseAudio = Footsteps;
+            portalSounds.onPortalClose = new UnityEvent();
+            portalSounds.onPortalClose.AddPersistentListener(portalController, "Reset");
+            Trigger entry = AddTrigger<Trigger>(Child(portal, "Entry", Vector3.zero), Vector2.one);
+            entry.OnTriggerEntered.AddPersistentListener(portalController, "EnablePortalMaskBasedOnTargetPositionDelay");
+            entry.OnTriggerEntered.AddPersistentListener(portalSounds, "PortalOpen");
             AddTrigger<SpringFloorTrigger>(Child(null, "SpringFloor", new Vector3(6f, 0f, 0f)), Vector2.one).Set("springForce", new Vector2(0f, 500f)).Set("triggerOnceOnly", true);
             var platform = Child(null, "FallingPlatform", new Vector3(8f, -0.3f, 0f), GroundLayer);
             platform.isStatic = true;
@@ -151,6 +181,27 @@ namespace Host
             Trigger end = AddTrigger<Trigger>(Child(null, "LevelEnd", new Vector3(12f, 0f, 0f)), Vector2.one);
             end.OnTriggerEntered.AddPersistentListener(runner, "Portal");
             end.OnTriggerEntered.AddPersistentListener(FinishLevel, "InvokeGlobalAfter", 1f);
+
+            var ufo = Child(null, "UFO", new Vector3(4f, 30f, 0f));
+            UFOController abduction = ufo.AddComponent<UFOController>();
+            (abduction.skeletonRenderer = ufo.AddComponent<SkeletonRenderer>()).skeleton.AddBone("caw");
+            abduction.tapTrigger = Child(ufo, "TapTrigger", Vector3.zero);
+            abduction.particle = Child(ufo, "Particle", Vector3.zero);
+            abduction.particle.SetActive(false);
+            abduction.tapTrigger.SetActive(false);
+            AudioSource beam = Child(ufo, "Beam", Vector3.zero).AddComponent<AudioSource>();
+            beam.clip = abduction.beamAudio = AudioClip.Create("Beam", 44100, 1, 44100, false);
+            beam.loop = true;
+            abduction.sceneControls = SceneControls;
+            abduction.goodZee = Child(ufo, "GoodZee", new Vector3(0f, -10f, 0f)).transform;
+            if (sceneName.EndsWith("Level8"))
+            {
+                var vines = Child(null, "EndChapterVines", Vector3.zero).AddComponent<EndChapterVineController>();
+                vines.vineAnimators = new[] { Child(vines.gameObject, "Vine1", Vector3.zero).AddComponent<Animator>(), Child(vines.gameObject, "Vine2", Vector3.zero).AddComponent<Animator>() };
+                vines.particles = new[] { Child(vines.gameObject, "Leaves", Vector3.zero) };
+                vines.particles[0].SetActive(false);
+                end.OnTriggerEntered.AddPersistentListener(vines, "StartVineAnimations");
+            }
         }
 
         private static ComponentSnapshot.SnapshotState Snapshot(Component component)

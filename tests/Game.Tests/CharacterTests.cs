@@ -280,6 +280,103 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHubCharacterStandsOnTheFirstVisitFallsOutLaterAndEntersPortals()
+        {
+            FirstTimeInHubController.DeleteFirstTimeInHub(false);
+            Load("Hub");
+            Assert.True(Runner().IsMenuCharacter);
+            Assert.True(Sprite("Front").enabled);
+            Singleton<GameSaveManager>.Instance.SetInt("FirstTimeInHub", 0);
+            FirstTimeInHubController.DeleteFirstTimeInHub(false);
+            Load("Hub");
+            Assert.False(Sprite("Front").enabled);
+            StandIn.Step(50);
+            Assert.True(Sprite("Front").enabled);
+            Assert.True(Part("Front").GetComponent<Animator>().GetBool("FallOut"));
+            Runner().OnEnterHubPortal();
+            StandIn.Step(7);
+            Assert.True(Part("Front").GetComponent<Animator>().GetBool("EnterHubPortal"));
+            FirstTimeInHubController.DeleteFirstTimeInHub(false);
+        }
+
+        [Fact]
+        public void TheHubPortalFallAndGetInPlayTheirSoundsAndEffects()
+        {
+            Load("Hub");
+            var events = Part("Front").GetComponent<HubCharacterEvents>();
+            events.OnHubPortalFallOut();
+            Assert.True(events.portalMask.activeSelf);
+            StandIn.Step(20);
+            Assert.False(events.portalMask.activeSelf);
+            StandIn.Step(8);
+            Assert.True(AudioManager.Instance.IsPlaying(events.fallLandAudio.GetInstanceID()));
+            events.OnHubPortalFallGetUp();
+            StandIn.Step(40);
+            Assert.True(events.dustOffEffect.activeSelf);
+            Assert.True(AudioManager.Instance.IsPlaying(events.dustOffAudio.GetInstanceID()));
+            events.mirrorCharacterGlowEffect.Play();
+            events.OnHubPortalGetInto();
+            StandIn.Step(40);
+            Assert.False(events.mirrorCharacterGlowEffect.isEmitting);
+            events.enabled = false;
+            Assert.False(events.dustOffEffect.activeSelf);
+        }
+
+        [Fact]
+        public void ThePortalsOpeningPlaysItsSoundAndItsClosingResetsTheMasks()
+        {
+            Run();
+            MoveTo(2.6f);
+            var sounds = Object.FindObjectOfType<PortalAnimationEventHandler>();
+            Assert.True(AudioManager.Instance.IsPlaying(GameScenes.Footsteps.GetInstanceID()));
+            StandIn.Step(15);
+            sounds.PortalClose();
+            Assert.False(Object.FindObjectOfType<PortalController>().maskRight.activeSelf);
+        }
+
+        [Fact]
+        public void TheUFOAbductsTheGoodCharacterInChapterFiveOnly()
+        {
+            Load("C5Level2");
+            var ufo = Object.FindObjectOfType<UFOController>();
+            Spine.Bone caw = ufo.skeletonRenderer.skeleton.FindBone("caw");
+            Assert.True(ufo.goodZee.gameObject.activeSelf);
+            StandIn.Step();
+            Assert.Equal(0.0001f, caw.ScaleY);
+            caw.Y = 3f;
+            ufo.EnableInterrupt();
+            Assert.True(ufo.tapTrigger.activeSelf);
+            ufo.Interrupt();
+            StandIn.Step();
+            Assert.Equal((0f, true), (caw.Y, ufo.particle.activeSelf));
+            AudioSource beam = ufo.GetComponentInChildren<AudioSource>();
+            beam.Play();
+            ufo.DisableInterrupt();
+            Assert.Equal((false, false), (ufo.tapTrigger.activeSelf, beam.isPlaying));
+            ufo.goodZee.position = new Vector3(0f, 39f, 0f);
+            StandIn.Step();
+            Assert.False(ufo.goodZee.gameObject.activeSelf);
+            Load("C6Level2");
+            Assert.False(Object.FindObjectOfType<UFOController>().goodZee.gameObject.activeSelf);
+            Assert.Equal(1f, Object.FindObjectOfType<UFOController>().skeletonRenderer.skeleton.FindBone("caw").ScaleY);
+        }
+
+        [Fact]
+        public void AChaptersLastLevelGrowsItsVinesAtTheEnd()
+        {
+            Run("C2Level8");
+            var vines = Object.FindObjectsOfType<EndChapterVineController>(true).Single();
+            Assert.False(vines.gameObject.activeSelf);
+            MoveTo(12f);
+            Assert.True(vines.gameObject.activeSelf);
+            Assert.True(vines.particles[0].activeSelf);
+            Assert.True(vines.vineAnimators[0].GetBool("Start"));
+            Assert.False(vines.vineAnimators[1].GetBool("Start"));
+            StandIn.Step(4);
+            Assert.True(vines.vineAnimators[1].GetBool("Start"));
+        }
+
+        [Fact]
         public void TheCreatureDrawCoversEveryPrefabAndNone()
         {
             var drawn = new HashSet<int>();
