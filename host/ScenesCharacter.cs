@@ -202,6 +202,28 @@ namespace Host
                 vines.particles[0].SetActive(false);
                 end.OnTriggerEntered.AddPersistentListener(vines, "StartVineAnimations");
             }
+            Child(null, "BeachBall", new Vector3(2f, 1f, 0f)).AddComponent<BeachBall>();
+            var background = Child(null, "Background", new Vector3(0f, 0f, 5f));
+            Box<BoxCollider2D>(background, new Vector2(40f, 40f), true);
+            ParticleTouch touch = background.AddComponent<ParticleTouch>();
+            touch._particleSystem = Child(background, "Sparks", Vector3.zero).AddComponent<ParticleSystem>();
+            touch.emitAmount = 3;
+            touch.onClick = new UnityEvent();
+            if (sceneName == LevelScene(9, 8)) BuildEnding();
+        }
+
+        /// <summary>The game's ending in its last level: the "Music Loop" and the grid pieces that collapse.</summary>
+        private static void BuildEnding()
+        {
+            AudioSource loop = Child(null, "Music Loop", Vector3.zero).AddComponent<AudioSource>();
+            loop.volume = 0f;
+            var grid = Child(null, "Grid", Vector3.zero);
+            EndingController ending = Child(null, "Ending", Vector3.zero).AddComponent<EndingController>();
+            ending.topBlocks = new[] { Child(grid, "Top1", new Vector3(0f, 3f, 0f)).transform, Child(grid, "Top2", new Vector3(1f, 3f, 0f)).transform };
+            ending.bottomBlocks = new[] { Child(grid, "Bottom1", new Vector3(0f, -3f, 0f)).transform };
+            (ending.particlePrefab = Child(null, "Dust", Vector3.zero)).SetActive(false);
+            ending.audioPlayer = ending.gameObject.AddComponent<AudioPlayer>().Set("setting", effectSetting);
+            ending.impactCollection = Footsteps;
         }
 
         private static ComponentSnapshot.SnapshotState Snapshot(Component component)

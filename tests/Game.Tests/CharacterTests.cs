@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
 using UnityStandardAssets._2D;
@@ -374,6 +375,56 @@ namespace Game.Tests
             Assert.False(vines.vineAnimators[1].GetBool("Start"));
             StandIn.Step(4);
             Assert.True(vines.vineAnimators[1].GetBool("Start"));
+        }
+
+        [Fact]
+        public void ABeachBallKickedHighEnoughEarnsGoodAirOnce()
+        {
+            Load("C1Level1");
+            var ball = Object.FindObjectOfType<BeachBall>();
+            ball.transform.localPosition = new Vector3(2f, 19.9f, 0f);
+            StandIn.Step();
+            Assert.Empty(Reports());
+            ball.transform.localPosition = new Vector3(2f, 20f, 0f);
+            StandIn.Step(3);
+            Assert.Equal(new[] { "ACH_GOOD_AIR" }, Reports());
+            Assert.False(ball.enabled);
+        }
+
+        [Fact]
+        public void TappingTheBackgroundEmitsSparksWhereItWasTapped()
+        {
+            Load("C1Level1");
+            var touch = Object.FindObjectOfType<ParticleTouch>();
+            int clicks = 0;
+            touch.onClick.AddListener(() => clicks++);
+            var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { worldPosition = new Vector3(3f, 4f, 0f) } };
+            ExecuteEvents.Execute(touch.gameObject, data, ExecuteEvents.pointerClickHandler);
+            var particles = new ParticleSystem.Particle[10];
+            int count = touch._particleSystem.GetParticles(particles);
+            Assert.Equal((1, 3), (clicks, count));
+            Assert.All(particles.Take(count), p => Assert.Equal(new Vector3(3f, 4f, 5f), p.position));
+        }
+
+        [Fact]
+        public void TheEndingCollapsesTheGridAndRaisesTheWaves()
+        {
+            Load(GameScenes.LevelScene(9, 8));
+            var ending = Object.FindObjectOfType<EndingController>();
+            AudioSource waves = GameObject.Find("Music Loop").GetComponent<AudioSource>();
+            ending.StartEnding();
+            StandIn.Step(70);
+            Assert.True(AudioManager.Instance.IsPlaying(GameScenes.Footsteps.GetInstanceID()));
+            StandIn.Step(50);
+            Assert.Equal(-1.1f, ending.topBlocks[0].localPosition.y, 3);
+            Assert.Equal(-1.1f, ending.topBlocks[1].localPosition.y, 3);
+            Assert.Equal(1.1f, ending.bottomBlocks[0].localPosition.y, 3);
+            Assert.Equal(3, Object.FindObjectsOfType<Transform>(true).Count(t => t.name == "Dust(Clone)"));
+            StandIn.Step(60 * 4);
+            Assert.Equal(0.6f, waves.volume, 3);
+            ending.FadeOutWaveVolume();
+            StandIn.Step(70);
+            Assert.Equal(0f, waves.volume, 3);
         }
 
         [Fact]
