@@ -33,12 +33,13 @@ namespace Host
             SceneControls = CreateSceneControls();
             LevelLoader = CreateLevelLoader();
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
+            CreateMenuAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
             {
                 string name = MenuScenes[i];
-                SceneManager.AddToBuild(name, () => BuildPlain(name));
+                SceneManager.AddToBuild(name, MenuBuilder(name));
             }
             SceneManager.AddToBuild("PrologueLevel", () => BuildLevel("PrologueLevel"));
             for (int chapter = 1; chapter <= 9; chapter++)
@@ -140,6 +141,7 @@ namespace Host
             lifecycle.onInitialize = new UnityEngine.Events.UnityEvent();
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
+            BuildInGameMenu();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>
