@@ -229,11 +229,16 @@ namespace Host
             canvas.AddComponent<UIFlip>();
             GameObject buttons = Child("Buttons", canvas);
             GameObject play = Child("Play", buttons);
-            play.AddComponent<LevelUIAnimation>();
+            Slide(play);
             HubNextLevel entry = play.AddComponent<HubNextLevel>();
             Clicks(play, (entry, "EnterHubFromMenu", null), (LevelLoader, "LoadLevel", "Hub"));
-            Child("Options", buttons).AddComponent<LevelUIAnimation>();
+            Slide(Child("Options", buttons));
             BuildSettings(canvas);
+        }
+
+        private static void Slide(GameObject button)
+        {
+            button.AddComponent<LevelUIAnimation>().Set("onEnterTweenComplete", new UnityEngine.Events.UnityEvent()).Set("onExitTweenComplete", new UnityEngine.Events.UnityEvent());
         }
 
         /// <summary>The credits: pages shown over the theme scenes in turn, to music; the last page bare; then the hub.</summary>

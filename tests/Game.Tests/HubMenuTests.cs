@@ -74,5 +74,247 @@ namespace Game.Tests
             Load("MainMenu");
             Assert.Equal(2, PlayerPrefs.GetInt(HubController.CHAPTER_PREF_KEY));
         }
+
+        [Fact]
+        public void StonesShowTheirLockStateAndAPaidOneLoadsItsLevel()
+        {
+            OpenHub(20);
+            StandIn.Step(240);
+            Assert.True(Stone(2, 4).GetComponent<Button>().interactable);
+            Assert.False(Stone(2, 4).levelLock.activeSelf);
+            Assert.True(Stone(2, 5).levelLockAnimator.GetBool("Unlock"));
+            Assert.True(Stone(2, 5).currentGlow.GetBool("Glow"));
+            Assert.True(Stone(2, 5).GetComponent<Button>().interactable);
+            Assert.False(Stone(2, 6).GetComponent<Button>().interactable);
+            Assert.True(Stone(2, 6).levelLock.activeSelf);
+            Assert.True(Anim(Stone(2, 1)).GetBool("Showing"));
+            Assert.False(Anim(Stone(1, 1)).GetBool("Showing"));
+
+            Click(Stone(2, 3).gameObject);
+            Assert.True(Anim(Stone(2, 3)).GetBool("Selected"));
+            Assert.Equal(19, ButtonLoader.LastLevelPlayed);
+            Assert.True(StandIn.StepUntil(() => Active == "C2Level3", 120));
+        }
+
+        [Fact]
+        public void AnUnpaidStoneOpensTheStoreInsteadOfItsLevel()
+        {
+            OpenHub(40);
+            Click(Stone(3, 1).gameObject);
+            StandIn.Step(120);
+            Assert.Equal("Hub", Active);
+            Assert.True(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromHub"));
+            Assert.False(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromEnd"));
+            Assert.NotNull(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            Assert.False(Stone(3, 1).SelectButton());
+        }
+
+        [Fact]
+        public void FinishingAChapterCelebratesOnItsStonePansOnAndOffersTheStore()
+        {
+            LevelUnlocker.SetUnlockedLevel(23);
+            OpenHub(23);
+            StandIn.Step(180);
+            Click(Stone(2, 8).gameObject);
+            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
+            GameScenes.FinishLevel.InvokeGlobal();
+            StandIn.Step();
+            Assert.Equal("MainMenu", Active);
+            Load("Hub");
+            Assert.Equal(1, Hub.CurrentChapter);
+            Assert.False(Wheel(3).enabled);
+            Assert.False(Wheel(3).chapterEffectParent.activeSelf);
+            Assert.True(GameObject.Find("Canvas/ZeeSplit").activeSelf);
+            StandIn.Step(240);
+            Assert.Equal(2, Hub.CurrentChapter);
+            StandIn.Step(120);
+            Assert.True(Wheel(3).portalAnimator.GetBool("Open"));
+            Assert.True(Wheel(3).chapterEffectParent.activeSelf);
+            Assert.Null(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            StandIn.Step(240);
+            Assert.True(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromEnd"));
+            Assert.NotNull(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            Assert.Equal(0, PlayerPrefs.GetInt("AppRatedEnd3"));
+        }
+
+        [Fact]
+        public void FirstVisitKeepsChapterOneShutUntilTheRevealEnds()
+        {
+            OpenHub(8, false);
+            GameObject reveal = GameObject.Find("Canvas/HubReveal");
+            Assert.True(reveal.activeSelf);
+            Assert.False(Wheel(1).portalAnimator.GetBool("Open"));
+            Assert.False(Anim(Stone(1, 1)).GetBool("Showing"));
+            Click(GameObject.Find("Canvas/HubReveal/Done"));
+            Assert.False(reveal.activeSelf);
+            Assert.False(FirstTimeInHubController.IsFirstTimeInHub());
+            Assert.Equal(0, Save.GetInt("FirstTimeInHub", 1));
+            Load("Hub");
+            StandIn.Step(120);
+            Assert.True(Wheel(1).portalAnimator.GetBool("Open"));
+            Assert.True(Anim(Stone(1, 1)).GetBool("Showing"));
+            FirstTimeInHubController.DeleteFirstTimeInHub(true);
+            Assert.True(FirstTimeInHubController.IsFirstTimeInHub());
+        }
+
+        [Fact]
+        public void ControllerContinuesHighlightsAndChangesChapters()
+        {
+            OpenHub(20);
+            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
+            next.HighlightLevelButton(11);
+            Assert.True(Stone(1, 4).highlight.activeSelf);
+            Assert.True(Stone(2, 4).highlight.activeSelf);
+            Assert.False(Stone(2, 5).highlight.activeSelf);
+            Assert.Same(Stone(2, 4).gameObject, EventSystem.current.currentSelectedGameObject);
+            next.HighlightNextLevelButton();
+            Assert.True(Stone(2, 5).highlight.activeSelf);
+            Stone(2, 1).OnLeftStick(new Vector2(1f, 1f));
+            Stone(2, 2).OnLeftStick(new Vector2(1f, 1f));
+            Assert.False(Stone(2, 1).highlight.activeSelf);
+            Assert.True(Stone(2, 2).highlight.activeSelf);
+
+            next.NextChapter();
+            Assert.Equal(2, Hub.CurrentChapter);
+            StandIn.Step(60);
+            next.PreviousChapter();
+            StandIn.Step(60);
+            next.PreviousChapter();
+            StandIn.Step(60);
+            next.PreviousChapter();
+            Assert.Equal(0, Hub.CurrentChapter);
+            StandIn.Step(60);
+            next.NextChapter();
+            StandIn.Step(60);
+            Assert.Equal("C2", GameObject.Find("Canvas/Chapter").GetComponent<Text>().text);
+
+            Assert.True(next.GoToNextLevel());
+            Assert.Equal(21, ButtonLoader.LastLevelPlayed);
+            Assert.True(StandIn.StepUntil(() => Active == "C2Level5", 120));
+        }
+
+        [Fact]
+        public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
+        {
+            OpenHub(30);
+            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
+            next.PreviousChapter();
+            StandIn.Step(40);
+            next.NextChapter();
+            StandIn.Step(240);
+            Assert.All(Wheel(2).wheelButtons, b => Assert.False(Anim(b).GetBool("Showing")));
+            Assert.All(Wheel(3).wheelButtons, b => Assert.True(Anim(b).GetBool("Showing")));
+            Assert.False(Wheel(2).hubPortalController.portalVineAnimators[0].gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ChapterEndContinuesOnlyIntoAPaidChapter()
+        {
+            LevelUnlocker.SetUnlockedLevel(23);
+            OpenHub(23);
+            StandIn.Step(180);
+            Click(Stone(2, 8).gameObject);
+            StandIn.StepUntil(() => Active == "C2Level8", 120);
+            GameScenes.FinishLevel.InvokeGlobal();
+            StandIn.Step();
+            Load("Hub");
+            StandIn.Step(2);
+            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
+            Assert.False(next.GoToNextLevel());
+            Assert.Equal(1, Hub.CurrentChapter);
+        }
+
+        [Fact]
+        public void SettingsResetTheGameShowTheCreditsAndQuit()
+        {
+            LevelUnlocker.SetUnlockedLevel(30);
+            Save.SetInt("FirstTimeInHub", 0);
+            PlayerPrefs.SetInt("ChapterScreen", 3);
+            PlayerPrefs.SetInt("PrefferedOrientation", 1);
+            Load("MainMenu");
+            StandIn.Step();
+            Click(GameObject.Find("Canvas/Settings/Reset"));
+            SettingsUIController settings = Object.FindObjectOfType<SettingsUIController>();
+            Assert.True(settings.IsResetConfirmPromptVisible());
+            Click(GameObject.Find("Canvas/Settings/ResetConfirm/Confirm"));
+            Assert.False(settings.IsResetConfirmPromptVisible());
+            Assert.Equal(0, LevelUnlocker.GetUnlockedLevel());
+            Assert.Equal(-1, Save.GetInt("UnlockedLevel", -1));
+            Assert.True(FirstTimeInHubController.IsFirstTimeInHub());
+            Assert.False(PlayerPrefs.HasKey("ChapterScreen") || PlayerPrefs.HasKey("PrefferedOrientation"));
+            GameScenes.Mixer.GetFloat("MusicVolume", out float music);
+            GameScenes.Mixer.GetFloat("MasterVolume", out float master);
+            Assert.Equal(-80f, music);
+            Assert.Equal(0f, master);
+
+            Click(GameObject.Find("Canvas/Settings/Credits"));
+            StandIn.Step();
+            Assert.Equal("Credits", Active);
+            Load("MainMenu");
+            Click(GameObject.Find("Canvas/Settings/Quit"));
+            Assert.True(Application.QuitRequested);
+        }
+
+        [Fact]
+        public void MenuButtonsSlideInMirroredAndPlayEntersTheHubFromTheMenu()
+        {
+            PlayerPrefs.SetInt("UIOption", 1);
+            LevelUnlocker.SetUnlockedLevel(20);
+            Save.SetInt("FirstTimeInHub", 0);
+            Load("MainMenu");
+            Assert.Equal(-1f, GameObject.Find("Canvas").transform.localScale.x);
+            GameObject play = GameObject.Find("Canvas/Buttons/Play");
+            int entered = 0;
+            ((UnityEngine.Events.UnityEvent)play.GetComponent<LevelUIAnimation>().Get("onEnterTweenComplete")).AddListener(() => entered++);
+            StandIn.Step(2);
+            Assert.NotEqual(0f, play.transform.localPosition.x);
+            StandIn.Step(60);
+            Assert.Equal(0f, play.transform.localPosition.x, 3);
+            Assert.Equal(1, entered);
+
+            Click(play);
+            Assert.True(HubNextLevel.enterHubFromMenu);
+            Assert.True(StandIn.StepUntil(() => Active == "Hub", 120));
+            StandIn.Step(2);
+            Assert.False(HubNextLevel.enterHubFromMenu);
+            Assert.True(Wheel(2).portalAnimator.GetBool("Open"));
+        }
+
+        [Fact]
+        public void InGameMenuMutesWhileOpenAndLeadsBackToTheHub()
+        {
+            LevelUnlocker.SetUnlockedLevel(20);
+            Load("C2Level5");
+            GameObject menu = GameObject.Find("InGameMenu");
+            Click(GameObject.Find("InGameMenu/MenuButton"));
+            GameScenes.Mixer.GetFloat("MasterVolume", out float volume);
+            Assert.Equal(-80f, volume);
+            Assert.True(menu.GetComponent<Animator>().GetBool("Enter"));
+            Assert.True(GameObject.Find("InGameMenu/ResumeText").activeSelf);
+            Click(GameObject.Find("InGameMenu/Resume"));
+            GameScenes.Mixer.GetFloat("MasterVolume", out volume);
+            Assert.Equal(0f, volume);
+            Assert.False(menu.transform.Find("ResumeText").gameObject.activeSelf);
+
+            Click(GameObject.Find("InGameMenu/Hub"));
+            Assert.True(HubNextLevel.enterHubFromMenu);
+            Assert.True(StandIn.StepUntil(() => Active == "Hub", 120));
+        }
+
+        [Fact]
+        public void CreditsShowEachPageOverItsThemeThenReturnToTheHub()
+        {
+            LevelUnlocker.SetUnlockedLevel(20);
+            Load("Credits");
+            StandIn.Step(2);
+            Assert.Equal("v" + Application.version, GameObject.Find("Canvas/Version").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(GameObject.Find("Canvas/Page1").activeSelf);
+            Assert.True(SceneManager.GetSceneByName("C1Level1").isLoaded);
+            Transform camera = GameObject.Find("Main Camera").transform;
+            Assert.True(StandIn.StepUntil(() => GameObject.Find("Canvas/Page7") != null, 3000));
+            Assert.Equal(180f, camera.localEulerAngles.z, 1);
+            Assert.False(SceneManager.GetSceneByName("C1Level1").isLoaded);
+            Assert.True(StandIn.StepUntil(() => Active == "Hub", 3000));
+        }
     }
 }
