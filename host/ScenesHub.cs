@@ -25,6 +25,7 @@ namespace Host
         public static CustomInput HubInput { get; private set; }
         public static AnalyticsManager FullGameUnlock { get; private set; }
         private static CustomAnalytics unlockFromHub, unlockFromEnd;
+        public static GlobalEvent Rotate { get; private set; }
         private static GlobalEvent changeChapter, blockButtons, unblockButtons;
         private static AudioClip blankClip;
         private static AudioCollection dissolve;
@@ -44,6 +45,7 @@ namespace Host
             unlockFromHub = Asset<CustomAnalytics>("FullGameUnlockFromHub").Set("analyticsManagers", new[] { FullGameUnlock });
             unlockFromEnd = Asset<CustomAnalytics>("FullGameUnlockFromEnd").Set("analyticsManagers", new[] { FullGameUnlock });
             changeChapter = Asset<GlobalEvent>("ChangeChapter");
+            Rotate = Asset<GlobalEvent>("Rotate");
             blockButtons = Asset<GlobalEvent>("BlockButtons");
             unblockButtons = Asset<GlobalEvent>("UnblockButtons");
             effects = Asset<AudioSetting>("Effects");
@@ -233,7 +235,28 @@ namespace Host
             HubNextLevel entry = play.AddComponent<HubNextLevel>();
             Clicks(play, (entry, "EnterHubFromMenu", null), (LevelLoader, "LoadLevel", "Hub"));
             Slide(Child("Options", buttons));
-            BuildSettings(canvas);
+            DeviceOrientationUIFlip flip = buttons.AddComponent<DeviceOrientationUIFlip>();
+            flip.flipWithDevice = true;
+            canvas.AddComponent<DeviceOrientationDetection>().Set("onDeviceOrientationChanged", new UnityEngine.Events.UnityEvent());
+            ((UnityEngine.Events.UnityEvent)canvas.GetComponent<DeviceOrientationDetection>().Get("onDeviceOrientationChanged")).AddPersistentListener(flip, "Reset");
+            GameObject settings = BuildSettings(canvas).gameObject;
+            GameObject orientation = Child("Orientation", settings);
+            orientation.AddComponent<Toggle>();
+            orientation.AddComponent<DeviceOrientationUIFlip>().flipWithCamera = false;
+            Clicks(orientation, (Rotate, "InvokeGlobal", null));
+
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            CameraRotation rotation = camera.AddComponent<CameraRotation>();
+            rotation.rotateEvent = new EventHandlerBasic { eventKey = Rotate };
+            rotation.shouldSave = true;
+
+            new GameObject("ScreenShotManager").AddComponent<Zenrovan.Utility.ScreenShotManager>();
+            GameObject photo = Child("Photo", canvas);
+            Zenrovan.Utility.ScreenShotCapture capture = photo.AddComponent<Zenrovan.Utility.ScreenShotCapture>()
+                .Set("imageToApply", Child("Preview", photo).AddComponent<Image>()).Set("onPictureTaken", new UnityEngine.Events.UnityEvent());
+            Clicks(photo, (capture, "TakePicture", "Capture"));
         }
 
         private static void Slide(GameObject button)

@@ -16,6 +16,8 @@ namespace Game.Tests
         {
             FirstTimeInHubController.DeleteFirstTimeInHub(false);
             HubNextLevel.enterHubFromMenu = false;
+            DeviceOrientationDetection.CurrentDeviceOrientation = DeviceOrientation.LandscapeLeft;
+            typeof(Zenrovan.Utility.ScreenShotManager).GetField("_workingFolderURL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             typeof(ButtonLoader).GetField("lastLevelPlayed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
         }
 
@@ -315,6 +317,69 @@ namespace Game.Tests
             Assert.Equal(180f, camera.localEulerAngles.z, 1);
             Assert.False(SceneManager.GetSceneByName("C1Level1").isLoaded);
             Assert.True(StandIn.StepUntil(() => Active == "Hub", 3000));
+        }
+
+        [Fact]
+        public void MenuCameraStartsFlippedAsSavedAndTheToggleFlipsAndSavesIt()
+        {
+            PlayerPrefs.SetInt("PrefferedOrientation", 1);
+            Load("MainMenu");
+            Transform camera = GameObject.Find("Main Camera").transform;
+            Assert.Equal(180f, camera.localEulerAngles.z, 1);
+            Assert.True(GameObject.Find("Canvas/Settings/Orientation").GetComponent<Toggle>().isOn);
+            Click(GameObject.Find("Canvas/Settings/Orientation"));
+            Assert.Equal(0f, camera.localEulerAngles.z, 1);
+            Assert.Equal(0, PlayerPrefs.GetInt("PrefferedOrientation"));
+        }
+
+        [Fact]
+        public void TurningTheDeviceFlipsTheMenuButtons()
+        {
+            Load("MainMenu");
+            Transform buttons = GameObject.Find("Canvas/Buttons").transform;
+            Input.SetDeviceOrientation(DeviceOrientation.LandscapeRight);
+            StandIn.Step();
+            Assert.Equal(DeviceOrientation.LandscapeRight, DeviceOrientationDetection.CurrentDeviceOrientation);
+            Assert.Equal(180f, buttons.localEulerAngles.z, 1);
+            Input.SetDeviceOrientation(DeviceOrientation.FaceUp);
+            StandIn.Step();
+            Assert.Equal(DeviceOrientation.LandscapeRight, DeviceOrientationDetection.CurrentDeviceOrientation);
+            Input.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
+            StandIn.Step();
+            Assert.Equal(0f, buttons.localEulerAngles.z, 1);
+        }
+
+        [Fact]
+        public void PhotoButtonSavesATimestampedCaptureShowsItAndReportsOnce()
+        {
+            Load("MainMenu");
+            GameObject photo = GameObject.Find("Canvas/Photo");
+            int taken = 0;
+            ((UnityEngine.Events.UnityEvent)photo.GetComponent<Zenrovan.Utility.ScreenShotCapture>().Get("onPictureTaken")).AddListener(() => taken++);
+            Click(photo);
+            StandIn.Step(2);
+            string file = System.IO.Directory.GetFiles(DataPath, "Capture*.png").Single();
+            string stamp = System.IO.Path.GetFileNameWithoutExtension(file).Substring("Capture".Length);
+            Assert.Equal(System.DateTime.Now.ToString("MMyyyy"), stamp.Substring(8));
+            Assert.Equal(System.DateTime.Now.ToString("HH"), stamp.Substring(4, 2));
+            Assert.NotNull(GameObject.Find("Canvas/Photo/Preview").GetComponent<Image>().sprite);
+            Zenrovan.Utility.ScreenShotManager.Instance.TakeScreenShot();
+            StandIn.Step(2);
+            Assert.Equal(1, taken);
+        }
+
+        [Fact]
+        public void CaptureFallsBackToTheDataFolderWhenTheStoredOneIsGoneAndShowsHiddenObjects()
+        {
+            PlayerPrefs.SetString("ScreenShotWorkingFolder", System.IO.Path.Combine(DataPath, "gone"));
+            Load("MainMenu");
+            GameObject preview = GameObject.Find("Canvas/Photo/Preview");
+            Zenrovan.Utility.ScreenShotManager.Instance.AddHiddenObject(preview);
+            Zenrovan.Utility.ScreenShotManager.Instance.TakeScreenShot("Shot", null, new Rect(0, 0, 64, 32));
+            Assert.False(preview.activeSelf);
+            StandIn.Step(2);
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "Shot.png")));
+            Assert.True(preview.activeSelf);
         }
     }
 }
