@@ -105,8 +105,6 @@ namespace Game.Tests
             Click(Stone(3, 1).gameObject);
             StandIn.Step(120);
             Assert.Equal("Hub", Active);
-            Assert.True(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromHub"));
-            Assert.False(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromEnd"));
             Assert.NotNull(GameObject.Find("Canvas/Store/ChapterUnlock"));
             Assert.False(Stone(3, 1).SelectButton());
         }

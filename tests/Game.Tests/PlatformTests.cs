@@ -1,0 +1,113 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.EventSystems;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Zenrovan;
+using Zenrovan.AnalyticData;
+
+namespace Game.Tests
+{
+    /// <summary>Analytics, and the signed-out social platform the game reports to (07).</summary>
+    public class PlatformTests : EngineTest
+    {
+        public PlatformTests()
+        {
+            Analytics.SentEvents.Clear();
+            FirstTimeInHubController.DeleteFirstTimeInHub(false);
+        }
+
+        [Fact]
+        public void UnpaidStoneRecordsWhereTheStoreOpenedAndSendsItWithTheScene()
+        {
+            LevelUnlocker.SetUnlockedLevel(40);
+            Singleton<GameSaveManager>.Instance.SetInt("FirstTimeInHub", 0);
+            Load("Hub");
+            StandIn.Step(60);
+            GameObject stone = GameObject.Find("Wheel3").GetComponent<ChapterWheelController>().wheelButtons[0].gameObject;
+            ExecuteEvents.Execute(stone, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            GameScenes.FullGameUnlock.Send();
+            var sent = Analytics.SentEvents.Single();
+            Assert.Equal("FullGameUnlock", sent.Key);
+            Assert.Equal(true, sent.Value["FullGameUnlockFromHub"]);
+            Assert.Equal(false, sent.Value["FullGameUnlockFromEnd"]);
+            Assert.Equal("Hub", sent.Value["Scene Name"]);
+            Assert.False(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromHub"));
+            GameScenes.FullGameUnlock.Send();
+            Assert.Single(Analytics.SentEvents);
+        }
+
+        private static (AnalyticsManager manager, CustomAnalytics metric) Metric(string name, string sendOn = null, bool clear = false, bool focus = false)
+        {
+            // Awake again, as the asset wakes when loaded with these values.
+            AnalyticsManager manager = ScriptableObject.CreateInstance<AnalyticsManager>().Set("sendAnalytic", sendOn).Set("clearOnSceneStart", clear).Set("sendOnFocusLost", focus);
+            typeof(AnalyticsManager).GetMethod("Awake", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(manager, null);
+            manager.name = "Session";
+            CustomAnalytics metric = ScriptableObject.CreateInstance<CustomAnalytics>().Set("analyticsManagers", new[] { manager });
+            metric.name = name;
+            return (manager, metric);
+        }
+
+        [Fact]
+        public void MetricsAddUpAppendAndTime()
+        {
+            var (manager, deaths) = Metric("Deaths");
+            deaths.Increment(2);
+            deaths.Increment(3);
+            Assert.Equal(5, manager.GetData<int>("Deaths"));
+            var (texts, moves) = Metric("Moves");
+            moves.Set("a");
+            moves.Append("b");
+            Assert.Equal("ab", texts.GetData<string>("Moves"));
+            var (timed, time) = Metric("Time");
+            time.StartTimer();
+            StandIn.Step(30);
+            time.EndTimer();
+            Assert.InRange(timed.GetData<float>("Time"), 0.49f, 0.51f);
+            Assert.Empty(Analytics.SentEvents);
+        }
+
+        [Fact]
+        public void WritingTheSendKeySendsAtOnceWithoutASceneName()
+        {
+            var (manager, deaths) = Metric("Deaths", "Deaths");
+            deaths.Set(1);
+            var sent = Analytics.SentEvents.Single();
+            Assert.Equal("Session", sent.Key);
+            Assert.Equal(new[] { "Deaths" }, sent.Value.Keys.ToArray());
+            Assert.Equal(0, manager.GetData<int>("Deaths"));
+        }
+
+        [Fact]
+        public void SceneStartClearsAndLostFocusSendsUntilTheAssetIsDestroyed()
+        {
+            var (cleared, a) = Metric("A", clear: true);
+            var (sender, b) = Metric("B", focus: true);
+            a.Set(1);
+            b.Set(2);
+            Load("Start");
+            Assert.Equal(0, cleared.GetData<int>("A"));
+            StandIn.SendApplicationFocus(false);
+            Assert.Equal(2, Analytics.SentEvents.Single().Value["B"]);
+            b.Set(3);
+            Object.DestroyImmediate(sender);
+            StandIn.SendApplicationFocus(false);
+            Assert.Single(Analytics.SentEvents);
+        }
+
+        [Fact]
+        public void AchievementsReachTheSignedOutPlatformWhichRefusesSignIn()
+        {
+            bool? signedIn = null;
+            Social.Active.Authenticate(Social.localUser, ok => signedIn = ok);
+            Assert.False(signedIn);
+            Assert.False(Social.localUser.authenticated);
+            LevelUnlocker.SetUnlockedLevel(7);
+            Load("PrologueLevel");
+            GameScenes.FinishLevel.InvokeGlobal();
+            Assert.Equal("ACH_COMPLETE_PROLOGUE", ((SignedOutPlatform)Social.Active).Reports.Single().Key);
+        }
+    }
+}
