@@ -34,12 +34,13 @@ namespace Host
             LevelLoader = CreateLevelLoader();
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
             CreateCharacterAssets();
+            CreateMenuAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
             {
                 string name = MenuScenes[i];
-                SceneManager.AddToBuild(name, () => BuildPlain(name));
+                SceneManager.AddToBuild(name, MenuBuilder(name));
             }
             SceneManager.AddToBuild("PrologueLevel", () => BuildLevel("PrologueLevel"));
             for (int chapter = 1; chapter <= 9; chapter++)
@@ -144,6 +145,7 @@ namespace Host
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
             BuildCharacterLevel(sceneName);
+            BuildInGameMenu();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>
