@@ -33,6 +33,7 @@ namespace Host
             SceneControls = CreateSceneControls();
             LevelLoader = CreateLevelLoader();
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
+            CreateBlockAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -129,6 +130,7 @@ namespace Host
         private static void BuildLevel(string sceneName)
         {
             BuildPlain(sceneName);
+            BuildBlocks();
             var level = new GameObject("Level");
             LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
             ChapterControl chapter = level.AddComponent<ChapterControl>();

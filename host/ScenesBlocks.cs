@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Zenrovan;
+using Zenrovan.AnalyticData;
+using Zenrovan.Animations;
+using Zenrovan.Audio;
+using Zenrovan.Collections.InventorySystem;
+using Zenrovan.Control;
+using Zenrovan.Events;
+using Zenrovan.Recording;
+using Zenrovan.UserInput;
+
+namespace Host
+{
+    /// <summary>
+    /// The block puzzle of a level: the column of tins the block inventory fills, the block prefabs the
+    /// tins spawn, the grid cells the blocks snap to, the hints card the tins hide, and the camera and event system they work through.
+    /// </summary>
+    public static partial class GameScenes
+    {
+        /// <summary>The level's blocks, by prefab connection, and how many of each the tins hold.</summary>
+        private static readonly string[] BlockNames = { "Square", "Bar" };
+        private static readonly int[] BlockCounts = { 2, 1 };
+
+        public static TutorialData Tutorials { get; private set; }
+        public static GlobalEvent DeselectAll { get; private set; }
+        public static GlobalEvent TutorialStepChange { get; private set; }
+        public static CrossPlatformUserInput UserInput { get; private set; }
+        /// <summary>The layer of the grid cells the blocks snap to.</summary>
+        public const int GridLayer = 8;
+
+        private static void CreateBlockAssets()
+        {
+            DeselectAll = Asset<GlobalEvent>("DeselectAll");
+            TutorialStepChange = Asset<GlobalEvent>("TutorialStepChange");
+            UserInput = Asset<CrossPlatformUserInput>("UserInput");
+            var steps = new TutorialData.TutorialStep[27];
+            for (int i = 0; i < steps.Length; i++) steps[i] = new TutorialData.TutorialStep();
+            Tutorials = Asset<TutorialData>("TutorialData").Set("tutorialSteps", steps).Set("onTutorialStepChange", TutorialStepChange);
+        }
+
+        /// <summary>The block puzzle's objects of a level; the level's blocks go into the inventory as the column starts.</summary>
+        private static void BuildBlocks()
+        {
+            Inventory inventory = Asset<Inventory>("Blocks");
+            var fill = new UnityEngine.Events.UnityEvent();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Camera cam = camera.AddComponent<Camera>();
+            cam.orthographic = true;
+            cam.orthographicSize = 10f;
+            for (int x = -9; x <= 9; x += 2)
+            {
+                for (int y = 0; y < 4; y++)
+                {
+                    var cell = new GameObject("Cell", typeof(BoxCollider)) { layer = GridLayer };
+                    cell.transform.position = new Vector3(x, 1.13f + 2f * y, 0f);
+                    cell.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.1f);
+                    cell.GetComponent<BoxCollider>().isTrigger = true;
+                }
+            }
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var canvas = new GameObject("Canvas", typeof(RectTransform));
+            canvas.AddComponent<Canvas>();
+            var column = new GameObject("BlockColumn", typeof(RectTransform));
+            column.transform.SetParent(canvas.transform, false);
+            var placeholders = new List<GameObject>();
+            for (int i = 0; i < BlockNames.Length; i++)
+            {
+                var placeholder = new GameObject("Placeholder" + i, typeof(RectTransform));
+                placeholder.transform.SetParent(column.transform, false);
+                placeholder.transform.position = new Vector3(1800f, 900f - 200f * i, 0f);
+                placeholders.Add(placeholder);
+                PrefabConnection connection = Asset<PrefabConnection>(BlockNames[i]);
+                connection.Prefab = BuildBlockPrefab(BlockNames[i], prefabs.transform, inventory, connection);
+                for (int n = 0; n < BlockCounts[i]; n++) fill.AddPersistentListener(inventory, "AddItem", connection);
+            }
+            column.AddComponent<SamsaraInventoryDisplayBuilder>().Set("inventory", inventory).Set("displayPrefab", BuildTin(prefabs.transform)).Set("placeholders", placeholders);
+            var hints = new GameObject("Hints");
+            hints.AddComponent<Animator>();
+            var hintButton = new GameObject("HintButton", typeof(RectTransform)).AddComponent<Button>();
+            hints.AddComponent<HintsManager>().Set("tutorialData", Tutorials).Set("deselectAllEvent", DeselectAll).Set("hintButtons", new[] { hintButton })
+                .Set("playerUICanvas", canvas.GetComponent<Canvas>()).blockButtonPlaceholders = placeholders.ToArray();
+            column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START).onInitialize = fill;
+        }
+
+        /// <summary>A tin: a UI button whose accessor hands its key's prefab to the spawner and tells it when the key empties.</summary>
+        private static GameObject BuildTin(Transform prefabs)
+        {
+            var tin = new GameObject("BlockTin", typeof(RectTransform));
+            tin.transform.SetParent(prefabs, false);
+            var display = new GameObject("Display", typeof(RectTransform));
+            display.transform.SetParent(tin.transform, false);
+            BlockButtonController button = tin.AddComponent<BlockButtonController>();
+            InventoryAccessor accessor = tin.AddComponent<InventoryAccessor>();
+            accessor.onInventoryUpdated = new UnityEngine.Events.UnityEvent();
+            accessor.onInventoryPopulated = new UnityEngine.Events.UnityEvent();
+            accessor.onInventoryPopulated.AddPersistentListener(button, "OnInventoryPopulated");
+            accessor.onInventoryEmptied = new UnityEngine.Events.UnityEvent();
+            accessor.onInventoryEmptied.AddPersistentListener(button, "OnInventoryEmptied");
+            button.Set("deselectAllEvent", DeselectAll).Set("inventoryAccessor", accessor).Set("spawner", tin.AddComponent<Spawner>())
+                .Set("buttonAnimator", tin.AddComponent<Animator>()).Set("canvasGroup", tin.AddComponent<CanvasGroup>())
+                .Set("tutorialData", Tutorials).Set("buttonDisplayObject", display);
+            var step = new EventHandlerAdvanced { eventKey = TutorialStepChange, eventHandler = new UnityEngine.Events.UnityEvent(), parameterType = VariableType.INT };
+            step.eventHandler.AddPersistentListener(button, "OnTutorialStepChange");
+            tin.AddComponent<EventAgent>().Set("handlers", new[] { step });
+            return tin;
+        }
+
+        /// <summary>
+        /// A block: a body dragged by the pointer and snapped to the grid cells, put down after its release,
+        /// sent back to its tin when dropped off the grid, with its sprite, error marker and event trigger.
+        /// </summary>
+        private static GameObject BuildBlockPrefab(string name, Transform prefabs, Inventory inventory, PrefabConnection connection)
+        {
+            var block = new GameObject(name);
+            block.transform.SetParent(prefabs, false);
+            Rigidbody2D body = block.AddComponent<Rigidbody2D>();
+            block.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+            block.AddComponent<Animator>();
+            block.AddComponent<DotweenAnimator>();
+            GameObject sprite = Child(block, "Sprite"), error = Child(block, "Error"), control = Child(block, "UIControl");
+            sprite.AddComponent<BoxCollider2D>();
+            error.AddComponent<ParticleSystem>();
+            error.AddComponent<Animator>();
+            Child(block, "Events").AddComponent<EventTrigger>();
+            BlockController controller = block.AddComponent<BlockController>();
+            var dragable = block.AddComponent<DragableSnapping>().Set("inputObject", UserInput).Set("snappingLayermask", (LayerMask)(1 << GridLayer))
+                .Set("onSelect", Call(controller, "OnSelect")).Set("onRelease", Call(controller, "AutoDeselect"));
+            dragable.onSnap = Call(controller, "AutoDeselect");
+            RewindPosition rewind = block.AddComponent<RewindPosition>();
+            rewind.duration = 0.3f;
+            rewind.onStart = new UnityEngine.Events.UnityEvent();
+            rewind.onComplete = Call(controller, "TryDestroy");
+            var snapshot = new ComponentSnapshot.SnapshotState().Set("component", block.transform);
+            block.AddComponent<ComponentSnapshot>().Set("snapshotStates", new[] { snapshot, new ComponentSnapshot.SnapshotState().Set("component", body) });
+            AudioCollection sounds = Asset<AudioCollection>("BlockSounds").Set("setting", Asset<AudioSetting>("BlockAudio"))
+                .Set("audios", new[] { AudioClip.Create("Thud", 1, 1, 44100, false) });
+            controller.Set("inventory", inventory).Set("prefabConnection", connection).Set("dissolveAudio", sounds).Set("destroyeAudio", sounds)
+                .Set("missplacementAnalytics", Analytics("Missplacements")).Set("rotationsAnalytics", Analytics("Rotations"))
+                .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>()).Set("userInput", UserInput)
+                .Set("uiControlTransform", control.transform).Set("onSpawned", new UnityEngine.Events.UnityEvent())
+                .Set("onDestroy", new UnityEngine.Events.UnityEvent()).Set("onDeselect", new UnityEngine.Events.UnityEvent())
+                .Set("blockSelectedState", new BlockSelectedState().Set("circleUiControl", Child(control, "Circle")))
+                .Set("blockUnselectedState", new BlockUnselectedState()).Set("blockRewindingState", new BlockRewindingState()).Set("blockHintState", new BlockHintState());
+            return block;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        private static UnityEngine.Events.UnityEvent Call(Object target, string method)
+        {
+            var call = new UnityEngine.Events.UnityEvent();
+            call.AddPersistentListener(target, method);
+            return call;
+        }
+
+        private static CustomAnalytics Analytics(string name) { return Asset<CustomAnalytics>(name).Set("analyticsManagers", new AnalyticsManager[0]); }
+    }
+}
