@@ -9,6 +9,7 @@ using Zenrovan.Audio;
 using Zenrovan.Collections.InventorySystem;
 using Zenrovan.Control;
 using Zenrovan.Events;
+using Zenrovan.FauxPhysics.Triggers;
 using Zenrovan.Recording;
 using Zenrovan.UserInput;
 
@@ -113,7 +114,7 @@ namespace Host
 
         /// <summary>
         /// A block: a body dragged by the pointer and snapped to the grid cells, put down after its release,
-        /// sent back to its tin when dropped off the grid, with its sprite, error marker and event trigger.
+        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, overlap trigger, error marker and event trigger.
         /// </summary>
         private static GameObject BuildBlockPrefab(string name, Transform prefabs, Inventory inventory, PrefabConnection connection)
         {
@@ -125,6 +126,14 @@ namespace Host
             block.AddComponent<DotweenAnimator>();
             GameObject sprite = Child(block, "Sprite"), error = Child(block, "Error"), control = Child(block, "UIControl");
             sprite.AddComponent<BoxCollider2D>();
+            GameObject overlap = Child(block, "Overlap"), hint = Child(block, "Hint");
+            BoxCollider2D overlapBox = overlap.AddComponent<BoxCollider2D>();
+            overlapBox.size = new Vector2(1.8f, 1.8f);
+            overlapBox.isTrigger = true;
+            Trigger trigger = overlap.AddComponent<Trigger>().Set("is2D", true).Set("layerFilter", (LayerMask)~0);
+            trigger.monitorColliders = true;
+            trigger.intersectTriggers = false;
+            hint.SetActive(false);
             error.AddComponent<ParticleSystem>();
             error.AddComponent<Animator>();
             Child(block, "Events").AddComponent<EventTrigger>();
@@ -132,6 +141,10 @@ namespace Host
             var dragable = block.AddComponent<DragableSnapping>().Set("inputObject", UserInput).Set("snappingLayermask", (LayerMask)(1 << GridLayer))
                 .Set("onSelect", Call(controller, "OnSelect")).Set("onRelease", Call(controller, "AutoDeselect"));
             dragable.onSnap = Call(controller, "AutoDeselect");
+            MatchTarget match = block.AddComponent<MatchTarget>();
+            match.tutorialData = Tutorials;
+            match.onMatch = new UnityEngine.Events.UnityEvent(); match.onMismatch = new UnityEngine.Events.UnityEvent();
+            match.onMatchRotation = new UnityEngine.Events.UnityEvent(); match.onRotationMismatch = new UnityEngine.Events.UnityEvent();
             RewindPosition rewind = block.AddComponent<RewindPosition>();
             rewind.duration = 0.3f;
             rewind.onStart = new UnityEngine.Events.UnityEvent();
@@ -140,13 +153,13 @@ namespace Host
             block.AddComponent<ComponentSnapshot>().Set("snapshotStates", new[] { snapshot, new ComponentSnapshot.SnapshotState().Set("component", body) });
             AudioCollection sounds = Asset<AudioCollection>("BlockSounds").Set("setting", Asset<AudioSetting>("BlockAudio"))
                 .Set("audios", new[] { AudioClip.Create("Thud", 1, 1, 44100, false) });
-            controller.Set("inventory", inventory).Set("prefabConnection", connection).Set("dissolveAudio", sounds).Set("destroyeAudio", sounds)
+            controller.Set("updateInterval", 0.25f).Set("inventory", inventory).Set("prefabConnection", connection).Set("dissolveAudio", sounds).Set("destroyeAudio", sounds)
                 .Set("missplacementAnalytics", Analytics("Missplacements")).Set("rotationsAnalytics", Analytics("Rotations"))
                 .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>()).Set("userInput", UserInput)
-                .Set("uiControlTransform", control.transform).Set("onSpawned", new UnityEngine.Events.UnityEvent())
+                .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", new UnityEngine.Events.UnityEvent())
                 .Set("onDestroy", new UnityEngine.Events.UnityEvent()).Set("onDeselect", new UnityEngine.Events.UnityEvent())
                 .Set("blockSelectedState", new BlockSelectedState().Set("circleUiControl", Child(control, "Circle")))
-                .Set("blockUnselectedState", new BlockUnselectedState()).Set("blockRewindingState", new BlockRewindingState()).Set("blockHintState", new BlockHintState());
+                .Set("blockUnselectedState", new BlockUnselectedState()).Set("blockRewindingState", new BlockRewindingState()).Set("blockHintState", new BlockHintState().Set("hintSprite", hint));
             return block;
         }
 
@@ -162,6 +175,11 @@ namespace Host
             var call = new UnityEngine.Events.UnityEvent();
             call.AddPersistentListener(target, method);
             return call;
+        }
+
+        private static DotweenRotation Rotation(float degrees)
+        {
+            return Asset<DotweenRotation>("Rotate" + degrees).Set("degrees", degrees).Set("snapAngle", 90f).Set("axis", Vector3.forward).Set("duration", 0.15f);
         }
 
         private static CustomAnalytics Analytics(string name) { return Asset<CustomAnalytics>(name).Set("analyticsManagers", new AnalyticsManager[0]); }

@@ -81,6 +81,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABlockDroppedOntoAnotherGoesBackToItsTin()
+        {
+            BlockController first = Take(0, 5f, 5.13f);
+            DragAndRelease(5f, 5.13f, 3.5f);
+            BlockController second = Take(0, 3f, 3.13f);
+            DragAndRelease(5f, 5.13f, 3.5f);
+            Assert.True(second == null);
+            Assert.NotNull(first);
+            Assert.Equal(new Vector3(5f, 5.13f, 0f), first.transform.position);
+            Assert.Equal(1, Blocks().GetCount(Kind(0)));
+        }
+
+        [Fact]
         public void AFlungBlockGoesBackToItsTin()
         {
             BlockController block = Take(0, 3f, 3.13f);

@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Zenrovan;
+using Zenrovan.Collections;
+using Zenrovan.Collections.InventorySystem;
+using Zenrovan.Generation;
+using Zenrovan.Recording;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>The gamepad, hint, tutorial and tin rules of the block puzzle, and the spawner, entity and snapshot parts under it (03).</summary>
+    public class BlockRuleTests : EngineTest
+    {
+        public BlockRuleTests()
+        {
+            BlockButtonController.AllControllers.Clear();
+            BlockController.AllBlockControllers.Clear();
+            CursorController.UsingController = false;
+            Load(GameScenes.LevelScene(1, 2));
+            StandIn.Step();
+        }
+
+        private static BlockButtonController Tin(int i) { return BlockButtonController.AllControllers[i]; }
+
+        private static void Confirm(GameObject target)
+        {
+            var data = new BaseEventData(EventSystem.current);
+            ExecuteEvents.Execute<IConfirmButtonHandler>(target, data, (h, d) => h.OnConfirmButton(d));
+        }
+
+        private static void Move(GameObject target, MoveDirection direction)
+        {
+            ExecuteEvents.Execute(target, new AxisEventData(EventSystem.current) { moveDir = direction }, ExecuteEvents.moveHandler);
+        }
+
+        [Fact]
+        public void AGamepadTakesMovesTurnsAndPutsDownABlock()
+        {
+            CursorController.UsingController = true;
+            Confirm(Tin(0).gameObject);
+            BlockController block = BlockController.AllBlockControllers.Single();
+            Assert.Equal(new Vector3(9f, 7.13f, 0f), block.transform.position);
+            Move(block.gameObject, MoveDirection.Left);
+            Move(block.gameObject, MoveDirection.Down);
+            Assert.Equal(new Vector3(7f, 5.13f, 0f), block.transform.position);
+            int mismatches = 0;
+            block.matchTarget.onRotationMismatch.AddListener(() => mismatches++);
+            block.OnRotateBlock(null, 1f);
+            StandIn.Step(6);
+            block.OnRotateBlock(null, 1f);
+            StandIn.Step(30);
+            Assert.Equal(270f, block.transform.eulerAngles.z, 1);
+            Assert.Equal(1, mismatches);
+            Confirm(block.gameObject);
+            Assert.False(block.IsSelected);
+            Assert.NotNull(block);
+        }
+
+        [Fact]
+        public void AHintBlockStaysLockedAndGivesNothingBack()
+        {
+            Confirm(Tin(0).gameObject);
+            BlockController block = BlockController.AllBlockControllers.Single();
+            block.SetAsHint();
+            block.OnDeselect();
+            Assert.True(block.IsHint());
+            Assert.True(block.transform.Find("Hint").gameObject.activeSelf);
+            Assert.False(block.transform.Find("Events").gameObject.activeSelf);
+            Assert.True(block.GetComponent<Animator>().GetBool("HintBlockFadeIn"));
+            Object.Destroy(block.gameObject);
+            StandIn.Step();
+            Assert.Empty(BlockController.AllBlockControllers);
+            Assert.Equal(1, BlockController.AllBlockControllers.Count + ((Inventory)block.Get("inventory")).GetCount(block.PrefabConnection));
+        }
+
+        [Fact]
+        public void APlacedBlockOffItsColumnDissolves()
+        {
+            Confirm(Tin(0).gameObject);
+            BlockController block = BlockController.AllBlockControllers.Single();
+            block.OnDeselect();
+            block.transform.position = new Vector3(4f, 5.13f, 0f);
+            block.GetComponent<Rigidbody2D>().position = new Vector2(4f, 5.13f);
+            StandIn.Step(60);
+            Assert.True(block.GetComponent<Animator>().GetBool("Dissolve"));
+        }
+
+        [Fact]
+        public void TinsFollowTheTutorialAndTheLevelsMoves()
+        {
+            TutorialData tutorials = GameScenes.Tutorials;
+            GameObject display = Tin(1).transform.Find("Display").gameObject;
+            tutorials.CompleteTutorialUpTo(3);
+            Assert.Equal(4, (int)tutorials.CurrentStep);
+            Assert.False(display.activeSelf);
+            tutorials.SetTutorialStep(24);
+            Assert.True(display.activeSelf);
+            tutorials.UndoCompleteTutorial(2);
+            Assert.Equal(2, (int)tutorials.CurrentStep);
+            tutorials.ResetTutorials();
+            Assert.False(tutorials.InTutorial());
+            Tin(0).OnMove();
+            ExecuteEvents.Execute(Tin(0).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Assert.Empty(BlockController.AllBlockControllers);
+            Tin(0).OnRewind();
+            Tin(0).OnBlockButtonEnter();
+            Assert.True(Tin(0).GetComponent<Animator>().GetBool("Showing"));
+        }
+
+        [Fact]
+        public void AnEmptiedTinFillsAgainAndEmptyingTheInventoryClearsTheTins()
+        {
+            Confirm(Tin(1).gameObject);
+            Assert.True(Tin(1).IsEmpty());
+            StandIn.Step();
+            BlockController.AllBlockControllers.Single().DismissBlock();
+            StandIn.Step(30);
+            Assert.False(Tin(1).IsEmpty());
+            Inventory blocks = (Inventory)Object.FindObjectOfType<SamsaraInventoryDisplayBuilder>().Get("inventory");
+            blocks.Empty();
+            StandIn.Step();
+            Assert.Equal(0, blocks.Count);
+            Assert.Empty(Object.FindObjectsOfType<BlockButtonController>());
+        }
+
+        [Fact]
+        public void ASpawnerSpawnsAtEachPositionAndPoolsFromACollection()
+        {
+            var prefab = new GameObject("Crate");
+            prefab.AddComponent<Poolable>();
+            Spawner spawner = null;
+            StandIn.Build(() =>
+            {
+                spawner = new GameObject("Spawner").AddComponent<Spawner>().Set("prefabToSpawn", prefab);
+                Type mode = typeof(Spawner).GetNestedType("SpawnableType", System.Reflection.BindingFlags.NonPublic);
+                new GameObject("Pooled").AddComponent<Spawner>().Set("spawnableType", Enum.ToObject(mode, 1)).Set("shouldPool", true)
+                    .Set("prefabCollection", ScriptableObject.CreateInstance<PrefabCollection>().Set("prefabs", new[] { prefab })).Spawn();
+            });
+            spawner.SpawnAtPositions(new[] { new Vector3(1f, 0f, 0f), new Vector3(3f, 0f, 0f) });
+            Assert.Equal(new[] { 0f, 1f, 3f }, Object.FindObjectsOfType<Poolable>().Where(p => p.gameObject != prefab).Select(p => p.transform.position.x).OrderBy(x => x));
+        }
+
+        private class Identity : IIdentity
+        {
+            public GameObject RepresentedObject { get; set; }
+            public Entity Key { get; set; }
+        }
+
+        [Fact]
+        public void EachEntityKnowsOnlyItsOwnIdentitiesAndSnapshotsRefuseOtherParts()
+        {
+            Entity square = ScriptableObject.CreateInstance<Entity>(), bar = ScriptableObject.CreateInstance<Entity>();
+            var first = new Identity { Key = square };
+            square.RegisterEntity(first);
+            bar.RegisterEntity(new Identity { Key = bar });
+            Assert.Same(first, square.FirstIdentity());
+            Assert.NotSame(first, bar.FirstIdentity());
+            var state = new ComponentSnapshot.SnapshotState().Set("component", new GameObject("Lens").AddComponent<Camera>());
+            Assert.Throws<Exception>(() => state.CreateSnapshot());
+        }
+    }
+}
