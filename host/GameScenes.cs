@@ -130,7 +130,7 @@ namespace Host
         private static void BuildLevel(string sceneName)
         {
             BuildPlain(sceneName);
-            BuildBlocks();
+            BuildBlocks(sceneName);
             var level = new GameObject("Level");
             LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
             ChapterControl chapter = level.AddComponent<ChapterControl>();

@@ -28,6 +28,8 @@ namespace Host
         public static TutorialData Tutorials { get; private set; }
         public static GlobalEvent DeselectAll { get; private set; }
         public static GlobalEvent TutorialStepChange { get; private set; }
+        /// <summary>Raised when the player finishes a prologue section: the next one opens.</summary>
+        public static GlobalEvent SectionFinished { get; private set; }
         public static CrossPlatformUserInput UserInput { get; private set; }
         /// <summary>The layer of the grid cells the blocks snap to.</summary>
         public const int GridLayer = 8;
@@ -37,18 +39,21 @@ namespace Host
             DeselectAll = Asset<GlobalEvent>("DeselectAll");
             TutorialStepChange = Asset<GlobalEvent>("TutorialStepChange");
             UserInput = Asset<CrossPlatformUserInput>("UserInput");
+            SectionFinished = Asset<GlobalEvent>("SectionFinished");
             var steps = new TutorialData.TutorialStep[27];
             for (int i = 0; i < steps.Length; i++) steps[i] = new TutorialData.TutorialStep();
             Tutorials = Asset<TutorialData>("TutorialData").Set("tutorialSteps", steps).Set("onTutorialStepChange", TutorialStepChange);
         }
 
         /// <summary>The block puzzle's objects of a level; the level's blocks go into the inventory as the column starts.</summary>
-        private static void BuildBlocks()
+        private static void BuildBlocks(string sceneName)
         {
             Inventory inventory = Asset<Inventory>("Blocks");
             var fill = new UnityEngine.Events.UnityEvent();
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            var rig = new GameObject("CameraRig");
+            camera.transform.SetParent(rig.transform, false);
             camera.transform.position = new Vector3(0f, 0f, -10f);
             Camera cam = camera.AddComponent<Camera>();
             cam.orthographic = true;
@@ -70,6 +75,7 @@ namespace Host
             var column = new GameObject("BlockColumn", typeof(RectTransform));
             column.transform.SetParent(canvas.transform, false);
             var placeholders = new List<GameObject>();
+            var blocks = new List<BlockController>();
             for (int i = 0; i < BlockNames.Length; i++)
             {
                 var placeholder = new GameObject("Placeholder" + i, typeof(RectTransform));
@@ -78,7 +84,8 @@ namespace Host
                 placeholders.Add(placeholder);
                 PrefabConnection connection = Asset<PrefabConnection>(BlockNames[i]);
                 connection.Prefab = BuildBlockPrefab(BlockNames[i], prefabs.transform, inventory, connection);
-                for (int n = 0; n < BlockCounts[i]; n++) fill.AddPersistentListener(inventory, "AddItem", connection);
+                blocks.Add(connection.Prefab.GetComponent<BlockController>());
+                for (int n = 0; n < BlockCounts[i] && sceneName != "PrologueLevel"; n++) fill.AddPersistentListener(inventory, "AddItem", connection);
             }
             column.AddComponent<SamsaraInventoryDisplayBuilder>().Set("inventory", inventory).Set("displayPrefab", BuildTin(prefabs.transform)).Set("placeholders", placeholders);
             var hints = new GameObject("Hints");
@@ -87,6 +94,34 @@ namespace Host
             hints.AddComponent<HintsManager>().Set("tutorialData", Tutorials).Set("deselectAllEvent", DeselectAll).Set("hintButtons", new[] { hintButton })
                 .Set("playerUICanvas", canvas.GetComponent<Canvas>()).blockButtonPlaceholders = placeholders.ToArray();
             column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START).onInitialize = fill;
+            if (sceneName == "PrologueLevel") BuildPrologueSections(rig, inventory, blocks);
+        }
+
+        /// <summary>
+        /// The prologue's sections: the camera rig follows the current one, whose trigger and world objects show,
+        /// and its blocks come into the emptied tins; the last section's portal shows after its turn.
+        /// </summary>
+        private static void BuildPrologueSections(GameObject rig, Inventory inventory, List<BlockController> blocks)
+        {
+            rig.AddComponent<UnityStandardAssets.Cameras.AutoCam>();
+            var packages = new BlockInitializer.BlockPackage[blocks.Count];
+            for (int i = 0; i < packages.Length; i++)
+            {
+                var section = new GameObject("Section" + i);
+                section.transform.position = new Vector3(30f * i, 0f, 0f);
+                GameObject trigger = Child(section, "Trigger"), world = Child(section, i == packages.Length - 1 ? "Portal" : "Bridge");
+                world.AddComponent<Animator>();
+                packages[i] = new BlockInitializer.BlockPackage
+                {
+                    sectionTransform = section.transform, trigger = trigger, blockControllers = new[] { blocks[i] }, worldObjects = new[] { world },
+                    isLast = i == packages.Length - 1, overrideGridMinX = -5f - 4f * i, overrideGridMaxX = 5f + 4f * i, overrideGridMinY = -7.13f
+                };
+            }
+            BlockInitializer initializer = new GameObject("BlockInitializer").AddComponent<BlockInitializer>();
+            initializer.blockInventory = inventory;
+            initializer.tutorialData = Tutorials;
+            initializer.blockPackages = packages;
+            initializer.sectionFinishedEvent = new EventHandlerBasic { eventKey = SectionFinished };
         }
 
         /// <summary>A tin: a UI button whose accessor hands its key's prefab to the spawner and tells it when the key empties.</summary>

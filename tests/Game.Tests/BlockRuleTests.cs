@@ -163,5 +163,36 @@ namespace Game.Tests
             var state = new ComponentSnapshot.SnapshotState().Set("component", new GameObject("Lens").AddComponent<Camera>());
             Assert.Throws<Exception>(() => state.CreateSnapshot());
         }
+
+        [Fact]
+        public void ThePrologueOpensItsSectionsOneAfterAnother()
+        {
+            Load("PrologueLevel");
+            StandIn.Step();
+            var cam = Object.FindObjectOfType<UnityStandardAssets.Cameras.AutoCam>();
+            Inventory blocks = Object.FindObjectOfType<BlockInitializer>().blockInventory;
+            Assert.True(cam.MoveInstantly);
+            Assert.Equal("Section0", ((Transform)cam.Get("m_Target")).name);
+            Assert.Equal(5f, BlockController.GridMaxX);
+            Assert.Equal(0, blocks.Count);
+            StandIn.Step(65);
+            Assert.Equal(1, blocks.GetCount(Object.FindObjectOfType<BlockInitializer>().blockPackages[0].blockControllers[0].PrefabConnection));
+            GameScenes.SectionFinished.InvokeGlobal();
+            StandIn.Step();
+            Assert.Equal("Section1", ((Transform)cam.Get("m_Target")).name);
+            Assert.False(GameObject.Find("Section0").transform.Find("Trigger").gameObject.activeSelf);
+            Assert.Equal(0, blocks.Count);
+            StandIn.Step(125);
+            Assert.Equal(1, blocks.Count);
+            Animator portal = GameObject.Find("Portal").GetComponent<Animator>();
+            Assert.True(portal.GetBool("Visible"));
+            StandIn.Step(100);
+            Assert.True(portal.GetBool("Showing"));
+            GameScenes.Tutorials.CompleteTutorialUpTo(12);
+            Object.FindObjectOfType<BlockInitializer>().OnRewind();
+            Assert.Equal(9, (int)GameScenes.Tutorials.CurrentStep);
+            Load(GameScenes.LevelScene(1, 1));
+            Assert.Equal(9f, BlockController.GridMaxX);
+        }
     }
 }
