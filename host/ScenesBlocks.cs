@@ -12,6 +12,7 @@ using Zenrovan.Events;
 using Zenrovan.FauxPhysics.Triggers;
 using Zenrovan.Recording;
 using Zenrovan.UserInput;
+using Zenrovan.Utility;
 
 namespace Host
 {
@@ -149,7 +150,7 @@ namespace Host
 
         /// <summary>
         /// A block: a body dragged by the pointer and snapped to the grid cells, put down after its release,
-        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, overlap trigger, error marker and event trigger.
+        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, its mirrored half below the mirror line, overlap trigger, error marker and event trigger.
         /// </summary>
         private static GameObject BuildBlockPrefab(string name, Transform prefabs, Inventory inventory, PrefabConnection connection)
         {
@@ -169,6 +170,13 @@ namespace Host
             trigger.monitorColliders = true;
             trigger.intersectTriggers = false;
             hint.SetActive(false);
+            GameObject mirror = Child(block, "Mirror");
+            mirror.AddComponent<Rigidbody2D>();
+            mirror.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+            MirrorTransform mirroring = mirror.AddComponent<MirrorTransform>();
+            mirroring.mirrorTransform = block.transform;
+            mirroring.positionMultiplier = new Vector3(-1f, 1f, 1f);
+            mirroring.mirrorRotationAxis = new AxisToggle { z = true };
             error.AddComponent<ParticleSystem>();
             error.AddComponent<Animator>();
             Child(block, "Events").AddComponent<EventTrigger>();
@@ -186,11 +194,14 @@ namespace Host
             rewind.onComplete = Call(controller, "TryDestroy");
             var snapshot = new ComponentSnapshot.SnapshotState().Set("component", block.transform);
             block.AddComponent<ComponentSnapshot>().Set("snapshotStates", new[] { snapshot, new ComponentSnapshot.SnapshotState().Set("component", body) });
-            AudioCollection sounds = Asset<AudioCollection>("BlockSounds").Set("setting", Asset<AudioSetting>("BlockAudio"))
+            AudioSetting audio = Asset<AudioSetting>("BlockAudio");
+            AudioCollection sounds = Asset<AudioCollection>("BlockSounds").Set("setting", audio)
                 .Set("audios", new[] { AudioClip.Create("Thud", 1, 1, 44100, false) });
             controller.Set("updateInterval", 0.25f).Set("inventory", inventory).Set("prefabConnection", connection).Set("dissolveAudio", sounds).Set("destroyeAudio", sounds)
+                .Set("collisionSounds", sounds).Set("collisionAudioSetting", audio)
                 .Set("missplacementAnalytics", Analytics("Missplacements")).Set("rotationsAnalytics", Analytics("Rotations"))
-                .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>()).Set("userInput", UserInput)
+                .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>())
+                .Set("mirroredRenderer", mirror.AddComponent<SpriteRenderer>()).Set("mirrorTransform", mirroring).Set("userInput", UserInput)
                 .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", new UnityEngine.Events.UnityEvent())
                 .Set("onDestroy", new UnityEngine.Events.UnityEvent()).Set("onDeselect", new UnityEngine.Events.UnityEvent())
                 .Set("blockSelectedState", new BlockSelectedState().Set("circleUiControl", Child(control, "Circle")))

@@ -83,9 +83,9 @@ namespace Game.Tests
         {
             Confirm(Tin(0).gameObject);
             BlockController block = BlockController.AllBlockControllers.Single();
+            StandIn.Step();
             block.OnDeselect();
             block.transform.position = new Vector3(4f, 5.13f, 0f);
-            block.GetComponent<Rigidbody2D>().position = new Vector2(4f, 5.13f);
             StandIn.Step(60);
             Assert.True(block.GetComponent<Animator>().GetBool("Dissolve"));
         }

@@ -167,5 +167,40 @@ namespace Game.Tests
             Assert.Equal(1, loaded.GetCount(Kind(0)));
             Assert.Same(Kind(1), loaded.GetEntity(1));
         }
+
+        [Fact]
+        public void AHeldBlocksMirroredHalfFollowsItBelowTheMirrorLine()
+        {
+            BlockController block = Take(0, 5f, 5.13f);
+            block.RotateBlock(true);
+            StandIn.Step(20);
+            Transform mirror = block.MirrorTransform.transform;
+            Assert.True(new Vector3(5f, -5.13f, 0f) == mirror.position);
+            Assert.Equal(90f, mirror.eulerAngles.z, 1);
+            Assert.Equal("Character", block.MirroredRenderer.sortingLayerName);
+            block.OnMirrorExited();
+            Assert.False(mirror.gameObject.activeSelf);
+            block.OnMirrorEntered();
+            Assert.True(mirror.gameObject.activeSelf);
+            Assert.True(block.GetComponent<Animator>().GetBool("MirrorBlockFadeIn"));
+            DragAndRelease(5f, 5.13f, 3.5f);
+            Assert.False(mirror.GetComponent<Rigidbody2D>().isKinematic);
+            Assert.False(block.MirrorTransform.enabled);
+            Assert.Equal("BlockMirrored", block.MirroredRenderer.sortingLayerName);
+        }
+
+        [Fact]
+        public void PlacedBlocksKnockingTogetherSoundByTheirForce()
+        {
+            BlockController first = Take(0, 5f, 5.13f);
+            DragAndRelease(5f, 5.13f, 3.5f);
+            BlockController second = Take(0, 9f, 5.13f);
+            DragAndRelease(9f, 5.13f, 3.5f);
+            Rigidbody2D body = second.GetComponent<Rigidbody2D>();
+            body.velocity = new Vector2(-6f, 0f);
+            body.position = new Vector2(7f, 5.13f);
+            StandIn.Step();
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => Mathf.Approximately(s.volume, 0.6f));
+        }
     }
 }
