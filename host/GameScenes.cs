@@ -35,6 +35,7 @@ namespace Host
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
             CreateCharacterAssets();
             CreateMenuAssets();
+            CreateBlockAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -133,6 +134,7 @@ namespace Host
         private static void BuildLevel(string sceneName)
         {
             BuildPlain(sceneName);
+            BuildBlocks(sceneName);
             var level = new GameObject("Level");
             LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
             ChapterControl chapter = level.AddComponent<ChapterControl>();

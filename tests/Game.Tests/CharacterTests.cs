@@ -435,7 +435,7 @@ namespace Game.Tests
             {
                 Random.InitState(seed);
                 Load("C1Level1");
-                GameObject[] clones = Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).Where(g => g.name.EndsWith("(Clone)")).ToArray();
+                GameObject[] clones = Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).Where(g => g.name.StartsWith("Creature") && g.name.EndsWith("(Clone)")).ToArray();
                 Assert.True(clones.Length <= 1);
                 drawn.Add(clones.Length == 0 ? 0 : clones[0].name[8] - '0');
                 Assert.All(clones, c => Assert.Equal(new Vector3(5f, 4f, 0f), c.transform.position));
