@@ -1,0 +1,131 @@
+using Host;
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+using Zenrovan;
+using Zenrovan.Control;
+using Zenrovan.Control.Movement;
+using Zenrovan.FauxPhysics;
+using Zenrovan.UserInput;
+using Zenrovan.Vehicle;
+using static Game.Tests.PhysicsGenerationTests;
+
+namespace Game.Tests;
+
+/// <summary>The input-driven controls, AI drivers, engine and damage of the vehicle kit (area 12) whose files joined the build last.</summary>
+public class VehicleControlTests : EngineTest
+{
+    public VehicleControlTests() { CrossPlatformInputManager.Clear(); }
+
+    private static CrossPlatformUserInput Player() { return ScriptableObject.CreateInstance<CrossPlatformUserInput>(); }
+
+    private static ControlInput Axis(string key, Vector3 axis, float power = 1f)
+    {
+        return new ControlInput().Set("axisKey", key).Set("axis", axis).Set("power", power);
+    }
+
+    [Fact]
+    public void InputForcePushesInTheBodysOwnFrameOnlyWhileTheGroundGateAllows()
+    {
+        RigidbodyMovement mover = null;
+        Rigidbody body = null;
+        StandIn.Build(() =>
+        {
+            body = new GameObject("Hovercraft").AddComponent<Rigidbody>();
+            body.gameObject.AddComponent<RaycastGroundedControl>().Set("checkPoint", body.transform).Set("checkDistance", 1f).Set("layerMask", Default);
+            mover = body.gameObject.AddComponent<RigidbodyMovement>().Set("inputObject", Player()).Set("space", Space.Self).Set("forcePosition", body.transform)
+                .Set("rotateWhenGrounded", GroundedMode.GROUNDED).Set("controlInput", new[] { Axis("Vertical", Vector3.forward, 10), Axis("Horizontal", Vector3.right, 2) });
+        });
+        body.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Assert.IsType<CrossPlatformUserInput>(mover.Input);
+        Assert.Same(body, mover.Rigidbody);
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
+        StandIn.Step(3);
+        Assert.Equal(Vector3.zero, body.velocity);
+        Box("Ground", new Vector3(0, -0.5f, 0));
+        StandIn.Step(3);
+        Assert.True(body.velocity.x > 0 && body.velocity.y == 0);
+        Assert.Equal(-10f, body.velocity.x / body.velocity.z, 3);
+
+        RigidbodyMovement loose = null;
+        StandIn.Build(() => loose = new GameObject("Loose").AddComponent<RigidbodyMovement>().Set("inputObject", new GameObject("NoInput")));
+        Assert.Null(loose.Input);
+    }
+
+    [Fact]
+    public void HubMoverEasesInWorldSpaceToItsDefaultPlusInputWhileInputIsEnabled()
+    {
+        TransformExactMovement screens = null;
+        StandIn.Build(() =>
+        {
+            var parent = new GameObject("Canvas").transform;
+            parent.position = new Vector3(10, 0, 0);
+            parent.localScale = new Vector3(2, 2, 2);
+            screens = new GameObject("Screens").AddComponent<TransformExactMovement>().Set("inputObject", Player()).Set("lerpMultiplier", 1000f)
+                .Set("movementControls", new[] { Axis("Horizontal", Vector3.right, 3) });
+            screens.transform.SetParent(parent, false);
+        });
+        StandIn.Step();
+        Assert.Equal(new Vector3(10, 0, 0), screens.transform.position);
+        screens.DefaultPosition = new Vector3(20, 0, 0);
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        StandIn.Step();
+        Assert.Equal(new Vector3(23, 0, 0), screens.transform.position);
+        screens.InputEnabled = false;
+        StandIn.Step();
+        Assert.Equal(new Vector3(20, 0, 0), screens.transform.position);
+        screens.Set("lerpMultiplier", 1f);
+        screens.DefaultPosition = Vector3.zero;
+        StandIn.Step();
+        Assert.InRange(screens.transform.position.x, 0.1f, 19.9f);
+    }
+
+    [Fact]
+    public void PivotMoverTranslatesInThePivotsFrameFasterFarAwayAndCarriesMomentum()
+    {
+        TransformMovement orbit = null;
+        Transform pivot = null;
+        StandIn.Build(() =>
+        {
+            pivot = new GameObject("Pivot").transform;
+            pivot.rotation = Quaternion.Euler(0, 90, 0);
+            orbit = new GameObject("Camera").AddComponent<TransformMovement>().Set("inputObject", Player()).Set("pivot", pivot)
+                .Set("movementControls", new[] { Axis("Horizontal", Vector3.right) }).Set("increaseSensitivityWithDistance", true)
+                .Set("carryMomentum", true).Set("drag", 1f);
+            orbit.transform.position = new Vector3(50, 0, 0);
+        });
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        StandIn.Step();
+        Near(new Vector3(50, 0, -3), orbit.transform.position);
+        Assert.Equal(50f, orbit.PivotDistance, 3);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0);
+        StandIn.Step();
+        Near(new Vector3(50, 0, -4.5f), orbit.transform.position);
+        orbit.Set("carryMomentum", false);
+        StandIn.Step();
+        Near(new Vector3(50, 0, -4.5f), orbit.transform.position);
+    }
+
+    [Fact]
+    public void PlayerInputDrivesBrakesReversesAndTurnsTheArcadeCar()
+    {
+        ArcadeVehicleController car = null;
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Car");
+            car = go.AddComponent<ArcadeVehicleController>().Set("accelerationPoint", go.transform);
+            go.AddComponent<ArcadeControls>().Set("input", Player());
+        });
+        Rigidbody body = car.RigidBody;
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        StandIn.Step(3);
+        Assert.True(body.velocity.z > 0);
+        body.velocity = new Vector3(0, 0, -2);
+        CrossPlatformInputManager.SetAxis("Vertical", -1);
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        StandIn.Step(3);
+        Assert.True(body.velocity.z < -2);
+        Assert.NotEqual(0f, body.angularVelocity.y);
+    }
+}
