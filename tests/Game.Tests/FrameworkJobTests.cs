@@ -126,4 +126,94 @@ public class FrameworkJobTests : EngineTest
         piece.ForceSelect();
         Assert.Null(traveller.ConnectedNode);
     }
+
+    /// <summary>A building of two one-triangle chunks 1 apart whose nearest vertices lie 0.005 apart, baked as in the editor.</summary>
+    private static FractureMesh Building(string name, float threshold, bool particles, Quaternion chunkRotation)
+    {
+        var go = new GameObject(name);
+        var chunk = new GameObject("Chunk");
+        chunk.SetActive(false);
+        chunk.AddComponent<ChunkInitializer>().Set("aliveTime", 5f).Set("debrisDropRate", 0f);
+        chunk.AddComponent<MeshCollider>();
+        var data = ScriptableObject.CreateInstance<RigidbodyData>();
+        data.data.mass = 10;
+        FractureMesh building = go.AddComponent<FractureMesh>().Set("connectionThreshold", threshold).Set("chunkPoolable", chunk.AddComponent<Poolable>())
+            .Set("rigidbodyData", data).Set("healthObject", go.AddComponent<Health>());
+        if (particles)
+        {
+            var effects = new GameObject("Debris");
+            effects.AddComponent<ParticleSystem>().Set("m_PlayOnAwake", false);
+            effects.AddComponent<ParticleSystemRenderer>();
+            building.Set("renderMode", MeshChunk.RenderMode.PARTICLE).Set("particleRenderer", effects.AddComponent<Zenrovan.Particles.ParticlesMeshRenderer>());
+        }
+        foreach (float x in new[] { -0.5f, 0.495f })
+        {
+            var piece = new GameObject("Piece").AddComponent<MeshFilter>();
+            piece.transform.SetParent(go.transform, false);
+            piece.transform.localPosition = new Vector3(x, 0, 0);
+            piece.transform.localRotation = chunkRotation;
+            piece.sharedMesh = new Mesh { vertices = new[] { new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0), new Vector3(0, 1, 0) }, triangles = new[] { 0, 1, 2 },
+                normals = new[] { Vector3.up, Vector3.up, Vector3.up }, uv = new Vector2[3] };
+            piece.sharedMesh.RecalculateBounds();
+        }
+        building.BakeChunks();
+        return building;
+    }
+
+    [Fact]
+    public void HardForceFracturesTheBuildingIntoPooledChunksFlyingOutward()
+    {
+        FractureMesh building = null;
+        StandIn.Build(() => building = Building("Tower", 2f, false, Quaternion.identity));
+        var counts = new List<int>();
+        building.onFracture += counts.Add;
+        StandIn.Step();
+        building.ApplyForce(Vector3.zero, new Vector3(0, 150, 0));
+        Assert.Equal(new[] { 2 }, counts);
+        ChunkInitializer[] chunks = Object.FindObjectsOfType<ChunkInitializer>();
+        Assert.Equal(2, chunks.Length);
+        Assert.All(chunks, chunk => Assert.Equal(5f, chunk.Rigidbody.mass, 3));
+        Assert.Contains(chunks, chunk => chunk.Rigidbody.velocity.x < 0);
+        StandIn.Step();
+        Assert.False(building);
+    }
+
+    [Fact]
+    public void BakedChunksJoinIntoOneMeshAndBreakByTorqueAgainstHealthScaledStrength()
+    {
+        FractureMesh building = null, loose = null, hall = null;
+        StandIn.Build(() =>
+        {
+            building = Building("Tower", 2f, false, Quaternion.Euler(90, 0, 0));
+            loose = Building("Shed", 0.1f, true, Quaternion.identity);
+            hall = Building("Hall", 2f, false, Quaternion.identity);
+        });
+        building.transform.rotation = Quaternion.Euler(0, 90, 0);
+        StandIn.Step();
+        Mesh mesh = building.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, mesh.triangles);
+        Assert.Equal(mesh.vertices[0], mesh.vertices[4]);
+        Assert.Equal(new[] { building.GetChunk(1) }, building.FindChunks(new Vector3(0.5f, 0, 0), 0.1f));
+        Assert.Equal(1f, building.FindConnections(building.GetChunk(0))[0].distance, 1);
+
+        building.ApplyForce(Vector3.zero, new Vector3(0, 60, 0));
+        building.ApplyForce(Vector3.zero, new Vector3(1000, 0, 0));
+        Assert.Empty(Object.FindObjectsOfType<ChunkInitializer>());
+        building.gameObject.SetActive(false);
+        building.gameObject.SetActive(true);
+        building.SeperateRandom();
+        StandIn.Step();
+        Assert.Equal(0, building.GetChunk(0).vertexIndex);
+        Assert.Equal(3, building.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Quaternion knocked = Object.FindObjectsOfType<ChunkInitializer>()[0].transform.rotation;
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0) * Quaternion.Euler(90, 0, 0), knocked) < 0.1f, knocked.eulerAngles.ToString());
+        building.ApplyForce(Vector3.zero, Vector3.up);
+        Assert.Equal(2, Object.FindObjectsOfType<ChunkInitializer>().Length);
+        hall.GetComponent<Health>().Hurt(50);
+        hall.ApplyForce(Vector3.zero, new Vector3(0, 60, 0));
+        Assert.Equal(4, Object.FindObjectsOfType<ChunkInitializer>().Length);
+
+        loose.ApplyForce(Vector3.zero, Vector3.up);
+        Assert.Equal(2, Object.FindObjectOfType<Zenrovan.Particles.ParticlesMeshRenderer>().GetComponent<ParticleSystem>().particleCount);
+    }
 }
