@@ -216,4 +216,110 @@ public class FrameworkJobTests : EngineTest
         loose.ApplyForce(Vector3.zero, Vector3.up);
         Assert.Equal(2, Object.FindObjectOfType<Zenrovan.Particles.ParticlesMeshRenderer>().GetComponent<ParticleSystem>().particleCount);
     }
+
+    [Fact]
+    public void EmptiedParticleSystemRemovesItselfThenItsObjectAfterTheDelay()
+    {
+        Zenrovan.Particles.ParticleSystemExtension smoke = null, kept = null;
+        StandIn.Build(() =>
+        {
+            smoke = new GameObject("Smoke").AddComponent<Zenrovan.Particles.ParticleSystemExtension>().Set("destroyDelay", 1f);
+            smoke.GetComponent<ParticleSystem>().Set("m_PlayOnAwake", false).Set("m_StartLifetime", new ParticleSystem.MinMaxCurve(0.5f));
+            kept = new GameObject("Kept").AddComponent<Zenrovan.Particles.ParticleSystemExtension>().Set("destroyWhenEmpty", false);
+        });
+        GameObject go = smoke.gameObject;
+        smoke.System.Emit(3);
+        StandIn.Step(10);
+        Assert.True(smoke);
+        StandIn.Step(30);
+        Assert.True(!smoke && go);
+        StandIn.Step(70);
+        Assert.False(go);
+        Assert.True(kept);
+        kept.System.SetEmissionRate(10);
+        kept.LerpEmissionRate(20);
+        Assert.Equal(10 + 10 * Time.deltaTime, kept.System.emission.rateOverTime.constantMax, 3);
+    }
+
+    [Fact]
+    public void MeshSetUpTakesAnOwnCopyUnlessSharedAndSetsItsSortingPlace()
+    {
+        var shared = new Mesh();
+        var front = new GameObject("Front").AddComponent<MeshRenderer>();
+        front.sortingLayerName = "Front";
+        object layer = new SortingSetLayer();
+        layer.Set("id", front.sortingLayerID);
+        Zenrovan.Rendering.Meshes.MeshExtension own = null, common = null;
+        StandIn.Build(() =>
+        {
+            foreach (bool useShared in new[] { false, true })
+            {
+                var go = new GameObject("Flag");
+                go.AddComponent<MeshFilter>().sharedMesh = shared;
+                var mesh = go.AddComponent<Zenrovan.Rendering.Meshes.MeshExtension>().Set("useSharedMesh", useShared).Set("markDynamic", true)
+                    .Set("alterSortingOrder", !useShared).Set("orderInLayer", 4).Set("layer", layer);
+                if (useShared) common = mesh; else own = mesh;
+            }
+        });
+        Assert.True(own.TargetMesh != shared && own.GetComponent<MeshFilter>().sharedMesh == own.TargetMesh);
+        Assert.Same(shared, common.TargetMesh);
+        MeshRenderer renderer = own.GetComponent<MeshRenderer>();
+        Assert.True(renderer.sortingLayerName == "Front" && renderer.sortingOrder == 4);
+        Assert.Equal(0, common.GetComponent<MeshRenderer>().sortingOrder);
+    }
+
+    [Fact]
+    public void MaterialEditorReportsTheChosenChannelAndItsSettersWriteTheMaterial()
+    {
+        var glass = new Material(Shader.Find("Standard"));
+        glass.SetColor("_Tint", new Color(1, 0.5f, 0.25f, 0.75f));
+        glass.SetFloat("_Shininess", 0.3f);
+        var reported = new List<float>();
+        MaterialPropertyEditing alpha = null, shine = null;
+        StandIn.Build(() =>
+        {
+            var events = new UnityFloatEvent();
+            events.AddListener(reported.Add);
+            alpha = new GameObject("Alpha").AddComponent<MaterialPropertyEditing>().Set("material", glass).Set("property", "_Tint")
+                .Set("propertyType", MaterialPropertyEditing.PropertyType.COLOR_ALPHA).Set("OnInitialize", events);
+            shine = new GameObject("Shine").AddComponent<MaterialPropertyEditing>().Set("material", glass).Set("OnInitialize", events);
+        });
+        Assert.Equal(new[] { 0.75f, 0.3f }, reported);
+        alpha.Alpha = 0.2f;
+        alpha.Red = 0f;
+        alpha.Blue = 1f;
+        Assert.Equal(new Color(0, 0.5f, 1, 0.2f), glass.GetColor("_Tint"));
+        shine.Value = 0.9f;
+        Assert.Equal(0.9f, glass.GetFloat("_Shininess"));
+    }
+
+    [Fact]
+    public void LookAtTurnsToItsTargetWithTheTargetsBackAsUpAndRefusesBarePositions()
+    {
+        StandIn.Build(() =>
+        {
+            new GameObject("Cameras").AddComponent<CameraManager>();
+            new GameObject("Camera").AddComponent<CameraExtension>().transform.position = new Vector3(0, 10, 0);
+        });
+        StandIn.Step();
+        Zenrovan.Utility.LookAt eye = null, slow = null;
+        StandIn.Build(() =>
+        {
+            eye = new GameObject("Eye").AddComponent<Zenrovan.Utility.LookAt>().Set("targetCurrentCamera", true);
+            slow = new GameObject("Slow").AddComponent<Zenrovan.Utility.LookAt>().Set("targetCurrentCamera", true).Set("lerpLookAt", true).Set("lerpSpeed", 1f);
+        });
+        StandIn.Step();
+        Near(Vector3.up, eye.transform.forward);
+        Near(Vector3.back, eye.transform.up);
+        Assert.InRange(Vector3.Angle(Vector3.forward, slow.transform.forward), 0.1f, 89.9f);
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Error) errors.Add(message); };
+        eye.ClearTarget();
+        eye.transform.rotation = Quaternion.identity;
+        StandIn.Step();
+        Assert.Equal(Quaternion.identity, eye.transform.rotation);
+        eye.OurTarget = new Target(Vector3.one);
+        StandIn.Step();
+        Assert.Equal(new[] { "LookAt currently does not support Target with position" }, errors);
+    }
 }
