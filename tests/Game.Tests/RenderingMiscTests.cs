@@ -20,7 +20,7 @@ using Zenrovan.Utility;
 
 namespace Game.Tests
 {
-    /// <summary>The framework's rendering, particle, LOD, recording, networking and small utility components (13.1-13.24, save 13.4, 13.18, 13.20 and 13.23 whose files do not compile yet).</summary>
+    /// <summary>The framework's rendering, particle, LOD, recording, networking and small utility components (13.1-13.24; 13.4, 13.18, 13.20 and 13.23 are in FrameworkJobTests).</summary>
     public class RenderingMiscTests : EngineTest
     {
         private static void Same(Vector3 expected, Vector3 actual) { Assert.True(expected == actual, expected + " != " + actual); }

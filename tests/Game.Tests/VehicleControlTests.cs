@@ -128,4 +128,102 @@ public class VehicleControlTests : EngineTest
         Assert.True(body.velocity.z < -2);
         Assert.NotEqual(0f, body.angularVelocity.y);
     }
+
+    private static Motor Engine(GameObject car, Object input)
+    {
+        return car.AddComponent<Motor>().Set("inputObject", input).Set("torqueCurve", AnimationCurve.Linear(0, 0, 1, 1))
+            .Set("backfireListeners", new UnityEngine.Events.UnityEvent()).Set("backfireChance", 1f).Set("backfireDelay", 0f).Set("refillOnAwake", true);
+    }
+
+    [Fact]
+    public void MotorPowerFollowsTheTorqueCurveBoostsWhileHeldAndBackfiresOnDropsLimiterAndCoasting()
+    {
+        Motor motor = null, ai = null;
+        StandIn.Build(() =>
+        {
+            motor = Engine(new GameObject("Car"), Player());
+            ai = Engine(new GameObject("Rival"), null);
+        });
+        int backfires = 0;
+        ((UnityEngine.Events.UnityEvent)motor.Get("backfireListeners")).AddListener(() => backfires++);
+        Assert.Equal(50f, motor.CalculatePower(1, 0.5f), 3);
+        CrossPlatformInputManager.SetButtonDown("Boost");
+        StandIn.Step(2);
+        Assert.True(motor.BoostLevel < motor.MaxBoost);
+        Assert.Equal(75f, motor.CalculatePower(1, 0.5f), 3);
+        CrossPlatformInputManager.SetButtonUp("Boost");
+        StandIn.Step();
+        Assert.Equal(25f, motor.CalculatePower(0.5f, 0.5f), 3);
+        motor.AddBoost(100);
+        Assert.Equal(motor.MaxBoost, motor.BoostLevel);
+        Assert.Equal(0, backfires);
+        foreach (float point in new[] { 0.1f, 1f, 0.6f })
+        {
+            StandIn.Step();
+            motor.CalculatePower(point == 0.6f ? 0 : 1, point);
+        }
+        Assert.Equal(3, backfires);
+        motor.ShutDown();
+        Assert.True(motor.Power == 0 && motor.CalculatePower(1, 0.5f) == 0);
+        StandIn.Step(2);
+        Assert.Equal(ai.MaxBoost, ai.BoostLevel);
+    }
+
+    [Fact]
+    public void EngineLayersFadeByRpmAndFollowTheMotorsOwnThrottle()
+    {
+        EngineAudio player = null, rival = null;
+        StandIn.Build(() =>
+        {
+            foreach (bool human in new[] { true, false })
+            {
+                var car = new GameObject(human ? "Car" : "Rival");
+                Engine(car, human ? Player() : null);
+                var layer = new EngineAudio.RPMAudio { rpm = 0.5f, clip = AudioClip.Create("Idle", 44100 * 60, 1, 44100, false), setting = ScriptableObject.CreateInstance<Zenrovan.Audio.AudioSetting>() };
+                EngineAudio audio = car.AddComponent<EngineAudio>().Set("rpmAudios", new[] { layer });
+                if (human) player = audio; else rival = audio;
+            }
+        });
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        Input.SetAxis("Vertical", 1);
+        player.GetComponent<Motor>().TorquePoint = 0.375f;
+        rival.GetComponent<Motor>().TorquePoint = 0.5f;
+        StandIn.Step();
+        AudioSource source = player.GetComponent<AudioSource>();
+        Assert.Equal(Mathf.Sqrt(0.5f), source.volume, 3);
+        Assert.Equal(0.9f, source.pitch, 3);
+        Assert.Equal(0f, rival.GetComponent<AudioSource>().volume);
+        player.Playing = false;
+        StandIn.Step();
+        Assert.False(source.isPlaying);
+        Input.SetAxis("Vertical", 0);
+    }
+
+    [Fact]
+    public void CrashesOnDamagingGroundHurtByForceAndScrapingWearsInWholePoints()
+    {
+        var rock = new PhysicMaterial("Rock");
+        Box("Ground", new Vector3(0, -0.9f, 0)).GetComponent<Collider>().sharedMaterial = rock;
+        Box("Grass", new Vector3(10, -0.9f, 0));
+        var paint = new Material(Shader.Find("Standard"));
+        VehicleHealth car = null, safe = null;
+        StandIn.Build(() =>
+        {
+            foreach (float x in new[] { 0f, 10f })
+            {
+                GameObject go = Box(x == 0 ? "Car" : "Safe", new Vector3(x, 0, 0), true);
+                go.AddComponent<RigidbodyExtension>();
+                VehicleHealth health = go.AddComponent<VehicleHealth>().Set("damagingMaterials", new[] { rock }).Set("applyShaderDamage", true)
+                    .Set("damageMaterial", paint).Set("collisionStayDamage", 50f).Set("collisionStayDamageMinSpeed", 10f);
+                go.GetComponent<Rigidbody>().velocity = new Vector3(0, -20, 0);
+                if (x == 0) car = health; else safe = health;
+            }
+        });
+        StandIn.Step(3);
+        Assert.Equal(20, car.HealthAmount);
+        Assert.Equal(0.8f, paint.GetColor("_Color").a, 3);
+        StandIn.Step(10);
+        Assert.InRange(car.HealthAmount, 1, 19);
+        Assert.Equal(100, safe.HealthAmount);
+    }
 }
