@@ -184,7 +184,8 @@ namespace Host
 
             var ufo = Child(null, "UFO", new Vector3(4f, 30f, 0f));
             UFOController abduction = ufo.AddComponent<UFOController>();
-            (abduction.skeletonRenderer = ufo.AddComponent<SkeletonRenderer>()).skeleton.AddBone("caw");
+            (abduction.skeletonRenderer = ufo.AddComponent<SkeletonAnimation>()).skeleton.AddBone("caw");
+            ufo.AddComponent<SpineAnimationExtension>();
             abduction.tapTrigger = Child(ufo, "TapTrigger", Vector3.zero);
             abduction.particle = Child(ufo, "Particle", Vector3.zero);
             abduction.particle.SetActive(false);
@@ -209,6 +210,9 @@ namespace Host
             touch._particleSystem = Child(background, "Sparks", Vector3.zero).AddComponent<ParticleSystem>();
             touch.emitAmount = 3;
             touch.onClick = new UnityEvent();
+            MaterialPropertyModifier wave = background.AddComponent<MaterialPropertyModifier>();
+            wave.material = new Material(Shader.Find("Sprites/Default"));
+            wave.propertyName = "_Wave";
             if (sceneName == LevelScene(9, 8)) BuildEnding();
         }
 

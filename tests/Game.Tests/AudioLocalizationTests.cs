@@ -6,6 +6,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
+using Zenrovan;
 using Zenrovan.Animations;
 using Zenrovan.Audio;
 using Zenrovan.UserInput;
@@ -220,6 +221,25 @@ namespace Game.Tests
             CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
             StandIn.Step();
             Assert.Equal(0.5f, animator.GetFloat("Turn"));
+        }
+
+        [Fact]
+        public void ASpeedAnimatorFollowsThePlayersRigidbody()
+        {
+            Animator animator = null;
+            Rigidbody body = null;
+            StandIn.Build(() =>
+            {
+                var player = new GameObject("Car") { tag = "Player" };
+                body = player.AddComponent<Rigidbody>();
+                player.AddComponent<RigidbodyExtension>();
+                animator = new GameObject("Dial").AddComponent<Animator>();
+                animator.gameObject.AddComponent<SpeedAnimator>();
+            });
+            body.isKinematic = false;
+            body.velocity = new Vector3(3f, 0f, 4f);
+            StandIn.Step(2);
+            Assert.Equal(5f, animator.GetFloat("Speed"), 3);
         }
         #endregion
 

@@ -363,6 +363,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpineAnimationsAndTheWaveMaterialFollowTheirInspectorCalls()
+        {
+            Load("C5Level2");
+            var spine = Object.FindObjectOfType<SpineAnimationExtension>();
+            StandIn.Step();
+            spine.SetAnimationLoop("Beam");
+            Spine.TrackEntry track = spine.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.GetCurrent(0);
+            Assert.Equal(("Beam", true), (track.Animation.Name, track.Loop));
+            spine.SetAnimation("Leave");
+            track = spine.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.GetCurrent(0);
+            Assert.Equal(("Leave", false), (track.Animation.Name, track.Loop));
+            var wave = Object.FindObjectOfType<MaterialPropertyModifier>();
+            wave.value = 0.7f;
+            StandIn.Step();
+            Assert.Equal(0.7f, wave.material.GetFloat("_Wave"));
+        }
+
+        [Fact]
         public void AChaptersLastLevelGrowsItsVinesAtTheEnd()
         {
             Run("C2Level8");
