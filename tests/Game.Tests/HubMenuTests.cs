@@ -379,5 +379,26 @@ namespace Game.Tests
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "Shot.png")));
             Assert.True(preview.activeSelf);
         }
+
+        [Fact]
+        public void LockedPortalsWobbleAndAClickNudgesThem()
+        {
+            OpenHub(20);
+            ChapterWheelController locked = Wheel(4);
+            Assert.True(locked.enabled);
+            Assert.False(locked.chapterEffectParent.activeSelf);
+            Assert.False(Wheel(2).enabled);
+            Animator vines = Wheel(2).hubPortalController.portalVineAnimators[0];
+            Assert.True(vines.gameObject.activeSelf && vines.GetBool("Open"));
+            Vector3 start = locked.portal.position;
+            StandIn.Step(120);
+            Assert.NotEqual(start, locked.portal.position);
+            Assert.InRange(Mathf.Abs(locked.portal.position.x - 120f), 0f, 10f);
+            Click(locked.hubPortalController.ClickHandler);
+            StandIn.Step(60);
+            Assert.NotEqual(Vector2.zero, (Vector2)locked.Get("currentOffset"));
+            StandIn.Step(60 * 31);
+            Assert.Equal(Vector2.zero, (Vector2)locked.Get("currentOffset"));
+        }
     }
 }
