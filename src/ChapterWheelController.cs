@@ -144,6 +144,8 @@ public class ChapterWheelController : MonoBehaviour
 
     public void OnWheelLostFocus()
     {
+        StopAllCoroutines();
+
         for (int i = 0; i < environmentParticles.Length; i++)
         {
             environmentParticles[i].Stop();

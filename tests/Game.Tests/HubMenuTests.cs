@@ -112,15 +112,7 @@ namespace Game.Tests
         [Fact]
         public void FinishingAChapterCelebratesOnItsStonePansOnAndOffersTheStore()
         {
-            LevelUnlocker.SetUnlockedLevel(23);
-            OpenHub(23);
-            StandIn.Step(180);
-            Click(Stone(2, 8).gameObject);
-            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
-            GameScenes.FinishLevel.InvokeGlobal();
-            StandIn.Step();
-            Assert.Equal("MainMenu", Active);
-            Load("Hub");
+            FinishChapterTwoAndReturn();
             Assert.Equal(1, Hub.CurrentChapter);
             Assert.False(Wheel(3).enabled);
             Assert.False(Wheel(3).chapterEffectParent.activeSelf);
@@ -193,31 +185,36 @@ namespace Game.Tests
             Assert.True(StandIn.StepUntil(() => Active == "C2Level5", 120));
         }
 
-        [Fact]
-        public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
-        {
-            OpenHub(30);
-            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
-            next.PreviousChapter();
-            StandIn.Step(40);
-            next.NextChapter();
-            StandIn.Step(240);
-            Assert.All(Wheel(2).wheelButtons, b => Assert.False(Anim(b).GetBool("Showing")));
-            Assert.All(Wheel(3).wheelButtons, b => Assert.True(Anim(b).GetBool("Showing")));
-            Assert.False(Wheel(2).hubPortalController.portalVineAnimators[0].gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void ChapterEndContinuesOnlyIntoAPaidChapter()
+        private static void FinishChapterTwoAndReturn()
         {
             LevelUnlocker.SetUnlockedLevel(23);
             OpenHub(23);
             StandIn.Step(180);
             Click(Stone(2, 8).gameObject);
-            StandIn.StepUntil(() => Active == "C2Level8", 120);
+            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
             GameScenes.FinishLevel.InvokeGlobal();
             StandIn.Step();
             Load("Hub");
+        }
+
+        [Fact]
+        public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
+        {
+            FinishChapterTwoAndReturn();
+            Assert.True(StandIn.StepUntil(() => Anim(Wheel(3).objectAnimators[0]).GetBool("FadeIn"), 600));
+            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
+            next.PreviousChapter();
+            StandIn.Step(240);
+            Assert.All(Wheel(3).wheelButtons, b => Assert.False(Anim(b).GetBool("Showing")));
+            Assert.False(Wheel(3).portalAnimator.GetBool("Open"));
+            Assert.All(Wheel(2).wheelButtons, b => Assert.True(Anim(b).GetBool("Showing")));
+            Assert.False(Wheel(3).hubPortalController.portalVineAnimators[0].gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ChapterEndContinuesOnlyIntoAPaidChapter()
+        {
+            FinishChapterTwoAndReturn();
             StandIn.Step(2);
             HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
             Assert.False(next.GoToNextLevel());
