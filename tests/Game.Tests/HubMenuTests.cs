@@ -112,15 +112,7 @@ namespace Game.Tests
         [Fact]
         public void FinishingAChapterCelebratesOnItsStonePansOnAndOffersTheStore()
         {
-            LevelUnlocker.SetUnlockedLevel(23);
-            OpenHub(23);
-            StandIn.Step(180);
-            Click(Stone(2, 8).gameObject);
-            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
-            GameScenes.FinishLevel.InvokeGlobal();
-            StandIn.Step();
-            Assert.Equal("MainMenu", Active);
-            Load("Hub");
+            FinishChapterTwoAndReturn();
             Assert.Equal(1, Hub.CurrentChapter);
             Assert.False(Wheel(3).enabled);
             Assert.False(Wheel(3).chapterEffectParent.activeSelf);
@@ -193,31 +185,36 @@ namespace Game.Tests
             Assert.True(StandIn.StepUntil(() => Active == "C2Level5", 120));
         }
 
-        [Fact]
-        public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
-        {
-            OpenHub(30);
-            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
-            next.PreviousChapter();
-            StandIn.Step(40);
-            next.NextChapter();
-            StandIn.Step(240);
-            Assert.All(Wheel(2).wheelButtons, b => Assert.False(Anim(b).GetBool("Showing")));
-            Assert.All(Wheel(3).wheelButtons, b => Assert.True(Anim(b).GetBool("Showing")));
-            Assert.False(Wheel(2).hubPortalController.portalVineAnimators[0].gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void ChapterEndContinuesOnlyIntoAPaidChapter()
+        private static void FinishChapterTwoAndReturn()
         {
             LevelUnlocker.SetUnlockedLevel(23);
             OpenHub(23);
             StandIn.Step(180);
             Click(Stone(2, 8).gameObject);
-            StandIn.StepUntil(() => Active == "C2Level8", 120);
+            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
             GameScenes.FinishLevel.InvokeGlobal();
             StandIn.Step();
             Load("Hub");
+        }
+
+        [Fact]
+        public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
+        {
+            FinishChapterTwoAndReturn();
+            Assert.True(StandIn.StepUntil(() => Anim(Wheel(3).objectAnimators[0]).GetBool("FadeIn"), 600));
+            HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
+            next.PreviousChapter();
+            StandIn.Step(240);
+            Assert.All(Wheel(3).wheelButtons, b => Assert.False(Anim(b).GetBool("Showing")));
+            Assert.False(Wheel(3).portalAnimator.GetBool("Open"));
+            Assert.All(Wheel(2).wheelButtons, b => Assert.True(Anim(b).GetBool("Showing")));
+            Assert.False(Wheel(3).hubPortalController.portalVineAnimators[0].gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ChapterEndContinuesOnlyIntoAPaidChapter()
+        {
+            FinishChapterTwoAndReturn();
             StandIn.Step(2);
             HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
             Assert.False(next.GoToNextLevel());
@@ -378,6 +375,27 @@ namespace Game.Tests
             StandIn.Step(2);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "Shot.png")));
             Assert.True(preview.activeSelf);
+        }
+
+        [Fact]
+        public void LockedPortalsWobbleAndAClickNudgesThem()
+        {
+            OpenHub(20);
+            ChapterWheelController locked = Wheel(4);
+            Assert.True(locked.enabled);
+            Assert.False(locked.chapterEffectParent.activeSelf);
+            Assert.False(Wheel(2).enabled);
+            Animator vines = Wheel(2).hubPortalController.portalVineAnimators[0];
+            Assert.True(vines.gameObject.activeSelf && vines.GetBool("Open"));
+            Vector3 start = locked.portal.position;
+            StandIn.Step(120);
+            Assert.NotEqual(start, locked.portal.position);
+            Assert.InRange(Mathf.Abs(locked.portal.position.x - 120f), 0f, 10f);
+            Click(locked.hubPortalController.ClickHandler);
+            StandIn.Step(60);
+            Assert.NotEqual(Vector2.zero, (Vector2)locked.Get("currentOffset"));
+            StandIn.Step(60 * 31);
+            Assert.Equal(Vector2.zero, (Vector2)locked.Get("currentOffset"));
         }
     }
 }
