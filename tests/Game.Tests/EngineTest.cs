@@ -25,6 +25,8 @@ namespace Game.Tests
             OpeningSceneLoader.opened = false;
             Zenrovan.LevelUnlocker.DeleteUnlockedLevel(false);
             Social.Active = null;
+            UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Clear();
+            Rewired.ReInput.Clear();
             StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();
         }
