@@ -94,7 +94,9 @@ namespace Host
             var hintButton = new GameObject("HintButton", typeof(RectTransform)).AddComponent<Button>();
             hints.AddComponent<HintsManager>().Set("tutorialData", Tutorials).Set("deselectAllEvent", DeselectAll).Set("hintButtons", new[] { hintButton })
                 .Set("playerUICanvas", canvas.GetComponent<Canvas>()).blockButtonPlaceholders = placeholders.ToArray();
-            column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START).onInitialize = fill;
+            LifecycleEvents start = column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START);
+            start.onInitialize = fill;
+            start.onDeinitialize = new UnityEngine.Events.UnityEvent();
             if (sceneName == "PrologueLevel") BuildPrologueSections(rig, inventory, blocks);
         }
 
@@ -169,6 +171,8 @@ namespace Host
             Trigger trigger = overlap.AddComponent<Trigger>().Set("is2D", true).Set("layerFilter", (LayerMask)~0);
             trigger.monitorColliders = true;
             trigger.intersectTriggers = false;
+            trigger.OnTriggerEntered = new UnityComponentEvent();
+            trigger.OnTriggerExited = new UnityComponentEvent();
             hint.SetActive(false);
             GameObject mirror = Child(block, "Mirror");
             mirror.AddComponent<Rigidbody2D>();

@@ -10,10 +10,23 @@ using Zenrovan.Control;
 namespace Game.Tests
 {
     /// <summary>The block puzzle of a level: tins, blocks, dragging, snapping, placing, dismissal and rewind (03).</summary>
-    public class BlockTests : EngineTest
+    public class BlockTests : EngineTest, System.IDisposable
     {
+        private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
+
+        private void Fault(string message, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) faults.Add(message + stack); }
+
+        /// <summary>Every test of the puzzle runs without an error logged.</summary>
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= Fault;
+            base.Dispose();
+            Assert.True(faults.Count == 0, string.Join("\n----\n", faults.Distinct().Take(3)));
+        }
+
         public BlockTests()
         {
+            Application.logMessageReceived += Fault;
             BlockButtonController.AllControllers.Clear();
             BlockController.AllBlockControllers.Clear();
             CursorController.UsingController = false;
