@@ -18,7 +18,7 @@ namespace Host
 {
     /// <summary>
     /// The block puzzle of a level: the column of tins the block inventory fills, the block prefabs the
-    /// tins spawn, the grid cells the blocks snap to, the hints card the tins hide, and the camera and event system they work through.
+    /// tins spawn, the grid cells the blocks snap to, a static block with the chapter's decal, the hints card the tins hide, and the camera and event system they work through.
     /// </summary>
     public static partial class GameScenes
     {
@@ -68,6 +68,18 @@ namespace Host
                     cell.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.1f);
                     cell.GetComponent<BoxCollider>().isTrigger = true;
                 }
+            }
+            StaticBlockLoader ground = new GameObject("StaticBlock").AddComponent<StaticBlockLoader>();
+            ground.transform.localPosition = new Vector3(1f, -7.13f, 0f);
+            ground.sceneControls = SceneControls;
+            ground.spriteRenderer = ground.gameObject.AddComponent<SpriteRenderer>();
+            ground.spriteRenderer.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), Vector2.one * 0.5f);
+            ground.bottomDecalTextures = new Texture[10];
+            ground.bottomDecalTint = new Color[10];
+            for (int i = 0; i < 10; i++)
+            {
+                ground.bottomDecalTextures[i] = new Texture2D(4, 4) { name = "Decal" + i };
+                ground.bottomDecalTint[i] = Color.HSVToRGB(i / 10f, 0.5f, 1f);
             }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);

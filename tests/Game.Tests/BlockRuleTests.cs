@@ -207,5 +207,18 @@ namespace Game.Tests
             Load(GameScenes.LevelScene(1, 1));
             Assert.Equal(9f, BlockController.GridMaxX);
         }
+
+        [Fact]
+        public void AStaticBlockBelowTheLineWearsItsChaptersDecal()
+        {
+            Load(GameScenes.LevelScene(3, 1));
+            StaticBlockLoader ground = Object.FindObjectOfType<StaticBlockLoader>();
+            var block = new MaterialPropertyBlock();
+            ground.spriteRenderer.GetPropertyBlock(block);
+            Assert.Same(ground.bottomDecalTextures[3], block.GetTexture("_DecalTex"));
+            Assert.Equal(ground.bottomDecalTint[3], block.GetColor("_DecalColor"));
+            Assert.Same(ground.spriteRenderer.sprite.texture, block.GetTexture("_MainTex"));
+            Assert.InRange(block.GetVector("_DecalOffset").x, 0.5f, 1f);
+        }
     }
 }
