@@ -110,6 +110,7 @@ namespace Host
             start.onInitialize = fill;
             start.onDeinitialize = new UnityEngine.Events.UnityEvent();
             if (sceneName == "PrologueLevel") BuildPrologueSections(rig, inventory, blocks);
+            if (sceneName == LevelScene(1, 1)) BuildTutorialHands(placeholders[0].transform);
         }
 
         /// <summary>
@@ -137,6 +138,21 @@ namespace Host
             initializer.tutorialData = Tutorials;
             initializer.blockPackages = packages;
             initializer.sectionFinishedEvent = new EventHandlerBasic { eventKey = SectionFinished };
+        }
+
+        /// <summary>The first level's tutorial: on step 1 a finger drags from the first tin to a cell; a caption shows on steps 1 and 2.</summary>
+        private static void BuildTutorialHands(Transform tin)
+        {
+            var tutorial = new GameObject("Tutorial");
+            GameObject finger = Child(tutorial, "Finger"), caption = Child(tutorial, "Caption");
+            finger.SetActive(false);
+            var drag = new TutorialDragBlock.TutorialDragData { tutorialStep = 1, dragStartTransform = tin, dragEndPosition = new Vector3(5f, 5.13f, 0f) };
+            TutorialDragBlock hand = finger.AddComponent<TutorialDragBlock>().Set("tutorialDragData", new List<TutorialDragBlock.TutorialDragData> { drag });
+            TutorialStepCheck check = caption.AddComponent<TutorialStepCheck>().Set("tutorialStepIDs", new List<int> { 1, 2 });
+            var step = new EventHandlerAdvanced { eventKey = TutorialStepChange, eventHandler = new UnityEngine.Events.UnityEvent(), parameterType = VariableType.INT };
+            step.eventHandler.AddPersistentListener(hand, "OnTutorialStepChange");
+            step.eventHandler.AddPersistentListener(check, "CurrentStep");
+            tutorial.AddComponent<EventAgent>().Set("handlers", new[] { step });
         }
 
         /// <summary>A tin: a UI button whose accessor hands its key's prefab to the spawner and tells it when the key empties.</summary>

@@ -220,5 +220,23 @@ namespace Game.Tests
             Assert.Same(ground.spriteRenderer.sprite.texture, block.GetTexture("_MainTex"));
             Assert.InRange(block.GetVector("_DecalOffset").x, 0.5f, 1f);
         }
+
+        [Fact]
+        public void TheFirstLevelsTutorialFingerShowsTheDragOnItsStep()
+        {
+            Load(GameScenes.LevelScene(1, 1));
+            StandIn.Step();
+            Transform finger = GameObject.Find("Tutorial").transform.Find("Finger"), caption = GameObject.Find("Tutorial").transform.Find("Caption");
+            GameScenes.Tutorials.SetTutorialStep(1);
+            Assert.True(finger.gameObject.activeSelf && caption.gameObject.activeSelf);
+            Vector3 start = finger.position;
+            StandIn.Step(80);
+            Assert.Equal(start, finger.position);
+            StandIn.Step(100);
+            Vector3 end = new Vector3(5f, 5.13f, 0f);
+            Assert.InRange(Vector3.Distance(finger.position, end), 1f, Vector3.Distance(start, end) - 1f);
+            GameScenes.Tutorials.SetTutorialStep(3);
+            Assert.False(finger.gameObject.activeSelf || caption.gameObject.activeSelf);
+        }
     }
 }

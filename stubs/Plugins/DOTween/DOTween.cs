@@ -39,7 +39,7 @@ namespace DG.Tweening
         public bool IsComplete() { return killed && loopsDone >= loops && loops >= 0; }
         public float Duration(bool includeLoops = true) { return duration; }
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (killed) return;
             if (complete)
@@ -170,6 +170,12 @@ namespace DG.Tweening
     public class DOTweenComponent : MonoBehaviour
     {
         private void Update() { DOTween.Update(Time.deltaTime); }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween (completing it first if asked); a null tween is let be, as DOTween does.</summary>
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.KillTween(complete); }
     }
 
     public static class TweenSettingsExtensions
