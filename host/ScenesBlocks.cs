@@ -140,7 +140,7 @@ namespace Host
             initializer.sectionFinishedEvent = new EventHandlerBasic { eventKey = SectionFinished };
         }
 
-        /// <summary>The first level's tutorial: on step 1 a finger drags from the first tin to a cell; a caption shows on steps 1 and 2.</summary>
+        /// <summary>The first level's tutorial: on step 1 a finger drags from the first tin to the square's target cell; a caption shows on steps 1 and 2.</summary>
         private static void BuildTutorialHands(Transform tin)
         {
             var tutorial = new GameObject("Tutorial");
@@ -153,6 +153,9 @@ namespace Host
             step.eventHandler.AddPersistentListener(hand, "OnTutorialStepChange");
             step.eventHandler.AddPersistentListener(check, "CurrentStep");
             tutorial.AddComponent<EventAgent>().Set("handlers", new[] { step });
+            var target = new GameObject("SquareTarget");
+            target.transform.position = drag.dragEndPosition;
+            target.AddComponent<MatchTarget>();
         }
 
         /// <summary>A tin: a UI button whose accessor hands its key's prefab to the spawner and tells it when the key empties.</summary>
@@ -216,8 +219,10 @@ namespace Host
             var dragable = block.AddComponent<DragableSnapping>().Set("inputObject", UserInput).Set("snappingLayermask", (LayerMask)(1 << GridLayer))
                 .Set("onSelect", Call(controller, "OnSelect")).Set("onRelease", Call(controller, "AutoDeselect"));
             dragable.onSnap = Call(controller, "AutoDeselect");
-            MatchTarget match = block.AddComponent<MatchTarget>();
+            MatchTarget match = block.AddComponent<MatchTarget>().Set("matchID", System.Array.IndexOf(BlockNames, name));
             match.tutorialData = Tutorials;
+            match.onExactMatch = new UnityEngine.Events.UnityEvent(); match.onNotExactMatch = new UnityEngine.Events.UnityEvent();
+            match.controllerOnExactMatch = new UnityEngine.Events.UnityEvent();
             match.onMatch = new UnityEngine.Events.UnityEvent(); match.onMismatch = new UnityEngine.Events.UnityEvent();
             match.onMatchRotation = new UnityEngine.Events.UnityEvent(); match.onRotationMismatch = new UnityEngine.Events.UnityEvent();
             RewindPosition rewind = block.AddComponent<RewindPosition>();
@@ -234,7 +239,7 @@ namespace Host
                 .Set("missplacementAnalytics", Analytics("Missplacements")).Set("rotationsAnalytics", Analytics("Rotations"))
                 .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>())
                 .Set("mirroredRenderer", mirror.AddComponent<SpriteRenderer>()).Set("mirrorTransform", mirroring).Set("userInput", UserInput)
-                .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", new UnityEngine.Events.UnityEvent())
+                .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", Call(match, "StartCheckExactMatch"))
                 .Set("onDestroy", new UnityEngine.Events.UnityEvent()).Set("onDeselect", new UnityEngine.Events.UnityEvent())
                 .Set("blockSelectedState", new BlockSelectedState().Set("circleUiControl", Child(control, "Circle")))
                 .Set("blockUnselectedState", new BlockUnselectedState()).Set("blockRewindingState", new BlockRewindingState()).Set("blockHintState", new BlockHintState().Set("hintSprite", hint));

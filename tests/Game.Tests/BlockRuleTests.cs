@@ -238,5 +238,27 @@ namespace Game.Tests
             GameScenes.Tutorials.SetTutorialStep(3);
             Assert.False(finger.gameObject.activeSelf || caption.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void ABlockMatchesItsTargetCellInTheFirstLevel()
+        {
+            Load(GameScenes.LevelScene(1, 1));
+            StandIn.Step();
+            CursorController.UsingController = true;
+            Confirm(Tin(0).gameObject);
+            BlockController block = BlockController.AllBlockControllers.Single();
+            int exact = 0, matched = 0;
+            block.matchTarget.onExactMatch.AddListener(() => exact++);
+            block.matchTarget.onMatch.AddListener(() => matched++);
+            StandIn.Step(3);
+            Assert.Equal(0, exact);
+            Move(block.gameObject, MoveDirection.Left);
+            Move(block.gameObject, MoveDirection.Left);
+            Move(block.gameObject, MoveDirection.Down);
+            StandIn.Step(3);
+            Assert.Equal(3, exact);
+            Confirm(block.gameObject);
+            Assert.Equal(1, matched);
+        }
     }
 }
