@@ -115,7 +115,7 @@ namespace Host
 
         /// <summary>
         /// The prologue's sections: the camera rig follows the current one, whose trigger and world objects show,
-        /// and its blocks come into the emptied tins; the last section's portal shows after its turn.
+        /// and its blocks come into the emptied tins; the last section's portal shows after its turn. A squirrel guides the way.
         /// </summary>
         private static void BuildPrologueSections(GameObject rig, Inventory inventory, List<BlockController> blocks)
         {
@@ -133,6 +133,12 @@ namespace Host
                     isLast = i == packages.Length - 1, overrideGridMinX = -5f - 4f * i, overrideGridMaxX = 5f + 4f * i, overrideGridMinY = -7.13f
                 };
             }
+            var squirrel = new GameObject("Squirrel");
+            BlockNavigator guide = squirrel.AddComponent<BlockNavigator>();
+            guide.squirrelAnimator = squirrel.AddComponent<Animator>();
+            guide.squirrelCollider = squirrel.AddComponent<BoxCollider2D>();
+            guide.audioPlayer = squirrel.AddComponent<AudioPlayer>().Set("setting", Asset<AudioSetting>("SquirrelAudio"));
+            guide.scratchAudio = AudioClip.Create("Scratch", 1, 1, 44100, false);
             BlockInitializer initializer = new GameObject("BlockInitializer").AddComponent<BlockInitializer>();
             initializer.blockInventory = inventory;
             initializer.tutorialData = Tutorials;

@@ -178,7 +178,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePrologueOpensItsSectionsOneAfterAnother()
+        public void ThePrologueOpensItsSectionsOneAfterAnotherWithTheSquirrelLeading()
         {
             Load("PrologueLevel");
             StandIn.Step();
@@ -204,6 +204,14 @@ namespace Game.Tests
             GameScenes.Tutorials.CompleteTutorialUpTo(12);
             Object.FindObjectOfType<BlockInitializer>().OnRewind();
             Assert.Equal(9, (int)GameScenes.Tutorials.CurrentStep);
+            BlockNavigator guide = Object.FindObjectOfType<BlockNavigator>();
+            guide.NextSection();
+            Assert.True(guide.squirrelAnimator.GetBool("Next"));
+            Assert.False(guide.squirrelCollider.enabled);
+            StandIn.Step(65);
+            Assert.True(guide.squirrelCollider.enabled);
+            guide.SFX_Scratch();
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == guide.scratchAudio && s.isPlaying);
             Load(GameScenes.LevelScene(1, 1));
             Assert.Equal(9f, BlockController.GridMaxX);
         }
