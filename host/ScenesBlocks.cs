@@ -18,7 +18,8 @@ namespace Host
 {
     /// <summary>
     /// The block puzzle of a level: the column of tins the block inventory fills, the block prefabs the
-    /// tins spawn, the grid cells the blocks snap to, a static block with the chapter's decal, the hints card the tins hide, and the camera and event system they work through.
+    /// tins spawn, the grid cells the blocks snap to, a static block with the chapter's decal, the hints
+    /// card the tins hide, and the camera and event system they work through.
     /// </summary>
     public static partial class GameScenes
     {
@@ -231,6 +232,8 @@ namespace Host
             match.controllerOnExactMatch = new UnityEngine.Events.UnityEvent();
             match.onMatch = new UnityEngine.Events.UnityEvent(); match.onMismatch = new UnityEngine.Events.UnityEvent();
             match.onMatchRotation = new UnityEngine.Events.UnityEvent(); match.onRotationMismatch = new UnityEngine.Events.UnityEvent();
+            var deselect = new EventHandlerAdvanced { eventKey = DeselectAll, eventHandler = Call(controller, "TryDeselect") };
+            block.AddComponent<EventAgent>().Set("handlers", new[] { deselect });
             RewindPosition rewind = block.AddComponent<RewindPosition>();
             rewind.duration = 0.3f;
             rewind.onStart = new UnityEngine.Events.UnityEvent();

@@ -215,5 +215,17 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => Mathf.Approximately(s.volume, 0.6f));
         }
+
+        [Fact]
+        public void TakingAnotherBlockPutsTheHeldOneDown()
+        {
+            BlockController first = Take(0, 3f, 3.13f);
+            DragAndRelease(5f, 5.13f, 1f);
+            BlockController second = Take(0, 3f, 3.13f);
+            Assert.False(first.IsSelected);
+            Assert.True(second.IsSelected);
+            Assert.Equal(new Vector3(5f, 5.13f, 0f), first.transform.position);
+            Assert.Equal(0, Blocks().GetCount(Kind(0)));
+        }
     }
 }
