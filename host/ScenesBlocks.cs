@@ -190,7 +190,7 @@ namespace Host
 
         /// <summary>
         /// A block: a body dragged by the pointer and snapped to the grid cells, put down after its release,
-        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, its mirrored half below the mirror line, overlap trigger, error marker and event trigger.
+        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, its mirrored half below the mirror line, overlap trigger and the marker group that reddens on overlaps, error marker and event trigger.
         /// </summary>
         private static GameObject BuildBlockPrefab(string name, Transform prefabs, Inventory inventory, PrefabConnection connection)
         {
@@ -211,6 +211,7 @@ namespace Host
             trigger.intersectTriggers = false;
             trigger.OnTriggerEntered = new UnityComponentEvent();
             trigger.OnTriggerExited = new UnityComponentEvent();
+            TriggerGroup markers = Child(block, "Markers").AddComponent<TriggerGroup>().Set("triggers", new[] { trigger });
             hint.SetActive(false);
             GameObject mirror = Child(block, "Mirror");
             mirror.AddComponent<Rigidbody2D>();
@@ -232,6 +233,10 @@ namespace Host
             match.controllerOnExactMatch = new UnityEngine.Events.UnityEvent();
             match.onMatch = new UnityEngine.Events.UnityEvent(); match.onMismatch = new UnityEngine.Events.UnityEvent();
             match.onMatchRotation = new UnityEngine.Events.UnityEvent(); match.onRotationMismatch = new UnityEngine.Events.UnityEvent();
+            markers.onIntersect = new UnityEngine.Events.UnityEvent();
+            markers.onIntersect.AddPersistentListener(controller, "SetOriginalErrorState", true);
+            markers.onNotIntersect = new UnityEngine.Events.UnityEvent();
+            markers.onNotIntersect.AddPersistentListener(controller, "SetOriginalErrorState", false);
             var deselect = new EventHandlerAdvanced { eventKey = DeselectAll, eventHandler = Call(controller, "TryDeselect") };
             block.AddComponent<EventAgent>().Set("handlers", new[] { deselect });
             RewindPosition rewind = block.AddComponent<RewindPosition>();

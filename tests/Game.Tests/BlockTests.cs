@@ -94,11 +94,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABlockDroppedOntoAnotherGoesBackToItsTin()
+        public void ABlockOverAnotherShowsRedAndDroppedThereGoesBackToItsTin()
         {
             BlockController first = Take(0, 5f, 5.13f);
             DragAndRelease(5f, 5.13f, 3.5f);
             BlockController second = Take(0, 3f, 3.13f);
+            Input.SetMousePosition(Screen(5f, 5.13f));
+            StandIn.Step(3);
+            ParticleSystem marker = second.OriginalErrorState.GetComponent<ParticleSystem>();
+            Assert.Equal(Color.red, marker.colorOverLifetime.color.color);
+            Input.SetMousePosition(Screen(7f, 5.13f));
+            StandIn.Step(3);
+            Assert.Equal(Color.white, marker.colorOverLifetime.color.color);
             DragAndRelease(5f, 5.13f, 3.5f);
             Assert.True(second == null);
             Assert.NotNull(first);
