@@ -18,7 +18,8 @@ namespace Host
 {
     /// <summary>
     /// The block puzzle of a level: the column of tins the block inventory fills, the block prefabs the
-    /// tins spawn, the grid cells the blocks snap to, the hints card the tins hide, and the camera and event system they work through.
+    /// tins spawn, the grid cells the blocks snap to, a static block with the chapter's decal, the hints
+    /// card the tins hide, and the camera and event system they work through.
     /// </summary>
     public static partial class GameScenes
     {
@@ -69,6 +70,18 @@ namespace Host
                     cell.GetComponent<BoxCollider>().isTrigger = true;
                 }
             }
+            StaticBlockLoader ground = new GameObject("StaticBlock").AddComponent<StaticBlockLoader>();
+            ground.transform.localPosition = new Vector3(1f, -7.13f, 0f);
+            ground.sceneControls = SceneControls;
+            ground.spriteRenderer = ground.gameObject.AddComponent<SpriteRenderer>();
+            ground.spriteRenderer.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), Vector2.one * 0.5f);
+            ground.bottomDecalTextures = new Texture[10];
+            ground.bottomDecalTint = new Color[10];
+            for (int i = 0; i < 10; i++)
+            {
+                ground.bottomDecalTextures[i] = new Texture2D(4, 4) { name = "Decal" + i };
+                ground.bottomDecalTint[i] = Color.HSVToRGB(i / 10f, 0.5f, 1f);
+            }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             var canvas = new GameObject("Canvas", typeof(RectTransform));
@@ -94,13 +107,16 @@ namespace Host
             var hintButton = new GameObject("HintButton", typeof(RectTransform)).AddComponent<Button>();
             hints.AddComponent<HintsManager>().Set("tutorialData", Tutorials).Set("deselectAllEvent", DeselectAll).Set("hintButtons", new[] { hintButton })
                 .Set("playerUICanvas", canvas.GetComponent<Canvas>()).blockButtonPlaceholders = placeholders.ToArray();
-            column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START).onInitialize = fill;
+            LifecycleEvents start = column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START);
+            start.onInitialize = fill;
+            start.onDeinitialize = new UnityEngine.Events.UnityEvent();
             if (sceneName == "PrologueLevel") BuildPrologueSections(rig, inventory, blocks);
+            if (sceneName == LevelScene(1, 1)) BuildTutorialHands(placeholders[0].transform);
         }
 
         /// <summary>
         /// The prologue's sections: the camera rig follows the current one, whose trigger and world objects show,
-        /// and its blocks come into the emptied tins; the last section's portal shows after its turn.
+        /// and its blocks come into the emptied tins; the last section's portal shows after its turn. A squirrel guides the way.
         /// </summary>
         private static void BuildPrologueSections(GameObject rig, Inventory inventory, List<BlockController> blocks)
         {
@@ -118,11 +134,35 @@ namespace Host
                     isLast = i == packages.Length - 1, overrideGridMinX = -5f - 4f * i, overrideGridMaxX = 5f + 4f * i, overrideGridMinY = -7.13f
                 };
             }
+            var squirrel = new GameObject("Squirrel");
+            BlockNavigator guide = squirrel.AddComponent<BlockNavigator>();
+            guide.squirrelAnimator = squirrel.AddComponent<Animator>();
+            guide.squirrelCollider = squirrel.AddComponent<BoxCollider2D>();
+            guide.audioPlayer = squirrel.AddComponent<AudioPlayer>().Set("setting", Asset<AudioSetting>("SquirrelAudio"));
+            guide.scratchAudio = AudioClip.Create("Scratch", 1, 1, 44100, false);
             BlockInitializer initializer = new GameObject("BlockInitializer").AddComponent<BlockInitializer>();
             initializer.blockInventory = inventory;
             initializer.tutorialData = Tutorials;
             initializer.blockPackages = packages;
             initializer.sectionFinishedEvent = new EventHandlerBasic { eventKey = SectionFinished };
+        }
+
+        /// <summary>The first level's tutorial: on step 1 a finger drags from the first tin to the square's target cell; a caption shows on steps 1 and 2.</summary>
+        private static void BuildTutorialHands(Transform tin)
+        {
+            var tutorial = new GameObject("Tutorial");
+            GameObject finger = Child(tutorial, "Finger"), caption = Child(tutorial, "Caption");
+            finger.SetActive(false);
+            var drag = new TutorialDragBlock.TutorialDragData { tutorialStep = 1, dragStartTransform = tin, dragEndPosition = new Vector3(5f, 5.13f, 0f) };
+            TutorialDragBlock hand = finger.AddComponent<TutorialDragBlock>().Set("tutorialDragData", new List<TutorialDragBlock.TutorialDragData> { drag });
+            TutorialStepCheck check = caption.AddComponent<TutorialStepCheck>().Set("tutorialStepIDs", new List<int> { 1, 2 });
+            var step = new EventHandlerAdvanced { eventKey = TutorialStepChange, eventHandler = new UnityEngine.Events.UnityEvent(), parameterType = VariableType.INT };
+            step.eventHandler.AddPersistentListener(hand, "OnTutorialStepChange");
+            step.eventHandler.AddPersistentListener(check, "CurrentStep");
+            tutorial.AddComponent<EventAgent>().Set("handlers", new[] { step });
+            var target = new GameObject("SquareTarget");
+            target.transform.position = drag.dragEndPosition;
+            target.AddComponent<MatchTarget>();
         }
 
         /// <summary>A tin: a UI button whose accessor hands its key's prefab to the spawner and tells it when the key empties.</summary>
@@ -150,7 +190,7 @@ namespace Host
 
         /// <summary>
         /// A block: a body dragged by the pointer and snapped to the grid cells, put down after its release,
-        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, its mirrored half below the mirror line, overlap trigger, error marker and event trigger.
+        /// sent back to its tin when dropped off the grid or onto another block, with its sprite, its mirrored half below the mirror line, overlap trigger and the marker group that reddens on overlaps, error marker and event trigger.
         /// </summary>
         private static GameObject BuildBlockPrefab(string name, Transform prefabs, Inventory inventory, PrefabConnection connection)
         {
@@ -169,6 +209,9 @@ namespace Host
             Trigger trigger = overlap.AddComponent<Trigger>().Set("is2D", true).Set("layerFilter", (LayerMask)~0);
             trigger.monitorColliders = true;
             trigger.intersectTriggers = false;
+            trigger.OnTriggerEntered = new UnityComponentEvent();
+            trigger.OnTriggerExited = new UnityComponentEvent();
+            TriggerGroup markers = Child(block, "Markers").AddComponent<TriggerGroup>().Set("triggers", new[] { trigger });
             hint.SetActive(false);
             GameObject mirror = Child(block, "Mirror");
             mirror.AddComponent<Rigidbody2D>();
@@ -184,10 +227,18 @@ namespace Host
             var dragable = block.AddComponent<DragableSnapping>().Set("inputObject", UserInput).Set("snappingLayermask", (LayerMask)(1 << GridLayer))
                 .Set("onSelect", Call(controller, "OnSelect")).Set("onRelease", Call(controller, "AutoDeselect"));
             dragable.onSnap = Call(controller, "AutoDeselect");
-            MatchTarget match = block.AddComponent<MatchTarget>();
+            MatchTarget match = block.AddComponent<MatchTarget>().Set("matchID", System.Array.IndexOf(BlockNames, name));
             match.tutorialData = Tutorials;
+            match.onExactMatch = new UnityEngine.Events.UnityEvent(); match.onNotExactMatch = new UnityEngine.Events.UnityEvent();
+            match.controllerOnExactMatch = new UnityEngine.Events.UnityEvent();
             match.onMatch = new UnityEngine.Events.UnityEvent(); match.onMismatch = new UnityEngine.Events.UnityEvent();
             match.onMatchRotation = new UnityEngine.Events.UnityEvent(); match.onRotationMismatch = new UnityEngine.Events.UnityEvent();
+            markers.onIntersect = new UnityEngine.Events.UnityEvent();
+            markers.onIntersect.AddPersistentListener(controller, "SetOriginalErrorState", true);
+            markers.onNotIntersect = new UnityEngine.Events.UnityEvent();
+            markers.onNotIntersect.AddPersistentListener(controller, "SetOriginalErrorState", false);
+            var deselect = new EventHandlerAdvanced { eventKey = DeselectAll, eventHandler = Call(controller, "TryDeselect") };
+            block.AddComponent<EventAgent>().Set("handlers", new[] { deselect });
             RewindPosition rewind = block.AddComponent<RewindPosition>();
             rewind.duration = 0.3f;
             rewind.onStart = new UnityEngine.Events.UnityEvent();
@@ -202,7 +253,7 @@ namespace Host
                 .Set("missplacementAnalytics", Analytics("Missplacements")).Set("rotationsAnalytics", Analytics("Rotations"))
                 .Set("originalErrorState", error).Set("blockRenderer", sprite.AddComponent<SpriteRenderer>())
                 .Set("mirroredRenderer", mirror.AddComponent<SpriteRenderer>()).Set("mirrorTransform", mirroring).Set("userInput", UserInput)
-                .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", new UnityEngine.Events.UnityEvent())
+                .Set("uiControlTransform", control.transform).Set("rotateClockwise", Rotation(-90f)).Set("rotateAntiClockwise", Rotation(90f)).Set("onSpawned", Call(match, "StartCheckExactMatch"))
                 .Set("onDestroy", new UnityEngine.Events.UnityEvent()).Set("onDeselect", new UnityEngine.Events.UnityEvent())
                 .Set("blockSelectedState", new BlockSelectedState().Set("circleUiControl", Child(control, "Circle")))
                 .Set("blockUnselectedState", new BlockUnselectedState()).Set("blockRewindingState", new BlockRewindingState()).Set("blockHintState", new BlockHintState().Set("hintSprite", hint));

@@ -14,10 +14,23 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The gamepad, hint, tutorial and tin rules of the block puzzle, and the spawner, entity and snapshot parts under it (03).</summary>
-    public class BlockRuleTests : EngineTest
+    public class BlockRuleTests : EngineTest, System.IDisposable
     {
+        private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
+
+        private void Fault(string message, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) faults.Add(message + stack); }
+
+        /// <summary>Every test of the puzzle runs without an error logged.</summary>
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= Fault;
+            base.Dispose();
+            Assert.True(faults.Count == 0, string.Join("\n----\n", faults.Distinct().Take(3)));
+        }
+
         public BlockRuleTests()
         {
+            Application.logMessageReceived += Fault;
             BlockButtonController.AllControllers.Clear();
             BlockController.AllBlockControllers.Clear();
             CursorController.UsingController = false;
@@ -165,7 +178,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePrologueOpensItsSectionsOneAfterAnother()
+        public void ThePrologueOpensItsSectionsOneAfterAnotherWithTheSquirrelLeading()
         {
             Load("PrologueLevel");
             StandIn.Step();
@@ -191,8 +204,69 @@ namespace Game.Tests
             GameScenes.Tutorials.CompleteTutorialUpTo(12);
             Object.FindObjectOfType<BlockInitializer>().OnRewind();
             Assert.Equal(9, (int)GameScenes.Tutorials.CurrentStep);
+            BlockNavigator guide = Object.FindObjectOfType<BlockNavigator>();
+            guide.NextSection();
+            Assert.True(guide.squirrelAnimator.GetBool("Next"));
+            Assert.False(guide.squirrelCollider.enabled);
+            StandIn.Step(65);
+            Assert.True(guide.squirrelCollider.enabled);
+            guide.SFX_Scratch();
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == guide.scratchAudio && s.isPlaying);
             Load(GameScenes.LevelScene(1, 1));
             Assert.Equal(9f, BlockController.GridMaxX);
+        }
+
+        [Fact]
+        public void AStaticBlockBelowTheLineWearsItsChaptersDecal()
+        {
+            Load(GameScenes.LevelScene(3, 1));
+            StaticBlockLoader ground = Object.FindObjectOfType<StaticBlockLoader>();
+            var block = new MaterialPropertyBlock();
+            ground.spriteRenderer.GetPropertyBlock(block);
+            Assert.Same(ground.bottomDecalTextures[3], block.GetTexture("_DecalTex"));
+            Assert.Equal(ground.bottomDecalTint[3], block.GetColor("_DecalColor"));
+            Assert.Same(ground.spriteRenderer.sprite.texture, block.GetTexture("_MainTex"));
+            Assert.InRange(block.GetVector("_DecalOffset").x, 0.5f, 1f);
+        }
+
+        [Fact]
+        public void TheFirstLevelsTutorialFingerShowsTheDragOnItsStep()
+        {
+            Load(GameScenes.LevelScene(1, 1));
+            StandIn.Step();
+            Transform finger = GameObject.Find("Tutorial").transform.Find("Finger"), caption = GameObject.Find("Tutorial").transform.Find("Caption");
+            GameScenes.Tutorials.SetTutorialStep(1);
+            Assert.True(finger.gameObject.activeSelf && caption.gameObject.activeSelf);
+            Vector3 start = finger.position;
+            StandIn.Step(80);
+            Assert.Equal(start, finger.position);
+            StandIn.Step(100);
+            Vector3 end = new Vector3(5f, 5.13f, 0f);
+            Assert.InRange(Vector3.Distance(finger.position, end), 1f, Vector3.Distance(start, end) - 1f);
+            GameScenes.Tutorials.SetTutorialStep(3);
+            Assert.False(finger.gameObject.activeSelf || caption.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ABlockMatchesItsTargetCellInTheFirstLevel()
+        {
+            Load(GameScenes.LevelScene(1, 1));
+            StandIn.Step();
+            CursorController.UsingController = true;
+            Confirm(Tin(0).gameObject);
+            BlockController block = BlockController.AllBlockControllers.Single();
+            int exact = 0, matched = 0;
+            block.matchTarget.onExactMatch.AddListener(() => exact++);
+            block.matchTarget.onMatch.AddListener(() => matched++);
+            StandIn.Step(3);
+            Assert.Equal(0, exact);
+            Move(block.gameObject, MoveDirection.Left);
+            Move(block.gameObject, MoveDirection.Left);
+            Move(block.gameObject, MoveDirection.Down);
+            StandIn.Step(3);
+            Assert.Equal(3, exact);
+            Confirm(block.gameObject);
+            Assert.Equal(1, matched);
         }
     }
 }

@@ -10,10 +10,23 @@ using Zenrovan.Control;
 namespace Game.Tests
 {
     /// <summary>The block puzzle of a level: tins, blocks, dragging, snapping, placing, dismissal and rewind (03).</summary>
-    public class BlockTests : EngineTest
+    public class BlockTests : EngineTest, System.IDisposable
     {
+        private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
+
+        private void Fault(string message, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) faults.Add(message + stack); }
+
+        /// <summary>Every test of the puzzle runs without an error logged.</summary>
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= Fault;
+            base.Dispose();
+            Assert.True(faults.Count == 0, string.Join("\n----\n", faults.Distinct().Take(3)));
+        }
+
         public BlockTests()
         {
+            Application.logMessageReceived += Fault;
             BlockButtonController.AllControllers.Clear();
             BlockController.AllBlockControllers.Clear();
             CursorController.UsingController = false;
@@ -81,11 +94,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABlockDroppedOntoAnotherGoesBackToItsTin()
+        public void ABlockOverAnotherShowsRedAndDroppedThereGoesBackToItsTin()
         {
             BlockController first = Take(0, 5f, 5.13f);
             DragAndRelease(5f, 5.13f, 3.5f);
             BlockController second = Take(0, 3f, 3.13f);
+            Input.SetMousePosition(Screen(5f, 5.13f));
+            StandIn.Step(3);
+            ParticleSystem marker = second.OriginalErrorState.GetComponent<ParticleSystem>();
+            Assert.Equal(Color.red, marker.colorOverLifetime.color.color);
+            Input.SetMousePosition(Screen(7f, 5.13f));
+            StandIn.Step(3);
+            Assert.Equal(Color.white, marker.colorOverLifetime.color.color);
             DragAndRelease(5f, 5.13f, 3.5f);
             Assert.True(second == null);
             Assert.NotNull(first);
@@ -201,6 +221,18 @@ namespace Game.Tests
             body.position = new Vector2(7f, 5.13f);
             StandIn.Step();
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => Mathf.Approximately(s.volume, 0.6f));
+        }
+
+        [Fact]
+        public void TakingAnotherBlockPutsTheHeldOneDown()
+        {
+            BlockController first = Take(0, 3f, 3.13f);
+            DragAndRelease(5f, 5.13f, 1f);
+            BlockController second = Take(0, 3f, 3.13f);
+            Assert.False(first.IsSelected);
+            Assert.True(second.IsSelected);
+            Assert.Equal(new Vector3(5f, 5.13f, 0f), first.transform.position);
+            Assert.Equal(0, Blocks().GetCount(Kind(0)));
         }
     }
 }
