@@ -1,3 +1,4 @@
+using System;
 using Host;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
@@ -129,7 +130,7 @@ public class VehicleControlTests : EngineTest
         Assert.NotEqual(0f, body.angularVelocity.y);
     }
 
-    private static Motor Engine(GameObject car, Object input)
+    private static Motor Engine(GameObject car, UnityEngine.Object input)
     {
         return car.AddComponent<Motor>().Set("inputObject", input).Set("torqueCurve", AnimationCurve.Linear(0, 0, 1, 1))
             .Set("backfireListeners", new UnityEngine.Events.UnityEvent()).Set("backfireChance", 1f).Set("backfireDelay", 0f).Set("refillOnAwake", true);
@@ -225,5 +226,37 @@ public class VehicleControlTests : EngineTest
         StandIn.Step(10);
         Assert.InRange(car.HealthAmount, 1, 19);
         Assert.Equal(100, safe.HealthAmount);
+    }
+
+    [Fact]
+    public void WheelCarSplitsMotorTorqueOverDriveWheelsBrakesWhenInputOpposesMotionAndSteers()
+    {
+        VehicleController car = null;
+        WheelCollider left = null, right = null;
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Car");
+            var gear = new Gearbox.Gear { name = "1", maxSpeed = 20 };
+            go.AddComponent<Gearbox>().Set("automatic", true).Set("forwardGears", new[] { gear }).Set("neutralGear", new Gearbox.Gear { name = "N" })
+                .Set("reverseGear", new Gearbox.Gear { name = "R" }).Set("onGearChanged", new UnityEngine.Events.UnityEvent());
+            Engine(go, null).Set("torqueCurve", AnimationCurve.Constant(0, 1, 1)).Set("backfireChance", 0f);
+            left = new GameObject("Left").AddComponent<WheelCollider>();
+            right = new GameObject("Right").AddComponent<WheelCollider>();
+            Type brakeType = typeof(VehicleController).GetNestedType("BrakeWheel", System.Reflection.BindingFlags.NonPublic);
+            Array brakes = Array.CreateInstance(brakeType, 1);
+            brakes.SetValue(Activator.CreateInstance(brakeType).Set("wheelCollider", left), 0);
+            car = go.AddComponent<VehicleController>().Set("driveWheels", new[] { left, right }).Set("steerWheels", new[] { right }).Set("brakingWheels", brakes)
+                .Set("handbrakeWheels", brakes);
+        });
+        StandIn.Step(2);
+        car.AutoInput(1);
+        Assert.True(left.motorTorque == 50 && right.motorTorque == 50 && left.brakeTorque == 0);
+        car.RigidBody.velocity = new Vector3(0, 0, 5);
+        StandIn.Step();
+        car.AutoInput(-0.5f);
+        Assert.True(left.motorTorque == 0 && left.brakeTorque == 500);
+        car.Steer(-0.5f);
+        car.Handbrake(1);
+        Assert.True(right.steerAngle == -15 && left.brakeTorque == 1000);
     }
 }
