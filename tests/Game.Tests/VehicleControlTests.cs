@@ -259,4 +259,37 @@ public class VehicleControlTests : EngineTest
         car.Handbrake(1);
         Assert.True(right.steerAngle == -15 && left.brakeTorque == 1000);
     }
+
+    [Fact]
+    public void MouseDragAndAxisButtonsPushAndTurnTheBodyInvertedWithRollKept()
+    {
+        RigidbodyMouseMovement mover = null;
+        RigidbodyMouseRotation turner = null;
+        Input.SetMousePosition(Vector3.zero);
+        StandIn.Build(() =>
+        {
+            mover = new GameObject("Drone").AddComponent<RigidbodyMouseMovement>().Set("inputObject", Player());
+            turner = new GameObject("Ship").AddComponent<RigidbodyMouseRotation>().Set("inputObject", Player());
+        });
+        Rigidbody moved = mover.Rigidbody, turned = turner.Rigidbody;
+        Input.SetMousePosition(new Vector3(10, 5, 0));
+        StandIn.Step();
+        Assert.Equal(Vector3.zero, moved.velocity + turned.angularVelocity);
+        CrossPlatformInputManager.SetButtonDown("Fire1");
+        StandIn.Step();
+        Input.SetMousePosition(new Vector3(20, 10, 0));
+        StandIn.Step();
+        Near(new Vector3(-0.2f, -0.1f, 0), moved.velocity);
+        Near(new Vector3(-0.1f, -0.2f, 0), turned.angularVelocity);
+        CrossPlatformInputManager.SetButtonUp("Fire1");
+        moved.velocity = turned.angularVelocity = Vector3.zero;
+        foreach (string button in new[] { "Horizontal", "Roll" })
+        {
+            CrossPlatformInputManager.SetButtonDown(button);
+            CrossPlatformInputManager.SetAxis(button, 1);
+        }
+        StandIn.Step();
+        Assert.True(moved.velocity.x < 0 && moved.velocity.y == 0);
+        Assert.True(turned.angularVelocity.z < 0 && turned.angularVelocity.y > 0);
+    }
 }
