@@ -292,4 +292,43 @@ public class VehicleControlTests : EngineTest
         Assert.True(moved.velocity.x < 0 && moved.velocity.y == 0);
         Assert.True(turned.angularVelocity.z < 0 && turned.angularVelocity.y > 0);
     }
+
+    private class Driven : MonoBehaviour, IDriverControllable
+    {
+        public float accelerate = -9, brake = -9, steer;
+        public void Accelerate(float input) { accelerate = input; }
+        public void Brake(float input) { brake = input; }
+        public void Steer(float input) { steer = input; }
+    }
+
+    [Fact]
+    public void AiDriverSteersTowardItsWaypointAndAcceleratesOrBrakesTowardTheStylesSpeed()
+    {
+        Zenrovan.Vehicle.AIDriver ai = null;
+        var waypoint = new GameObject("Waypoint").transform;
+        waypoint.position = new Vector3(20, 0, 20);
+        StandIn.Build(() =>
+        {
+            var car = new GameObject("Rival");
+            car.AddComponent<Driven>();
+            ai = car.AddComponent<Zenrovan.Vehicle.AIDriver>().Set("maxSpeed", 10f);
+        });
+        Driven controls = ai.GetComponent<Driven>();
+        StandIn.Step(2);
+        Assert.Equal(1f, controls.brake);
+        ai.TargetWaypoint = waypoint;
+        StandIn.Step(2);
+        Assert.Equal(1f, controls.brake);
+        ai.SetDrivingStyle(Zenrovan.Vehicle.AIDriver.DrivingStyle.NeverBrake);
+        StandIn.Step(2);
+        Assert.True(controls.steer > 0 && controls.brake == 0);
+        Assert.InRange(controls.accelerate, 0.35f, 0.4f);
+        ai.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 30);
+        StandIn.Step(2);
+        Assert.True(controls.accelerate == 0 && controls.brake < -0.85f);
+        ai.SteeringEnabled = false;
+        controls.steer = 0;
+        StandIn.Step(2);
+        Assert.Equal(0f, controls.steer);
+    }
 }
