@@ -331,4 +331,35 @@ public class VehicleControlTests : EngineTest
         StandIn.Step(2);
         Assert.Equal(0f, controls.steer);
     }
+
+    [Fact]
+    public void ArcadeAiDrivesWithMotorPowerAndPursuesATargetWithoutAWaypoint()
+    {
+        AIDriverAdvanced ai = null;
+        RigidbodyExtension prey = null;
+        StandIn.Build(() =>
+        {
+            var car = new GameObject("Rival");
+            car.AddComponent<ArcadeVehicleController>().Set("accelerationPoint", car.transform);
+            Engine(car, null).Set("torqueCurve", AnimationCurve.Constant(0, 1, 1)).Set("backfireChance", 0f);
+            ai = car.AddComponent<AIDriverAdvanced>().Set("maxSpeed", 10f);
+            prey = new GameObject("Prey").AddComponent<RigidbodyExtension>();
+            prey.transform.position = new Vector3(-30, 0, 30);
+        });
+        Rigidbody body = ai.GetComponent<Rigidbody>();
+        ai.TargetWaypoint = new GameObject("Ahead").transform;
+        ai.TargetWaypoint.position = new Vector3(0, 0, 50);
+        ai.SetDrivingStyle(Zenrovan.Vehicle.AIDriver.DrivingStyle.NeverBrake);
+        StandIn.Step(5);
+        Assert.True(body.velocity.z > 0);
+        ai.TargetWaypoint = null;
+        ai.PursueTarget = prey;
+        foreach (var style in new[] { Zenrovan.Vehicle.AIDriver.DrivingStyle.Pursue, Zenrovan.Vehicle.AIDriver.DrivingStyle.Attack })
+        {
+            ai.SetDrivingStyle(style);
+            body.angularVelocity = Vector3.zero;
+            StandIn.Step(2);
+            Assert.True(body.angularVelocity.y < 0, style + " turns toward the prey");
+        }
+    }
 }
