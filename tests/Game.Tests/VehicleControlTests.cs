@@ -362,4 +362,32 @@ public class VehicleControlTests : EngineTest
             Assert.True(body.angularVelocity.y < 0, style + " turns toward the prey");
         }
     }
+
+    [Fact]
+    public void DriftSteeringWaitsAtFullLockUntilInputThenSteersByAngleAndScalesSlideEffects()
+    {
+        Zenrovan.Control.Arcade.ArcadeSteering kart = null;
+        ParticleSystem sparks = null;
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Kart");
+            go.AddComponent<Rigidbody>();
+            sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            sparks.SetEmissionRate(100);
+            var effect = new Zenrovan.Control.Arcade.ArcadeSteering.ParticleEffectMultiplier { system = sparks };
+            kart = go.AddComponent<Zenrovan.Control.Arcade.ArcadeSteering>().Set("inputObject", Player()).Set("slideSound", go.AddComponent<AudioSource>())
+                .Set("leftSlideEffects", new[] { effect });
+        });
+        StandIn.Step(40);
+        Assert.Equal(90f, kart.SteerAngle);
+        kart.SetMode(1);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
+        kart.Rigidbody.velocity = new Vector3(0, 0, 20);
+        StandIn.Step(2);
+        Assert.Equal(45f, kart.SteerAngle);
+        Assert.Equal(45f, kart.transform.eulerAngles.y, 2);
+        Assert.True(kart.SlideValue > 0 && kart.CruiseValue == 1);
+        Assert.Equal(0.5f * kart.SlideValue * 100, sparks.emission.rateOverTime.constantMax, 2);
+        Assert.Equal(kart.SlideValue, kart.GetComponent<AudioSource>().volume, 4);
+    }
 }
