@@ -361,6 +361,10 @@ public class VehicleControlTests : EngineTest
             StandIn.Step(2);
             Assert.True(body.angularVelocity.y < 0, style + " turns toward the prey");
         }
+        ai.PursueTarget = null;
+        ai.TargetWaypoint = prey.transform;
+        StandIn.Step(2);
+        Assert.True(body.angularVelocity.y < 0);
     }
 
     [Fact]
