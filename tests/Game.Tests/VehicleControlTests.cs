@@ -1,3 +1,4 @@
+using System;
 using Host;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
@@ -129,7 +130,7 @@ public class VehicleControlTests : EngineTest
         Assert.NotEqual(0f, body.angularVelocity.y);
     }
 
-    private static Motor Engine(GameObject car, Object input)
+    private static Motor Engine(GameObject car, UnityEngine.Object input)
     {
         return car.AddComponent<Motor>().Set("inputObject", input).Set("torqueCurve", AnimationCurve.Linear(0, 0, 1, 1))
             .Set("backfireListeners", new UnityEngine.Events.UnityEvent()).Set("backfireChance", 1f).Set("backfireDelay", 0f).Set("refillOnAwake", true);
@@ -225,5 +226,172 @@ public class VehicleControlTests : EngineTest
         StandIn.Step(10);
         Assert.InRange(car.HealthAmount, 1, 19);
         Assert.Equal(100, safe.HealthAmount);
+    }
+
+    [Fact]
+    public void WheelCarSplitsMotorTorqueOverDriveWheelsBrakesWhenInputOpposesMotionAndSteers()
+    {
+        VehicleController car = null;
+        WheelCollider left = null, right = null;
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Car");
+            var gear = new Gearbox.Gear { name = "1", maxSpeed = 20 };
+            go.AddComponent<Gearbox>().Set("automatic", true).Set("forwardGears", new[] { gear }).Set("neutralGear", new Gearbox.Gear { name = "N" })
+                .Set("reverseGear", new Gearbox.Gear { name = "R" }).Set("onGearChanged", new UnityEngine.Events.UnityEvent());
+            Engine(go, null).Set("torqueCurve", AnimationCurve.Constant(0, 1, 1)).Set("backfireChance", 0f);
+            left = new GameObject("Left").AddComponent<WheelCollider>();
+            right = new GameObject("Right").AddComponent<WheelCollider>();
+            Type brakeType = typeof(VehicleController).GetNestedType("BrakeWheel", System.Reflection.BindingFlags.NonPublic);
+            Array brakes = Array.CreateInstance(brakeType, 1);
+            brakes.SetValue(Activator.CreateInstance(brakeType).Set("wheelCollider", left), 0);
+            car = go.AddComponent<VehicleController>().Set("driveWheels", new[] { left, right }).Set("steerWheels", new[] { right }).Set("brakingWheels", brakes)
+                .Set("handbrakeWheels", brakes);
+        });
+        StandIn.Step(2);
+        car.AutoInput(1);
+        Assert.True(left.motorTorque == 50 && right.motorTorque == 50 && left.brakeTorque == 0);
+        car.RigidBody.velocity = new Vector3(0, 0, 5);
+        StandIn.Step();
+        car.AutoInput(-0.5f);
+        Assert.True(left.motorTorque == 0 && left.brakeTorque == 500);
+        car.Steer(-0.5f);
+        car.Handbrake(1);
+        Assert.True(right.steerAngle == -15 && left.brakeTorque == 1000);
+    }
+
+    [Fact]
+    public void MouseDragAndAxisButtonsPushAndTurnTheBodyInvertedWithRollKept()
+    {
+        RigidbodyMouseMovement mover = null;
+        RigidbodyMouseRotation turner = null;
+        Input.SetMousePosition(Vector3.zero);
+        StandIn.Build(() =>
+        {
+            mover = new GameObject("Drone").AddComponent<RigidbodyMouseMovement>().Set("inputObject", Player());
+            turner = new GameObject("Ship").AddComponent<RigidbodyMouseRotation>().Set("inputObject", Player());
+        });
+        Rigidbody moved = mover.Rigidbody, turned = turner.Rigidbody;
+        Input.SetMousePosition(new Vector3(10, 5, 0));
+        StandIn.Step();
+        Assert.Equal(Vector3.zero, moved.velocity + turned.angularVelocity);
+        CrossPlatformInputManager.SetButtonDown("Fire1");
+        StandIn.Step();
+        Input.SetMousePosition(new Vector3(20, 10, 0));
+        StandIn.Step();
+        Near(new Vector3(-0.2f, -0.1f, 0), moved.velocity);
+        Near(new Vector3(-0.1f, -0.2f, 0), turned.angularVelocity);
+        CrossPlatformInputManager.SetButtonUp("Fire1");
+        moved.velocity = turned.angularVelocity = Vector3.zero;
+        foreach (string button in new[] { "Horizontal", "Roll" })
+        {
+            CrossPlatformInputManager.SetButtonDown(button);
+            CrossPlatformInputManager.SetAxis(button, 1);
+        }
+        StandIn.Step();
+        Assert.True(moved.velocity.x < 0 && moved.velocity.y == 0);
+        Assert.True(turned.angularVelocity.z < 0 && turned.angularVelocity.y > 0);
+    }
+
+    private class Driven : MonoBehaviour, IDriverControllable
+    {
+        public float accelerate = -9, brake = -9, steer;
+        public void Accelerate(float input) { accelerate = input; }
+        public void Brake(float input) { brake = input; }
+        public void Steer(float input) { steer = input; }
+    }
+
+    [Fact]
+    public void AiDriverSteersTowardItsWaypointAndAcceleratesOrBrakesTowardTheStylesSpeed()
+    {
+        Zenrovan.Vehicle.AIDriver ai = null;
+        var waypoint = new GameObject("Waypoint").transform;
+        waypoint.position = new Vector3(20, 0, 20);
+        StandIn.Build(() =>
+        {
+            var car = new GameObject("Rival");
+            car.AddComponent<Driven>();
+            ai = car.AddComponent<Zenrovan.Vehicle.AIDriver>().Set("maxSpeed", 10f);
+        });
+        Driven controls = ai.GetComponent<Driven>();
+        StandIn.Step(2);
+        Assert.Equal(1f, controls.brake);
+        ai.TargetWaypoint = waypoint;
+        StandIn.Step(2);
+        Assert.Equal(1f, controls.brake);
+        ai.SetDrivingStyle(Zenrovan.Vehicle.AIDriver.DrivingStyle.NeverBrake);
+        StandIn.Step(2);
+        Assert.True(controls.steer > 0 && controls.brake == 0);
+        Assert.InRange(controls.accelerate, 0.35f, 0.4f);
+        ai.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 30);
+        StandIn.Step(2);
+        Assert.True(controls.accelerate == 0 && controls.brake < -0.85f);
+        ai.SteeringEnabled = false;
+        controls.steer = 0;
+        StandIn.Step(2);
+        Assert.Equal(0f, controls.steer);
+    }
+
+    [Fact]
+    public void ArcadeAiDrivesWithMotorPowerAndPursuesATargetWithoutAWaypoint()
+    {
+        AIDriverAdvanced ai = null;
+        RigidbodyExtension prey = null;
+        StandIn.Build(() =>
+        {
+            var car = new GameObject("Rival");
+            car.AddComponent<ArcadeVehicleController>().Set("accelerationPoint", car.transform);
+            Engine(car, null).Set("torqueCurve", AnimationCurve.Constant(0, 1, 1)).Set("backfireChance", 0f);
+            ai = car.AddComponent<AIDriverAdvanced>().Set("maxSpeed", 10f);
+            prey = new GameObject("Prey").AddComponent<RigidbodyExtension>();
+            prey.transform.position = new Vector3(-30, 0, 30);
+        });
+        Rigidbody body = ai.GetComponent<Rigidbody>();
+        ai.TargetWaypoint = new GameObject("Ahead").transform;
+        ai.TargetWaypoint.position = new Vector3(0, 0, 50);
+        ai.SetDrivingStyle(Zenrovan.Vehicle.AIDriver.DrivingStyle.NeverBrake);
+        StandIn.Step(5);
+        Assert.True(body.velocity.z > 0);
+        ai.TargetWaypoint = null;
+        ai.PursueTarget = prey;
+        foreach (var style in new[] { Zenrovan.Vehicle.AIDriver.DrivingStyle.Pursue, Zenrovan.Vehicle.AIDriver.DrivingStyle.Attack })
+        {
+            ai.SetDrivingStyle(style);
+            body.angularVelocity = Vector3.zero;
+            StandIn.Step(2);
+            Assert.True(body.angularVelocity.y < 0, style + " turns toward the prey");
+        }
+        ai.PursueTarget = null;
+        ai.TargetWaypoint = prey.transform;
+        StandIn.Step(2);
+        Assert.True(body.angularVelocity.y < 0);
+    }
+
+    [Fact]
+    public void DriftSteeringWaitsAtFullLockUntilInputThenSteersByAngleAndScalesSlideEffects()
+    {
+        Zenrovan.Control.Arcade.ArcadeSteering kart = null;
+        ParticleSystem sparks = null;
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Kart");
+            go.AddComponent<Rigidbody>();
+            sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            sparks.SetEmissionRate(100);
+            var effect = new Zenrovan.Control.Arcade.ArcadeSteering.ParticleEffectMultiplier { system = sparks };
+            kart = go.AddComponent<Zenrovan.Control.Arcade.ArcadeSteering>().Set("inputObject", Player()).Set("slideSound", go.AddComponent<AudioSource>())
+                .Set("leftSlideEffects", new[] { effect });
+        });
+        StandIn.Step(40);
+        Assert.Equal(90f, kart.SteerAngle);
+        kart.SetMode(1);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
+        kart.Rigidbody.velocity = new Vector3(0, 0, 20);
+        StandIn.Step(2);
+        Assert.Equal(45f, kart.SteerAngle);
+        Assert.Equal(45f, kart.transform.eulerAngles.y, 2);
+        Assert.True(kart.SlideValue > 0 && kart.CruiseValue == 1);
+        Assert.Equal(0.5f * kart.SlideValue * 100, sparks.emission.rateOverTime.constantMax, 2);
+        Assert.Equal(kart.SlideValue, kart.GetComponent<AudioSource>().volume, 4);
     }
 }
