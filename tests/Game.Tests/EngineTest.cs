@@ -27,6 +27,7 @@ namespace Game.Tests
             Social.Active = null;
             UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Clear();
             Rewired.ReInput.Clear();
+            typeof(Zenrovan.CameraManager).GetField("currentCameras", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();
         }
