@@ -33,6 +33,7 @@ namespace Host
             SceneControls = CreateSceneControls();
             LevelLoader = CreateLevelLoader();
             FinishLevel = Asset<GlobalEvent>("FinishLevel");
+            CreateStoreAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -119,6 +120,8 @@ namespace Host
         private static void BuildPlain(string sceneName)
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
+            BuildStore(sceneName);
+            BuildInput(sceneName);
         }
 
         /// <summary>

@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Zenrovan.UserInput;
+
+namespace Host
+{
+    /// <summary>Gamepad, touch and pointer input (area 08) as the levels hold them.</summary>
+    public static partial class GameScenes
+    {
+        /// <summary>
+        /// A level's input: the gamepad cursor (with its states, the in-game menu button and the layout prompt), the
+        /// joystick tutorial overlay following the tutorial's steps, and touch tracking over the whole screen.
+        /// </summary>
+        private static void BuildInput(string sceneName)
+        {
+            if (!IsLevel(sceneName)) return;
+            StandIn.Build(() =>
+            {
+                Transform canvas = SceneCanvas();
+                GameObject menu = Ui("InGameMenu", canvas, true, typeof(Animator));
+                GameObject menuButton = Ui("MenuButton", menu.transform, true, typeof(Button));
+                GameObject prompt = Ui("ControllerPrompt", canvas, false);
+                GameObject cursor = Ui("Cursor", canvas, true, typeof(Image));
+                CursorController controller = cursor.AddComponent<CursorController>();
+                controller.menuButton = menuButton;
+                controller.firstMenuButton = Ui("Settings", menu.transform, true, typeof(Button));
+                controller.highlight = Ui("Highlight", canvas, false);
+                controller.tutorialPrompt = prompt;
+                controller.tutorialData = Tutorial;
+                controller.Set("cursorInGameState", new CursorController.CursorInGameState()).Set("cursorInGameMenuState", new CursorController.CursorInGameMenuState())
+                    .Set("cursorInGameHintState", new CursorController.CursorInGameHintState()).Set("cursorHubState", new CursorController.CursorHubState())
+                    .Set("cursorIAPState", new CursorController.CursorIAPState()).Set("cursorCutsceneState", new CursorController.CursorCutsceneState())
+                    .Set("cursorTutorialState", new CursorController.CursorTutorialState())
+                    .Set("controlTutorial1Object", new[] { Ui("Layout1", prompt.transform) }).Set("controlTutorial2Object", new[] { Ui("Layout2", prompt.transform) });
+                GameObject overlay = Ui("JoystickTutorial", canvas, false, typeof(Animator));
+                overlay.AddComponent<JoystickTutorialController>().joystickTutorialAnimator = overlay.GetComponent<Animator>();
+                OnTutorialStep(Ui("JoystickTutorialAgent", canvas), overlay.GetComponent<JoystickTutorialController>());
+                new GameObject("TouchInput").AddComponent<TouchInput>();
+            });
+        }
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using Host;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+using Zenrovan.UI;
+using Zenrovan.UserInput;
+
+namespace Game.Tests
+{
+    /// <summary>Gamepad, touch and pointer input (08.1-08.24) as the levels hold them.</summary>
+    public class InputTests : EngineTest
+    {
+        public InputTests()
+        {
+            CrossPlatformInputManager.Clear();
+            CursorController.UsingController = false;
+        }
+
+        private static Player Pad { get { return ReInput.players.GetPlayer(0); } }
+
+        /// <summary>Presses a gamepad action for one frame and releases it.</summary>
+        private static void Press(string action)
+        {
+            Pad.SetAction(action, 1f);
+            StandIn.Step(2);
+            Pad.SetAction(action, 0f);
+            StandIn.Step();
+        }
+
+        private static void LoadLevel()
+        {
+            Load("C1Level1");
+            StandIn.Step(70); // the cursor ignores the gamepad for the level's first second
+        }
+
+        private static Animator Card { get { return HintsManager.Instance.GetComponent<Animator>(); } }
+
+        [Fact]
+        public void SelectOnTheGamepadTogglesTheHintCard()
+        {
+            LoadLevel();
+            Press("Select");
+            Assert.Equal(1f, Card.GetFloat("Confirm"));
+            Assert.Same(HintsManager.Instance.gameObject, EventSystem.current.currentSelectedGameObject);
+            Assert.False(CursorController.UsingController);
+
+            Press("ButtonB");
+            Assert.Equal(-1f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void TheGamepadIsIgnoredWhileTheLevelLoads()
+        {
+            Load("C1Level1");
+            Press("Select");
+            Assert.Equal(0f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void InTheStoreTheGamepadMovesAndTheBackKeyLeaves()
+        {
+            LoadLevel();
+            IAPUIController store = UnityEngine.Object.FindObjectOfType<IAPUIController>();
+            store.ShowHintsMenu(null);
+            StandIn.Step();
+            GameObject[] buttons = Array.ConvertAll(GameObject.Find("UICanvas/IAP/HintsMenu/Buttons").GetComponentsInChildren<IAPStoreButton>(), b => b.gameObject);
+            EventSystem.current.SetSelectedGameObject(buttons[0]);
+            Pad.SetAction("Left", 1f);
+            StandIn.Step(2);
+            Pad.SetAction("Left", 0f);
+            Assert.Same(buttons[3], EventSystem.current.currentSelectedGameObject);
+
+            Press("Select");
+            Assert.Equal(0f, Card.GetFloat("Confirm"));
+            store.CloseMenu();
+            Press("Select");
+            Assert.Equal(1f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void TheMessageBoxClosesOnButtonA()
+        {
+            LoadLevel();
+            UnityEngine.Object.FindObjectOfType<IAPUIController>().ShowHintsPurchased(1);
+            Press("ButtonA");
+            Assert.False(GameObject.Find("UICanvas").transform.Find("IAP/MessageBox").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheJoystickTutorialFollowsTheStepsWithAController()
+        {
+            LoadLevel();
+            GameObject overlay = GameObject.Find("UICanvas").transform.Find("JoystickTutorial").gameObject;
+            Animator animator = overlay.GetComponent<Animator>();
+            CursorController.UsingController = true;
+            GameScenes.Tutorial.SetTutorialStep(5);
+            Assert.True(overlay.activeSelf);
+            Assert.Equal(2, animator.GetInteger("id"));
+            GameScenes.Tutorial.SetTutorialStep(20);
+            Assert.Equal(3, animator.GetInteger("id"));
+            Assert.Equal(new Vector2(0.25f, 0.4f), ((RectTransform)overlay.transform).anchorMin);
+            GameScenes.Tutorial.SetTutorialStep(TutorialData.TutorialStepName.Default);
+            Assert.False(overlay.activeSelf);
+
+            CursorController.UsingController = false;
+            GameScenes.Tutorial.SetTutorialStep(1);
+            Assert.False(overlay.activeSelf);
+        }
+
+        private static Touch Touch(int finger, Vector2 position, TouchPhase phase)
+        {
+            return new Touch { fingerId = finger, position = position, phase = phase };
+        }
+
+        [Fact]
+        public void ATouchMovesTheVirtualMouseAndPressesFire()
+        {
+            LoadLevel();
+            Input.SetTouches(Touch(0, new Vector2(100, 200), TouchPhase.Began));
+            StandIn.Step();
+            Assert.Equal(new Vector3(100, 200, 0), CrossPlatformInputManager.mousePosition);
+            Assert.True(CrossPlatformInputManager.GetButton("Fire1"));
+            Assert.Single(TouchInput.GetTouches());
+
+            Input.SetTouches(Touch(0, new Vector2(100, 200), TouchPhase.Ended));
+            StandIn.Step();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+        }
+
+        [Fact]
+        public void TwoFingerGesturesSetTheirAxesAndClearThemWhenTheyEnd()
+        {
+            LoadLevel();
+            TouchInput touch = TouchInput.Instance;
+            touch.Set("checkRotationGesture", true).Set("checkPinchGesture", true);
+            Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            float radius = Screen.width * 0.3f;
+            foreach (float degrees in new[] { 170f, 178f, 186f })
+            {
+                Vector2 offset = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * radius;
+                Input.SetTouches(Touch(0, centre - offset, TouchPhase.Moved), Touch(1, centre + offset, TouchPhase.Moved));
+                StandIn.Step();
+            }
+            Assert.InRange(Mathf.Abs(CrossPlatformInputManager.GetAxis("Horizontal")), 7f, 9f);
+
+            Input.SetTouches(Touch(0, centre, TouchPhase.Ended));
+            StandIn.Step();
+            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
+            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Mouse ScrollWheel"));
+        }
+
+        [Fact]
+        public void ThePressMarkerFollowsAnyPointer()
+        {
+            var marker = new GameObject("Marker", typeof(RectTransform));
+            ButtonPositionDisplay display = null;
+            StandIn.Build(() => display = new GameObject("Button").AddComponent<ButtonPositionDisplay>().Set("positionDisplay", (RectTransform)marker.transform));
+            Assert.False(marker.activeSelf);
+            Input.SetMousePosition(new Vector3(30, 40, 0));
+            display.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = -2 });
+            StandIn.Step();
+            Assert.Equal(new Vector3(30, 40, 0), marker.transform.position);
+
+            Input.SetTouches(Touch(3, new Vector2(5, 6), TouchPhase.Stationary), Touch(1, new Vector2(7, 8), TouchPhase.Stationary));
+            display.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = 1 });
+            StandIn.Step();
+            Assert.Equal(new Vector3(7, 8, 0), marker.transform.position);
+        }
+
+        [Fact]
+        public void ScriptSetInputReadsBackAndRefusesUnknownNames()
+        {
+            var input = ScriptableObject.CreateInstance<CustomInput>();
+            input.SetAxis("Swipe", 0.5f);
+            Assert.Equal(0.5f, input.GetAxis("Swipe"));
+            Assert.True(input.GetButton("Swipe"));
+            Assert.ThrowsAny<Exception>(() => input.GetAxis("Other"));
+        }
+    }
+}
