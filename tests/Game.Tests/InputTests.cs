@@ -179,5 +179,28 @@ namespace Game.Tests
             Assert.True(input.GetButton("Swipe"));
             Assert.ThrowsAny<Exception>(() => input.GetAxis("Other"));
         }
+
+        [Fact]
+        public void ADoubleTapOrAFullGroupHoldsTheirButton()
+        {
+            DoubleTapButton tap = new GameObject("Tap").AddComponent<DoubleTapButton>().Set("inputName", "Jump").Set("doubleTapTime", 0.2f);
+            StandIn.Step(30);
+            var data = new PointerEventData(EventSystem.current);
+            tap.OnPointerDown(data);
+            StandIn.Step();
+            Assert.False(CrossPlatformInputManager.GetButton("Jump"));
+            tap.OnPointerDown(data);
+            Assert.True(CrossPlatformInputManager.GetButton("Jump"));
+            tap.OnPointerUp(data);
+            Assert.False(CrossPlatformInputManager.GetButton("Jump"));
+
+            ButtonGroup group = new GameObject("Group").AddComponent<ButtonGroup>().Set("activateCount", 2);
+            group.Add();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+            group.Add();
+            Assert.True(CrossPlatformInputManager.GetButton("Fire1"));
+            group.Remove();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+        }
     }
 }

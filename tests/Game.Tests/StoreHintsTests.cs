@@ -270,6 +270,53 @@ namespace Game.Tests
             Assert.Equal(5, (int)HintsManager.Instance.Get("numberOfHints"));
         }
 
+        [Fact]
+        public void ShowingTheNextHintRaisesTheCardAndHidingItPutsItBackUnspent()
+        {
+            LoadLevel();
+            Canvas canvas = Find("UICanvas/HintsManager").GetComponentInParent<Canvas>();
+            Click("UICanvas/HintsManager/Confirm");
+            Assert.True(Card.GetBool("Show"));
+            Assert.Equal("UI", canvas.sortingLayerName);
+            Assert.Equal(14, canvas.sortingOrder);
+
+            HintsManager.Instance.HideHints();
+            StandIn.Step(90);
+            Assert.False(Card.GetBool("Show"));
+            Assert.Equal("Block", canvas.sortingLayerName);
+            Assert.Equal(9, canvas.sortingOrder);
+            Assert.Equal(3, Save.GetInt("AvailableHints", 3));
+        }
+
+        [Fact]
+        public void TheCardStateFollowsWhetherTheFirstWrongHintWasUsed()
+        {
+            LoadLevel();
+            HintsManager.Instance.UseHint(1);
+            HintsManager.UpdateHintsStatus();
+            Assert.False(Card.GetBool("CardShow"));
+            HintsManager.Instance.UseHint(0);
+            HintsManager.UpdateHintsStatus();
+            Assert.True(Card.GetBool("CardShow"));
+        }
+
+        [Fact]
+        public void TheGamepadShowsConfirmsAndDismissesTheCard()
+        {
+            LoadLevel();
+            var data = new BaseEventData(EventSystem.current);
+            HintsManager.Instance.OnShowHint(data);
+            Assert.Equal(1f, Card.GetFloat("Confirm"));
+            HintsManager.Instance.OnConfirmButton(data);
+            Assert.True(Card.GetBool("Show"));
+            Assert.Equal(-1f, Card.GetFloat("Confirm"));
+
+            HintsManager.Instance.OnMove();
+            Assert.False(Find("UICanvas/HintsManager/HintButton").GetComponent<Button>().interactable);
+            HintsManager.Instance.OnRewind();
+            Assert.True(Find("UICanvas/HintsManager/Infinite").GetComponent<Button>().interactable);
+        }
+
         // ---- rate prompt and notifications ----
 
         [Fact]
