@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Host;
 using Rewired;
 using UnityEngine;
@@ -17,6 +18,14 @@ namespace Game.Tests
         {
             CrossPlatformInputManager.Clear();
             CursorController.UsingController = false;
+            RememberController(false);
+        }
+
+        /// <summary>The controller mode the cursor keeps across scenes (as after the first scene of a run).</summary>
+        private static void RememberController(bool used)
+        {
+            typeof(CursorController).GetField("isFirstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(CursorController).GetField("wasUsingController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, used);
         }
 
         private static Player Pad { get { return ReInput.players.GetPlayer(0); } }
@@ -201,6 +210,45 @@ namespace Game.Tests
             Assert.True(CrossPlatformInputManager.GetButton("Fire1"));
             group.Remove();
             Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+        }
+
+        [Fact]
+        public void TheFirstControllerUseAsksForTheLayoutAndSavesTheChoice()
+        {
+            RememberController(true);
+            LoadLevel();
+            Transform prompt = GameObject.Find("UICanvas").transform.Find("ControllerPrompt");
+            Assert.True(prompt.gameObject.activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("ControllerTutorial", 0));
+            Press("ButtonX");
+            Assert.True(prompt.Find("Layout2").gameObject.activeSelf);
+            Assert.False(prompt.Find("Layout1").gameObject.activeSelf);
+            Press("ButtonA");
+            Assert.False(prompt.gameObject.activeSelf);
+            Assert.Equal(1, Zenrovan.Singleton<GameSaveManager>.Instance.GetInt("AlternativeControl", 0));
+            Assert.True(CursorController.Instance.AlternativeControl);
+        }
+
+        [Fact]
+        public void TheCursorFollowsTheSelectionAndARunTurnsItOff()
+        {
+            RememberController(true);
+            PlayerPrefs.SetInt("ControllerTutorial", 1);
+            LoadLevel();
+            GameObject button = GameObject.Find("UICanvas/HintsManager/HintButton");
+            button.transform.position = new Vector3(Screen.width / 4f, Screen.height / 2f, 0);
+            EventSystem.current.SetSelectedGameObject(button);
+            StandIn.Step();
+            Assert.Equal(new Vector2(0.25f, 0.5f), ((RectTransform)CursorController.Instance.transform).anchorMin);
+            Assert.True(GameObject.Find("UICanvas").transform.Find("Highlight").gameObject.activeSelf);
+
+            CursorController.Instance.RecordControllerState();
+            CursorController.UsingController = false;
+            StandIn.Step();
+            Assert.False(GameObject.Find("UICanvas").transform.Find("Highlight").gameObject.activeSelf);
+            EventSystem.current.SetSelectedGameObject(null);
+            CursorController.Instance.OnRewind();
+            Assert.True(CursorController.UsingController);
         }
     }
 }
