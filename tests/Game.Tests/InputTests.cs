@@ -180,13 +180,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ScriptSetInputReadsBackAndRefusesUnknownNames()
+        public void ScriptSetAndTiltInputReadBackAndRefuseUnknownNames()
         {
             var input = ScriptableObject.CreateInstance<CustomInput>();
             input.SetAxis("Swipe", 0.5f);
             Assert.Equal(0.5f, input.GetAxis("Swipe"));
             Assert.True(input.GetButton("Swipe"));
             Assert.ThrowsAny<Exception>(() => input.GetAxis("Other"));
+
+            var tilt = ScriptableObject.CreateInstance<AccelerometerInput>();
+            Input.SetAxis("Horizontal", 0.7f);
+            StandIn.Step();
+            Assert.Equal(0.7f, tilt.GetAxis("XAxis"));
+            tilt.Set("accelerometerOverride", true);
+            Input.SetAcceleration(new Vector3(0.5f, -0.5f, 0f));
+            Assert.Equal(0.7f, tilt.GetAxis("XAxis"));
+            StandIn.Step();
+            Assert.Equal(0.25f, tilt.GetAxisRaw("XAxis"), 4);
+            Assert.ThrowsAny<Exception>(() => tilt.GetAxis("Horizontal"));
         }
 
         [Fact]
