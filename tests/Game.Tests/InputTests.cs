@@ -261,5 +261,28 @@ namespace Game.Tests
             CursorController.Instance.OnRewind();
             Assert.True(CursorController.UsingController);
         }
+
+        [Fact]
+        public void APointerTriggerFiresOnceOnEnterWhileATouchHolds()
+        {
+            LoadLevel();
+            var filter = ScriptableObject.CreateInstance<PointerFilter>();
+            int fired = 0;
+            PointerEventTrigger trigger = new GameObject("Trigger").AddComponent<PointerEventTrigger>()
+                .Set("checkPointerEnter", true).Set("filters", new[] { filter }).Set("onEvent", new UnityEngine.Events.UnityEvent());
+            trigger.onEvent.AddListener(() => fired++);
+            var data = new PointerEventData(EventSystem.current);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(0, fired);
+
+            Input.SetTouches(Touch(0, new Vector2(10, 10), TouchPhase.Began));
+            StandIn.Step();
+            trigger.OnPointerEnter(data);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(1, fired);
+            trigger.OnPointerUp(data);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(2, fired);
+        }
     }
 }
