@@ -284,5 +284,28 @@ namespace Game.Tests
             trigger.OnPointerEnter(data);
             Assert.Equal(2, fired);
         }
+
+        [Fact]
+        public void CanvasesOfAGroupMergeIntoTheMaster()
+        {
+            string group = Guid.NewGuid().ToString("N");
+            Func<string, bool, GameObject> canvas = (name, master) =>
+            {
+                var holder = new GameObject(name, typeof(RectTransform));
+                new GameObject(name + "Layer", typeof(RectTransform)).transform.SetParent(holder.transform, false);
+                holder.AddComponent<CanvasMerger>().Set("groupKey", group).Set("isMaster", master);
+                return holder;
+            };
+            GameObject first = canvas("A", false), second = canvas("B", false);
+            StandIn.Step();
+            Assert.Equal(2, first.transform.childCount);
+            Assert.True(second == null);
+
+            GameObject master = canvas("M", true);
+            StandIn.Step();
+            Assert.True(first == null);
+            Assert.Equal(new[] { "MLayer", "ALayer", "BLayer" }, master.GetComponent<CanvasMerger>().Children.ConvertAll(c => c.name));
+            Assert.Equal(3, master.transform.childCount);
+        }
     }
 }
