@@ -36,6 +36,7 @@ namespace Host
             CreateCharacterAssets();
             CreateMenuAssets();
             CreateBlockAssets();
+            CreateStoreAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -124,6 +125,8 @@ namespace Host
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
             if (sceneName == "Hub") BuildHubCharacter();
+            BuildStore(sceneName);
+            BuildInput(sceneName);
         }
 
         /// <summary>
