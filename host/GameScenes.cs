@@ -136,8 +136,9 @@ namespace Host
         /// </summary>
         private static void BuildLevel(string sceneName)
         {
-            BuildPlain(sceneName);
             BuildBlocks(sceneName);
+            BuildInGameMenu();
+            BuildPlain(sceneName);
             var level = new GameObject("Level");
             LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
             ChapterControl chapter = level.AddComponent<ChapterControl>();
@@ -150,7 +151,6 @@ namespace Host
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
             BuildCharacterLevel(sceneName);
-            BuildInGameMenu();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

@@ -84,8 +84,8 @@ namespace Host
             }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            var canvas = new GameObject("Canvas", typeof(RectTransform));
-            canvas.AddComponent<Canvas>();
+            var canvas = new GameObject("UICanvas", typeof(RectTransform));
+            canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             var column = new GameObject("BlockColumn", typeof(RectTransform));
             column.transform.SetParent(canvas.transform, false);
             var placeholders = new List<GameObject>();

@@ -17,13 +17,13 @@ namespace Host
             StandIn.Build(() =>
             {
                 Transform canvas = SceneCanvas();
-                GameObject menu = Ui("InGameMenu", canvas, true, typeof(Animator));
-                GameObject menuButton = Ui("MenuButton", menu.transform, true, typeof(Button));
+                GameObject menu = GameObject.Find("InGameMenu");
+                GameObject menuButton = menu.transform.Find("MenuButton").gameObject;
                 GameObject prompt = Ui("ControllerPrompt", canvas, false);
                 GameObject cursor = Ui("Cursor", canvas, true, typeof(Image));
                 CursorController controller = cursor.AddComponent<CursorController>();
                 controller.menuButton = menuButton;
-                controller.firstMenuButton = Ui("Settings", menu.transform, true, typeof(Button));
+                controller.firstMenuButton = menu.transform.Find("Resume").gameObject;
                 controller.highlight = Ui("Highlight", canvas, false);
                 controller.tutorialPrompt = prompt;
                 controller.tutorialData = Tutorials;

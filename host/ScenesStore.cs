@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -148,16 +149,9 @@ namespace Host
             for (int i = 0; i < buttons.Length; i++) buttons[i] = Ui(i == 0 ? "HintButton" : "Pip" + i, card.transform, true, typeof(Button)).GetComponent<Button>();
             buttons[0].onClick.AddPersistentListener(hints, "ShowConfirm");
             Ui("Confirm", card.transform, true, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(hints, "CheckNextHint");
-            var tins = new GameObject[2];
-            for (int i = 0; i < tins.Length; i++)
-            {
-                tins[i] = Ui("BlockTin" + i, canvas);
-                Spawner spawner = new GameObject("Spawner").AddComponent<Spawner>();
-                spawner.transform.SetParent(tins[i].transform, false);
-                spawner.Prefab = new GameObject("Block" + i);
-                spawner.Prefab.transform.SetParent(Prefabs(), false);
-            }
-            hints.blockButtonPlaceholders = tins;
+            var tins = new List<GameObject>();
+            foreach (Transform placeholder in canvas.Find("BlockColumn")) tins.Add(placeholder.gameObject);
+            hints.blockButtonPlaceholders = tins.ToArray();
             hints.Set("darkBackground", Ui("DarkBackground", card.transform)).Set("infiniteHintButton", Ui("Infinite", card.transform, true, typeof(Button)).GetComponent<Button>())
                 .Set("availableHintsText", Ui("Count", card.transform, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
                 .Set("availableHintsTextFall", Ui("CountFall", card.transform, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())

@@ -186,7 +186,7 @@ namespace Game.Tests
         {
             LoadLevel();
             Assert.Equal(2, ((bool[])HintsManager.Instance.Get("IsHintUsed")).Length);
-            Assert.Equal(new[] { "Block0", "Block1" }, ((List<GameObject>)HintsManager.Instance.Get("blockPrefabs")).Select(b => b.name));
+            Assert.Equal(new[] { "Square", "Bar" }, ((List<GameObject>)HintsManager.Instance.Get("blockPrefabs")).Select(b => b.name));
             Assert.Equal("3", Count);
             Assert.True(Find("UICanvas/HintsManager/HintButton").GetComponent<Button>().interactable);
         }
