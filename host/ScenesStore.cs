@@ -44,9 +44,9 @@ namespace Host
         /// <summary>The canvas of the scene's UI, with the event system and main camera the UI needs.</summary>
         private static Transform SceneCanvas()
         {
+            if (UnityEngine.Object.FindObjectOfType<LocalizationManager>() == null) new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
             GameObject canvas = GameObject.Find("UICanvas");
             if (canvas != null) return canvas.transform;
-            if (UnityEngine.Object.FindObjectOfType<LocalizationManager>() == null) new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
             if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null) new GameObject("EventSystem").AddComponent<EventSystem>();
             if (Camera.main == null) new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             canvas = new GameObject("UICanvas", typeof(RectTransform));
