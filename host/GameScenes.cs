@@ -124,6 +124,7 @@ namespace Host
         private static void BuildPlain(string sceneName)
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
+            if (!IsLevel(sceneName)) uiCanvas = prefabHolder = null;
             if (sceneName == "Hub") BuildHubCharacter();
             BuildStore(sceneName);
             BuildInput(sceneName);

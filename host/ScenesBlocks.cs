@@ -84,8 +84,10 @@ namespace Host
             }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
+            prefabHolder = prefabs.transform;
             var canvas = new GameObject("UICanvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            uiCanvas = canvas.transform;
             var column = new GameObject("BlockColumn", typeof(RectTransform));
             column.transform.SetParent(canvas.transform, false);
             var placeholders = new List<GameObject>();

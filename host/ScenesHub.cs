@@ -290,10 +290,12 @@ namespace Host
         }
 
         /// <summary>A level's in-game menu: the menu button opens and closes it, resume closes it, hub goes back to the hub from the menu.</summary>
+        private static GameObject inGameMenu;
+
         private static void BuildInGameMenu()
         {
             if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
-            var canvas = new GameObject("InGameMenu", typeof(RectTransform));
+            var canvas = inGameMenu = new GameObject("InGameMenu", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
             GameObject resume = Child("ResumeText", canvas, false);
             InGameMenuUIController menu = canvas.AddComponent<InGameMenuUIController>().Set("audioMixer", Mixer)

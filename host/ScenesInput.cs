@@ -17,7 +17,7 @@ namespace Host
             StandIn.Build(() =>
             {
                 Transform canvas = SceneCanvas();
-                GameObject menu = GameObject.Find("InGameMenu");
+                GameObject menu = inGameMenu;
                 GameObject menuButton = menu.transform.Find("MenuButton").gameObject;
                 GameObject prompt = Ui("ControllerPrompt", canvas, false);
                 GameObject cursor = Ui("Cursor", canvas, true, typeof(Image));

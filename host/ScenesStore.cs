@@ -16,13 +16,15 @@ namespace Host
     public static partial class GameScenes
     {
         private static AnalyticsManager analytics;
+        /// <summary>The UI canvas of the scene being built (a level's is made with its block column).</summary>
+        private static Transform uiCanvas, prefabHolder;
 
         private static void CreateStoreAssets()
         {
             analytics = Asset<AnalyticsManager>("Analytics");
         }
 
-        private static bool IsLevel(string sceneName) { return sceneName == "PrologueLevel" || sceneName.StartsWith("C"); }
+        private static bool IsLevel(string sceneName) { return sceneName.EndsWith("Level") || sceneName.StartsWith("C") && sceneName.Contains("Level"); }
 
         private static GameObject Ui(string name, Transform parent, bool active = true, params Type[] components)
         {
@@ -45,21 +47,20 @@ namespace Host
         private static Transform SceneCanvas()
         {
             if (UnityEngine.Object.FindObjectOfType<LocalizationManager>() == null) new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
-            GameObject canvas = GameObject.Find("UICanvas");
-            if (canvas != null) return canvas.transform;
+            if (uiCanvas != null) return uiCanvas;
             if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null) new GameObject("EventSystem").AddComponent<EventSystem>();
             if (Camera.main == null) new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            canvas = new GameObject("UICanvas", typeof(RectTransform));
+            var canvas = new GameObject("UICanvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
-            return canvas.transform;
+            return uiCanvas = canvas.transform;
         }
 
         /// <summary>An inactive holder: its children are the scene's prefabs (active themselves, not awake until cloned).</summary>
         private static Transform Prefabs()
         {
-            GameObject holder = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
-            holder.SetActive(false);
-            return holder.transform;
+            if (prefabHolder == null) prefabHolder = new GameObject("Prefabs").transform;
+            prefabHolder.gameObject.SetActive(false);
+            return prefabHolder;
         }
 
         private static void BuildStore(string sceneName)
