@@ -131,13 +131,6 @@ namespace Host
             Clicks(Child("Done", cutscenes.hubRevealCutscene), (firstVisit, "CompleteFirstTimeInHub", null), (cutscenes.hubRevealCutscene, "SetActive", false));
             cutscenes.zeeSplitCutscene = Child("ZeeSplit", canvas, false);
             Clicks(Child("Done", cutscenes.zeeSplitCutscene), (cutscenes.zeeSplitCutscene, "SetActive", false));
-
-            Child("RateApp", canvas).AddComponent<RateAppManager>().rateAppUI = Child("RateAppUI", canvas, false);
-            GameObject store = Child("Store", canvas);
-            store.AddComponent<IAPUIController>().Set("iapButton", Child("StoreButton", store)).Set("iapButtonNoEntry", Child("NoEntry", store, false))
-                .Set("rewardedAdsButton", Child("Ads", store).AddComponent<Button>()).Set("chapterUnlockMenu", Child("ChapterUnlock", store, false))
-                .Set("chapterUnlockButtonParent", Child("Products", store).transform).Set("buttonPrefab", Child("ProductButton", null, false))
-                .Set("fullGameUnlocked", FullGameUnlock);
         }
 
         /// <summary>A chapter's wheel: its portal (vines, effects, a click that nudges it) and its eight level stones.</summary>
@@ -294,7 +287,7 @@ namespace Host
 
         private static void BuildInGameMenu()
         {
-            if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
+            if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null) new GameObject("EventSystem").AddComponent<EventSystem>();
             var canvas = inGameMenu = new GameObject("InGameMenu", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
             GameObject resume = Child("ResumeText", canvas, false);

@@ -124,7 +124,7 @@ namespace Host
                 .Set("buttonPrefab", StoreButton("ChapterButton").gameObject).Set("hintsPrefab", StoreButton("HintsButton").gameObject)
                 .Set("chapterUnlockButtonParent", Ui("Buttons", chapterMenu.transform).transform).Set("hintsButtonParent", Ui("Buttons", hintsMenu.transform).transform)
                 .Set("adsButtonParent", ads.transform).Set("chapterUnlockMenu", chapterMenu).Set("hintsMenu", hintsMenu)
-                .Set("videoWatchedAnalytics", Analytic("VideoWatched")).Set("fullGameUnlocked", Asset<AnalyticsManager>("FullGameUnlocked"))
+                .Set("videoWatchedAnalytics", Analytic("VideoWatched")).Set("fullGameUnlocked", FullGameUnlock)
                 .Set("numberOfHintsPurchased", Analytic("NumberOfHintsPurchased"))
                 .Set("messageBox", box).Set("messageText", Ui("Text", box.transform, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
                 .Set("messageImage", message.GetComponent<Image>()).Set("chapterUnlockImage", Blank()).Set("hintImage1", Blank()).Set("hintImage5", Blank())

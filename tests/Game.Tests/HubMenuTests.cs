@@ -105,7 +105,7 @@ namespace Game.Tests
             Click(Stone(3, 1).gameObject);
             StandIn.Step(120);
             Assert.Equal("Hub", Active);
-            Assert.NotNull(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            Assert.NotNull(GameObject.Find("UICanvas/IAP/ChapterUnlockMenu"));
             Assert.False(Stone(3, 1).SelectButton());
         }
 
@@ -122,10 +122,10 @@ namespace Game.Tests
             StandIn.Step(120);
             Assert.True(Wheel(3).portalAnimator.GetBool("Open"));
             Assert.True(Wheel(3).chapterEffectParent.activeSelf);
-            Assert.Null(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            Assert.Null(GameObject.Find("UICanvas/IAP/ChapterUnlockMenu"));
             StandIn.Step(240);
             Assert.True(GameScenes.FullGameUnlock.GetData<bool>("FullGameUnlockFromEnd"));
-            Assert.NotNull(GameObject.Find("Canvas/Store/ChapterUnlock"));
+            Assert.NotNull(GameObject.Find("UICanvas/IAP/ChapterUnlockMenu"));
             Assert.Equal(0, PlayerPrefs.GetInt("AppRatedEnd3"));
         }
 
