@@ -101,7 +101,7 @@ namespace Game.Tests
             StandIn.Step();
             Application.SetInternetReachability(NetworkReachability.NotReachable);
             Click("UICanvas/IAP/ChapterUnlockMenu/Buttons/ChapterButton(Clone)");
-            Assert.Equal("ERR_NETWORK", Message);
+            Assert.Equal("No network connection.", Message);
         }
 
         [Fact]
@@ -152,7 +152,7 @@ namespace Game.Tests
             Store.ShowHintsMenu(null);
             Store.ShowHintsPurchased(5);
             Assert.True(Shown("UICanvas/IAP/MessageBox/ConfirmClose"));
-            Assert.Equal("IAP_PURCHASE_HINT", Message);
+            Assert.Equal("5 hints added.", Message);
             Store.ShowHintsPurchased(-1);
             StandIn.Step(170);
             Assert.Same(Store.Get("hintImage5"), Find("UICanvas/IAP/MessageBox/Image").GetComponent<Image>().sprite);
@@ -351,7 +351,7 @@ namespace Game.Tests
                 DateTime evening = DateTime.Today.AddHours(18);
                 string[] scheduled = log.Where(l => l.StartsWith("ScheduleLocalNotification")).ToArray();
                 Assert.Equal(3, scheduled.Length);
-                Assert.Contains("fireDate: " + evening.AddDays(4) + ", title: NOTIFY_TITLE, alertBody: NOTIFY_BODY1", scheduled[0]);
+                Assert.Contains("fireDate: " + evening.AddDays(4) + ", title: Come back and play, alertBody: A puzzle is waiting for you.", scheduled[0]);
                 Assert.Contains("fireDate: " + evening.AddDays(12), scheduled[2]);
 
                 log.Clear();
