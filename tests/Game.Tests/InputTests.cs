@@ -17,6 +17,8 @@ namespace Game.Tests
         public InputTests()
         {
             CrossPlatformInputManager.Clear();
+            // The cursor keeps its gamepad reader for the process; each test's fresh Rewired players need a new one.
+            typeof(CursorController).GetField("controllerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             CursorController.UsingController = false;
             RememberController(false);
         }
