@@ -36,6 +36,7 @@ namespace Host
             CreateCharacterAssets();
             CreateMenuAssets();
             CreateBlockAssets();
+            CreateStoreAssets();
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
@@ -123,7 +124,10 @@ namespace Host
         private static void BuildPlain(string sceneName)
         {
             new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", sceneName);
+            if (!IsLevel(sceneName)) uiCanvas = prefabHolder = null;
             if (sceneName == "Hub") BuildHubCharacter();
+            BuildStore(sceneName);
+            BuildInput(sceneName);
         }
 
         /// <summary>
@@ -133,8 +137,9 @@ namespace Host
         /// </summary>
         private static void BuildLevel(string sceneName)
         {
-            BuildPlain(sceneName);
             BuildBlocks(sceneName);
+            BuildInGameMenu();
+            BuildPlain(sceneName);
             var level = new GameObject("Level");
             LevelUnlocker unlocker = level.AddComponent<LevelUnlocker>().Set("sceneControls", SceneControls).Set("finishLevelEvent", FinishLevel);
             ChapterControl chapter = level.AddComponent<ChapterControl>();
@@ -147,7 +152,6 @@ namespace Host
             lifecycle.onInitialize.AddPersistentListener(unlocker, "OnStartLevel");
             lifecycle.onDeinitialize = new UnityEngine.Events.UnityEvent();
             BuildCharacterLevel(sceneName);
-            BuildInGameMenu();
         }
 
         /// <summary>The prologue opener, loaded over the first scene: a full-screen image whose click skips it.</summary>

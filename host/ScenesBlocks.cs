@@ -84,8 +84,10 @@ namespace Host
             }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            var canvas = new GameObject("Canvas", typeof(RectTransform));
-            canvas.AddComponent<Canvas>();
+            prefabHolder = prefabs.transform;
+            var canvas = new GameObject("UICanvas", typeof(RectTransform));
+            canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            uiCanvas = canvas.transform;
             var column = new GameObject("BlockColumn", typeof(RectTransform));
             column.transform.SetParent(canvas.transform, false);
             var placeholders = new List<GameObject>();
@@ -102,11 +104,6 @@ namespace Host
                 for (int n = 0; n < BlockCounts[i] && sceneName != "PrologueLevel"; n++) fill.AddPersistentListener(inventory, "AddItem", connection);
             }
             column.AddComponent<SamsaraInventoryDisplayBuilder>().Set("inventory", inventory).Set("displayPrefab", BuildTin(prefabs.transform)).Set("placeholders", placeholders);
-            var hints = new GameObject("Hints");
-            hints.AddComponent<Animator>();
-            var hintButton = new GameObject("HintButton", typeof(RectTransform)).AddComponent<Button>();
-            hints.AddComponent<HintsManager>().Set("tutorialData", Tutorials).Set("deselectAllEvent", DeselectAll).Set("hintButtons", new[] { hintButton })
-                .Set("playerUICanvas", canvas.GetComponent<Canvas>()).blockButtonPlaceholders = placeholders.ToArray();
             LifecycleEvents start = column.AddComponent<LifecycleEvents>().Set("initializeMethod", InitializeMethod.START);
             start.onInitialize = fill;
             start.onDeinitialize = new UnityEngine.Events.UnityEvent();

@@ -1,0 +1,313 @@
+using System;
+using System.Reflection;
+using Host;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+using Zenrovan.UI;
+using Zenrovan.UserInput;
+
+namespace Game.Tests
+{
+    /// <summary>Gamepad, touch and pointer input (08.1-08.24) as the levels hold them.</summary>
+    public class InputTests : EngineTest
+    {
+        public InputTests()
+        {
+            CrossPlatformInputManager.Clear();
+            // The cursor keeps its gamepad reader for the process; each test's fresh Rewired players need a new one.
+            typeof(CursorController).GetField("controllerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            CursorController.UsingController = false;
+            RememberController(false);
+        }
+
+        /// <summary>The controller mode the cursor keeps across scenes (as after the first scene of a run).</summary>
+        private static void RememberController(bool used)
+        {
+            typeof(CursorController).GetField("isFirstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(CursorController).GetField("wasUsingController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, used);
+        }
+
+        private static Player Pad { get { return ReInput.players.GetPlayer(0); } }
+
+        /// <summary>Presses a gamepad action for one frame and releases it.</summary>
+        private static void Press(string action)
+        {
+            Pad.SetAction(action, 1f);
+            StandIn.Step(2);
+            Pad.SetAction(action, 0f);
+            StandIn.Step();
+        }
+
+        private static void LoadLevel()
+        {
+            Load("C1Level1");
+            StandIn.Step(70); // the cursor ignores the gamepad for the level's first second
+        }
+
+        private static Animator Card { get { return HintsManager.Instance.GetComponent<Animator>(); } }
+
+        [Fact]
+        public void SelectOnTheGamepadTogglesTheHintCard()
+        {
+            LoadLevel();
+            Press("Select");
+            Assert.Equal(1f, Card.GetFloat("Confirm"));
+            Assert.Same(HintsManager.Instance.gameObject, EventSystem.current.currentSelectedGameObject);
+            Assert.False(CursorController.UsingController);
+
+            Press("ButtonB");
+            Assert.Equal(-1f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void TheGamepadIsIgnoredWhileTheLevelLoads()
+        {
+            Load("C1Level1");
+            Press("Select");
+            Assert.Equal(0f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void InTheStoreTheGamepadMovesAndTheBackKeyLeaves()
+        {
+            LoadLevel();
+            IAPUIController store = UnityEngine.Object.FindObjectOfType<IAPUIController>();
+            store.ShowHintsMenu(null);
+            StandIn.Step();
+            GameObject[] buttons = Array.ConvertAll(GameObject.Find("UICanvas/IAP/HintsMenu/Buttons").GetComponentsInChildren<IAPStoreButton>(), b => b.gameObject);
+            EventSystem.current.SetSelectedGameObject(buttons[0]);
+            Pad.SetAction("Left", 1f);
+            StandIn.Step(2);
+            Pad.SetAction("Left", 0f);
+            Assert.Same(buttons[3], EventSystem.current.currentSelectedGameObject);
+
+            Press("Select");
+            Assert.Equal(0f, Card.GetFloat("Confirm"));
+            store.CloseMenu();
+            Press("Select");
+            Assert.Equal(1f, Card.GetFloat("Confirm"));
+        }
+
+        [Fact]
+        public void TheMessageBoxClosesOnButtonA()
+        {
+            LoadLevel();
+            UnityEngine.Object.FindObjectOfType<IAPUIController>().ShowHintsPurchased(1);
+            Press("ButtonA");
+            Assert.False(GameObject.Find("UICanvas").transform.Find("IAP/MessageBox").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheJoystickTutorialFollowsTheStepsWithAController()
+        {
+            LoadLevel();
+            GameObject overlay = GameObject.Find("UICanvas").transform.Find("JoystickTutorial").gameObject;
+            Animator animator = overlay.GetComponent<Animator>();
+            CursorController.UsingController = true;
+            GameScenes.Tutorials.SetTutorialStep(5);
+            Assert.True(overlay.activeSelf);
+            Assert.Equal(2, animator.GetInteger("id"));
+            GameScenes.Tutorials.SetTutorialStep(20);
+            Assert.Equal(3, animator.GetInteger("id"));
+            Assert.Equal(new Vector2(0.25f, 0.4f), ((RectTransform)overlay.transform).anchorMin);
+            GameScenes.Tutorials.SetTutorialStep(TutorialData.TutorialStepName.Default);
+            Assert.False(overlay.activeSelf);
+
+            CursorController.UsingController = false;
+            GameScenes.Tutorials.SetTutorialStep(1);
+            Assert.False(overlay.activeSelf);
+        }
+
+        private static Touch Touch(int finger, Vector2 position, TouchPhase phase)
+        {
+            return new Touch { fingerId = finger, position = position, phase = phase };
+        }
+
+        [Fact]
+        public void ATouchMovesTheVirtualMouseAndPressesFire()
+        {
+            LoadLevel();
+            Input.SetTouches(Touch(0, new Vector2(100, 200), TouchPhase.Began));
+            StandIn.Step();
+            Assert.Equal(new Vector3(100, 200, 0), CrossPlatformInputManager.mousePosition);
+            Assert.True(CrossPlatformInputManager.GetButton("Fire1"));
+            Assert.Single(TouchInput.GetTouches());
+
+            Input.SetTouches(Touch(0, new Vector2(100, 200), TouchPhase.Ended));
+            StandIn.Step();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+        }
+
+        [Fact]
+        public void TwoFingerGesturesSetTheirAxesAndClearThemWhenTheyEnd()
+        {
+            LoadLevel();
+            TouchInput touch = TouchInput.Instance;
+            touch.Set("checkRotationGesture", true).Set("checkPinchGesture", true);
+            Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            float radius = Screen.width * 0.3f;
+            foreach (float degrees in new[] { 170f, 178f, 186f })
+            {
+                Vector2 offset = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * radius;
+                Input.SetTouches(Touch(0, centre - offset, TouchPhase.Moved), Touch(1, centre + offset, TouchPhase.Moved));
+                StandIn.Step();
+            }
+            Assert.InRange(Mathf.Abs(CrossPlatformInputManager.GetAxis("Horizontal")), 7f, 9f);
+
+            Input.SetTouches(Touch(0, centre, TouchPhase.Ended));
+            StandIn.Step();
+            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
+            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Mouse ScrollWheel"));
+        }
+
+        [Fact]
+        public void ThePressMarkerFollowsAnyPointer()
+        {
+            var marker = new GameObject("Marker", typeof(RectTransform));
+            ButtonPositionDisplay display = null;
+            StandIn.Build(() => display = new GameObject("Button").AddComponent<ButtonPositionDisplay>().Set("positionDisplay", (RectTransform)marker.transform));
+            Assert.False(marker.activeSelf);
+            Input.SetMousePosition(new Vector3(30, 40, 0));
+            display.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = -2 });
+            StandIn.Step();
+            Assert.Equal(new Vector3(30, 40, 0), marker.transform.position);
+
+            Input.SetTouches(Touch(3, new Vector2(5, 6), TouchPhase.Stationary), Touch(1, new Vector2(7, 8), TouchPhase.Stationary));
+            display.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = 1 });
+            StandIn.Step();
+            Assert.Equal(new Vector3(7, 8, 0), marker.transform.position);
+        }
+
+        [Fact]
+        public void ScriptSetAndTiltInputReadBackAndRefuseUnknownNames()
+        {
+            var input = ScriptableObject.CreateInstance<CustomInput>();
+            input.SetAxis("Swipe", 0.5f);
+            Assert.Equal(0.5f, input.GetAxis("Swipe"));
+            Assert.True(input.GetButton("Swipe"));
+            Assert.ThrowsAny<Exception>(() => input.GetAxis("Other"));
+
+            var tilt = ScriptableObject.CreateInstance<AccelerometerInput>();
+            Input.SetAxis("Horizontal", 0.7f);
+            StandIn.Step();
+            Assert.Equal(0.7f, tilt.GetAxis("XAxis"));
+            tilt.Set("accelerometerOverride", true);
+            Input.SetAcceleration(new Vector3(0.5f, -0.5f, 0f));
+            Assert.Equal(0.7f, tilt.GetAxis("XAxis"));
+            StandIn.Step();
+            Assert.Equal(0.25f, tilt.GetAxisRaw("XAxis"), 4);
+            Assert.ThrowsAny<Exception>(() => tilt.GetAxis("Horizontal"));
+        }
+
+        [Fact]
+        public void ADoubleTapOrAFullGroupHoldsTheirButton()
+        {
+            DoubleTapButton tap = new GameObject("Tap").AddComponent<DoubleTapButton>().Set("inputName", "Jump").Set("doubleTapTime", 0.2f);
+            StandIn.Step(30);
+            var data = new PointerEventData(EventSystem.current);
+            tap.OnPointerDown(data);
+            StandIn.Step();
+            Assert.False(CrossPlatformInputManager.GetButton("Jump"));
+            tap.OnPointerDown(data);
+            Assert.True(CrossPlatformInputManager.GetButton("Jump"));
+            tap.OnPointerUp(data);
+            Assert.False(CrossPlatformInputManager.GetButton("Jump"));
+
+            ButtonGroup group = new GameObject("Group").AddComponent<ButtonGroup>().Set("activateCount", 2);
+            group.Add();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+            group.Add();
+            Assert.True(CrossPlatformInputManager.GetButton("Fire1"));
+            group.Remove();
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+        }
+
+        [Fact]
+        public void TheFirstControllerUseAsksForTheLayoutAndSavesTheChoice()
+        {
+            RememberController(true);
+            LoadLevel();
+            Transform prompt = GameObject.Find("UICanvas").transform.Find("ControllerPrompt");
+            Assert.True(prompt.gameObject.activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("ControllerTutorial", 0));
+            Press("ButtonX");
+            Assert.True(prompt.Find("Layout2").gameObject.activeSelf);
+            Assert.False(prompt.Find("Layout1").gameObject.activeSelf);
+            Press("ButtonA");
+            Assert.False(prompt.gameObject.activeSelf);
+            Assert.Equal(1, Zenrovan.Singleton<GameSaveManager>.Instance.GetInt("AlternativeControl", 0));
+            Assert.True(CursorController.Instance.AlternativeControl);
+        }
+
+        [Fact]
+        public void TheCursorFollowsTheSelectionAndARunTurnsItOff()
+        {
+            RememberController(true);
+            PlayerPrefs.SetInt("ControllerTutorial", 1);
+            LoadLevel();
+            GameObject button = GameObject.Find("UICanvas/HintsManager/HintButton");
+            button.transform.position = new Vector3(Screen.width / 4f, Screen.height / 2f, 0);
+            EventSystem.current.SetSelectedGameObject(button);
+            StandIn.Step();
+            Assert.Equal(new Vector2(0.25f, 0.5f), ((RectTransform)CursorController.Instance.transform).anchorMin);
+            Assert.True(GameObject.Find("UICanvas").transform.Find("Highlight").gameObject.activeSelf);
+
+            CursorController.Instance.RecordControllerState();
+            CursorController.UsingController = false;
+            StandIn.Step();
+            Assert.False(GameObject.Find("UICanvas").transform.Find("Highlight").gameObject.activeSelf);
+            EventSystem.current.SetSelectedGameObject(null);
+            CursorController.Instance.OnRewind();
+            Assert.True(CursorController.UsingController);
+        }
+
+        [Fact]
+        public void APointerTriggerFiresOnceOnEnterWhileATouchHolds()
+        {
+            LoadLevel();
+            var filter = ScriptableObject.CreateInstance<PointerFilter>();
+            int fired = 0;
+            PointerEventTrigger trigger = new GameObject("Trigger").AddComponent<PointerEventTrigger>()
+                .Set("checkPointerEnter", true).Set("filters", new[] { filter }).Set("onEvent", new UnityEngine.Events.UnityEvent());
+            trigger.onEvent.AddListener(() => fired++);
+            var data = new PointerEventData(EventSystem.current);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(0, fired);
+
+            Input.SetTouches(Touch(0, new Vector2(10, 10), TouchPhase.Began));
+            StandIn.Step();
+            trigger.OnPointerEnter(data);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(1, fired);
+            trigger.OnPointerUp(data);
+            trigger.OnPointerEnter(data);
+            Assert.Equal(2, fired);
+        }
+
+        [Fact]
+        public void CanvasesOfAGroupMergeIntoTheMaster()
+        {
+            string group = Guid.NewGuid().ToString("N");
+            Func<string, bool, GameObject> canvas = (name, master) =>
+            {
+                var holder = new GameObject(name, typeof(RectTransform));
+                new GameObject(name + "Layer", typeof(RectTransform)).transform.SetParent(holder.transform, false);
+                holder.AddComponent<CanvasMerger>().Set("groupKey", group).Set("isMaster", master);
+                return holder;
+            };
+            GameObject first = canvas("A", false), second = canvas("B", false);
+            StandIn.Step();
+            Assert.Equal(2, first.transform.childCount);
+            Assert.True(second == null);
+
+            GameObject master = canvas("M", true);
+            StandIn.Step();
+            Assert.True(first == null);
+            Assert.Equal(new[] { "MLayer", "ALayer", "BLayer" }, master.GetComponent<CanvasMerger>().Children.ConvertAll(c => c.name));
+            Assert.Equal(3, master.transform.childCount);
+        }
+    }
+}
