@@ -268,5 +268,76 @@ namespace Game.Tests
             Confirm(block.gameObject);
             Assert.Equal(1, matched);
         }
+
+        [Fact]
+        public void APopGivesTheBodyARandomImpulseUpward()
+        {
+            Rigidbody2DExtension pop = null;
+            StandIn.Build(() => { var body = new GameObject("Nut").AddComponent<Rigidbody2D>(); body.mass = 2f; pop = body.gameObject.AddComponent<Rigidbody2DExtension>(); pop.rigidbody2d = body; });
+            pop.ApplyForce();
+            Assert.InRange(pop.rigidbody2d.velocity.x, -1f, 1f);
+            Assert.InRange(pop.rigidbody2d.velocity.y, 1.5f, 5f);
+        }
+
+        [Fact]
+        public void AGridDragableSnapsToTheRoundedPointOverASnappingCollider()
+        {
+            Zenrovan.Control.DragableGridSnapping drag = null;
+            StandIn.Build(() =>
+            {
+                var cell = new GameObject("Cell") { layer = GameScenes.GridLayer };
+                cell.AddComponent<BoxCollider>().isTrigger = true;
+                cell.transform.position = new Vector3(2.3f, 1.7f, 0f);
+                drag = new GameObject("Piece").AddComponent<Zenrovan.Control.DragableGridSnapping>().Set("inputObject", GameScenes.UserInput).Set("snappingLayermask", (LayerMask)(1 << GameScenes.GridLayer)).Set("snapSize", 0.5f);
+            });
+            int snaps = 0;
+            drag.onSnap.AddListener(() => snaps++);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(2.3f, 1.7f, 0f)));
+            Input.SetButton("Fire1", true);
+            drag.ForceSelect();
+            StandIn.Step();
+            Assert.Equal("Cell", drag.SnappedObject.name);
+            Assert.Equal(new Vector2(2.5f, 1.5f), (Vector2)drag.transform.position);
+            drag.ForceDeselect();
+            Assert.Equal(1, snaps);
+        }
+
+        [Fact]
+        public void APrefabCollectionGivesARandomPrefabToASpawner()
+        {
+            GameObject[] prefabs = { new GameObject("Square"), new GameObject("Bar") };
+            var collection = ScriptableObject.CreateInstance<PrefabCollection>().Set("prefabs", prefabs);
+            Spawner spawner = null;
+            StandIn.Build(() => spawner = new GameObject("Tin").AddComponent<Spawner>());
+            collection.Apply(spawner.transform.root.gameObject);
+            Assert.Equal(2, collection.Count);
+            Assert.Contains(spawner.Prefab, prefabs);
+            Assert.Contains((GameObject)collection.GetRandom(), prefabs);
+            Assert.Same(collection.GetRandom(new System.Random(1)), collection.GetRandom(new System.Random(1)));
+        }
+
+        [Fact]
+        public void AnItemDisplayBuiltForEachItemShowsItsNameAndCount()
+        {
+            // A count display initialises itself in Awake from its own inventory and key, so the prefab carries both; the builder then gives each clone its item.
+            Inventory items = ScriptableObject.CreateInstance<Inventory>();
+            Key nut = ScriptableObject.CreateInstance<Key>();
+            nut.name = "Nut";
+            Type kind = typeof(InventoryTextDisplay).GetNestedType("DisplayType", System.Reflection.BindingFlags.NonPublic);
+            GameObject display = null;
+            StandIn.Build(() =>
+            {
+                display = new GameObject("Display", typeof(RectTransform));
+                display.AddComponent<UnityEngine.UI.Text>().gameObject.AddComponent<InventoryTextDisplay>().Set("displayType", Enum.ToObject(kind, 0));
+                var count = new GameObject("Count", typeof(RectTransform));
+                count.transform.SetParent(display.transform);
+                count.AddComponent<UnityEngine.UI.Text>().gameObject.AddComponent<InventoryTextDisplay>().Set("displayType", Enum.ToObject(kind, 2)).Set("inventory", items).Set("key", nut);
+                new GameObject("List", typeof(RectTransform)).AddComponent<InventoryDisplayBuilder>().Set("inventory", items).Set("displayPrefab", display);
+            });
+            items.Add(nut, 3);
+            Transform shown = GameObject.Find("List").transform.GetChild(0);
+            Assert.Equal("Nut", shown.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("3", shown.Find("Count").GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }
