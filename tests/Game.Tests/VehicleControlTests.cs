@@ -394,4 +394,65 @@ public class VehicleControlTests : EngineTest
         Assert.Equal(0.5f * kart.SlideValue * 100, sparks.emission.rateOverTime.constantMax, 2);
         Assert.Equal(kart.SlideValue, kart.GetComponent<AudioSource>().volume, 4);
     }
+
+    [Fact]
+    public void ReturnToLastCheckpointStopsTheKartAtTheRaceContextsTransform()
+    {
+        Zenrovan.Control.Arcade.ArcadeSteering kart = null;
+        var race = ScriptableObject.CreateInstance<Zenrovan.Context.ContextManager>();
+        var checkpoint = new GameObject("Checkpoint").transform;
+        checkpoint.position = new Vector3(5, 0, 7);
+        race.Set(checkpoint);
+        StandIn.Build(() =>
+        {
+            var go = new GameObject("Kart");
+            go.AddComponent<Rigidbody>();
+            kart = go.AddComponent<Zenrovan.Control.Arcade.ArcadeSteering>().Set("inputObject", Player()).Set("raceContext", race);
+        });
+        kart.SetMode(1);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
+        kart.Rigidbody.velocity = new Vector3(0, 0, 20);
+        StandIn.Step(2);
+        Assert.Equal(45f, kart.SteerAngle);
+        kart.ReturnToLastCheckpoint();
+        Assert.Equal(checkpoint.position, kart.transform.position);
+        Assert.True(kart.Rigidbody.velocity == Vector3.zero && kart.SteerAngle == 90f);
+    }
+
+    [Fact]
+    public void AiDriversTouchingAnotherAiSteerAwayFromItAndHalveSpeedWhenItIsAhead()
+    {
+        var cars = new Component[4];
+        StandIn.Build(() =>
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject car = Box("Rival" + i, new Vector3(i % 2 * 0.5f + i / 2 * 20, 0, i % 2 * 0.8f));
+                Zenrovan.Vehicle.AIDriver ai;
+                if (i < 2)
+                {
+                    cars[i] = car.AddComponent<Driven>();
+                    ai = car.AddComponent<Zenrovan.Vehicle.AIDriver>();
+                }
+                else
+                {
+                    car.AddComponent<ArcadeVehicleController>().Set("accelerationPoint", car.transform);
+                    Engine(car, null).Set("torqueCurve", AnimationCurve.Constant(0, 1, 1)).Set("backfireChance", 0f);
+                    cars[i] = ai = car.AddComponent<AIDriverAdvanced>();
+                }
+                ai.Set("maxSpeed", 10f).Set("accelWanderAmount", 0f).TargetWaypoint = new GameObject("Waypoint" + i).transform;
+                ai.TargetWaypoint.position = new Vector3(i / 2 * 20, 0, 50);
+                ai.SetDrivingStyle(Zenrovan.Vehicle.AIDriver.DrivingStyle.NeverBrake);
+            }
+        });
+        StandIn.Step(30);
+        Driven behind = (Driven)cars[0], ahead = (Driven)cars[1];
+        Assert.Equal(Mathf.Atan2(-3, 50) * Mathf.Rad2Deg * 0.05f, behind.steer, 4);
+        Assert.Equal(Mathf.Atan2(2.5f, 49.2f) * Mathf.Rad2Deg * 0.05f, ahead.steer, 4);
+        Assert.Equal(0.2f, behind.accelerate, 4);
+        Assert.Equal(0.4f, ahead.accelerate, 4);
+        Rigidbody slowed = cars[2].GetComponent<Rigidbody>(), leader = cars[3].GetComponent<Rigidbody>();
+        Assert.True(slowed.angularVelocity.y < 0 && leader.angularVelocity.y > 0, slowed.angularVelocity + " / " + leader.angularVelocity);
+        Assert.True(slowed.velocity.magnitude < leader.velocity.magnitude * 0.6f, slowed.velocity + " / " + leader.velocity);
+    }
 }
