@@ -14,26 +14,10 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The gamepad, hint, tutorial and tin rules of the block puzzle, and the spawner, entity and snapshot parts under it (03).</summary>
-    public class BlockRuleTests : EngineTest, System.IDisposable
+    public class BlockRuleTests : BlockTestBase
     {
-        private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
-
-        private void Fault(string message, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) faults.Add(message + stack); }
-
-        /// <summary>Every test of the puzzle runs without an error logged.</summary>
-        public new void Dispose()
-        {
-            Application.logMessageReceived -= Fault;
-            base.Dispose();
-            Assert.True(faults.Count == 0, string.Join("\n----\n", faults.Distinct().Take(3)));
-        }
-
         public BlockRuleTests()
         {
-            Application.logMessageReceived += Fault;
-            BlockButtonController.AllControllers.Clear();
-            BlockController.AllBlockControllers.Clear();
-            CursorController.UsingController = false;
             Load(GameScenes.LevelScene(1, 2));
             StandIn.Step();
         }

@@ -9,8 +9,8 @@ using Zenrovan.Control;
 
 namespace Game.Tests
 {
-    /// <summary>The block puzzle of a level: tins, blocks, dragging, snapping, placing, dismissal and rewind (03).</summary>
-    public class BlockTests : EngineTest, System.IDisposable
+    /// <summary>Base of the block puzzle's tests: no block or tin is left from an earlier test, and every test runs without an error logged.</summary>
+    public abstract class BlockTestBase : EngineTest, System.IDisposable
     {
         private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
 
@@ -24,14 +24,18 @@ namespace Game.Tests
             Assert.True(faults.Count == 0, string.Join("\n----\n", faults.Distinct().Take(3)));
         }
 
-        public BlockTests()
+        protected BlockTestBase()
         {
             Application.logMessageReceived += Fault;
             BlockButtonController.AllControllers.Clear();
             BlockController.AllBlockControllers.Clear();
             CursorController.UsingController = false;
         }
+    }
 
+    /// <summary>The block puzzle of a level: tins, blocks, dragging, snapping, placing, dismissal and rewind (03).</summary>
+    public class BlockTests : BlockTestBase
+    {
         private static Inventory Blocks() { return Object.FindObjectOfType<SamsaraInventoryDisplayBuilder>().Get("inventory") as Inventory; }
         private static Key Kind(int tin) { return (Key)BlockButtonController.AllControllers[tin].GetComponent<InventoryAccessor>().Get("key"); }
         private static Vector3 Screen(float x, float y) { return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)); }
