@@ -82,12 +82,11 @@ namespace Host
 
         /// <summary>
         /// The hub: the hub rig moved between nine chapter screens, its swipe panel, a wheel per chapter with its
-        /// portal and eight level stones loading their level, the controller "continue", the story cut scenes,
+        /// portal and eight level stones loading their level, the controller "continue", the story cut scenes (button A ends them),
         /// the rate-the-app prompt and the store the unpaid stones open.
         /// </summary>
         private static void BuildHub()
         {
-            BuildPlain("Hub");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var rig = new GameObject("Hub");
             rig.AddComponent<TransformExactMovement>().Set("inputObject", HubInput).Set("movementControls", new ControlInput[0]).Set("lerpMultiplier", 5f);
@@ -129,8 +128,13 @@ namespace Host
             cutscenes.hubRevealCutscene = Child("HubReveal", canvas, false);
             FirstTimeInHubController firstVisit = cutscenes.hubRevealCutscene.AddComponent<FirstTimeInHubController>();
             Clicks(Child("Done", cutscenes.hubRevealCutscene), (firstVisit, "CompleteFirstTimeInHub", null), (cutscenes.hubRevealCutscene, "SetActive", false));
+            CutSceneController revealPad = cutscenes.hubRevealCutscene.AddComponent<CutSceneController>();
+            revealPad.OnButtonA.AddPersistentListener(firstVisit, "CompleteFirstTimeInHub");
+            revealPad.OnButtonA.AddPersistentListener(cutscenes.hubRevealCutscene, "SetActive", false);
             cutscenes.zeeSplitCutscene = Child("ZeeSplit", canvas, false);
             Clicks(Child("Done", cutscenes.zeeSplitCutscene), (cutscenes.zeeSplitCutscene, "SetActive", false));
+            cutscenes.zeeSplitCutscene.AddComponent<CutSceneController>().OnButtonA.AddPersistentListener(cutscenes.zeeSplitCutscene, "SetActive", false);
+            BuildPlain("Hub");
         }
 
         /// <summary>A chapter's wheel: its portal (vines, effects, a click that nudges it) and its eight level stones.</summary>
@@ -282,10 +286,13 @@ namespace Host
             Clicks(Child("Exit", canvas), (credits, "ExitCredits", null));
         }
 
-        /// <summary>A level's in-game menu: the menu button opens and closes it, resume closes it, hub goes back to the hub from the menu.</summary>
+        /// <summary>
+        /// A level's in-game menu: the menu button opens and closes it, resume closes it, hub goes back to the hub from the menu.
+        /// The hub's menu has no hub button.
+        /// </summary>
         private static GameObject inGameMenu;
 
-        private static void BuildInGameMenu()
+        private static void BuildInGameMenu(bool hubButton = true)
         {
             if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null) new GameObject("EventSystem").AddComponent<EventSystem>();
             var canvas = inGameMenu = new GameObject("InGameMenu", typeof(RectTransform));
@@ -295,6 +302,7 @@ namespace Host
                 .Set("animator", canvas.AddComponent<Animator>()).Set("resumeText", resume);
             Clicks(Child("MenuButton", canvas), (menu, "ToggleMenu", null), (menu, "ShowResumeText", null));
             Clicks(Child("Resume", canvas), (menu, "CloseMenu", null), (menu, "ShowResumeText", null));
+            if (!hubButton) return;
             GameObject toHub = Child("Hub", canvas);
             HubNextLevel entry = toHub.AddComponent<HubNextLevel>();
             Clicks(toHub, (menu, "ReloadUnlockedLevel", null), (entry, "EnterHubFromMenu", null), (LevelLoader, "LoadLevel", "Hub"));

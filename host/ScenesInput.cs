@@ -4,19 +4,22 @@ using Zenrovan.UserInput;
 
 namespace Host
 {
-    /// <summary>Gamepad, touch and pointer input (area 08) as the levels hold them.</summary>
+    /// <summary>Gamepad, touch and pointer input (area 08) as the levels and the hub hold them.</summary>
     public static partial class GameScenes
     {
         /// <summary>
         /// A level's input: the gamepad cursor (with its states, the in-game menu button and the layout prompt), the
         /// joystick tutorial overlay following the tutorial's steps, and touch tracking over the whole screen.
+        /// The hub's cursor has the hub's menu, with the settings, and neither the overlay nor the touch tracking.
         /// </summary>
         private static void BuildInput(string sceneName)
         {
-            if (!IsLevel(sceneName)) return;
+            bool hub = sceneName == "Hub";
+            if (!IsLevel(sceneName) && !hub) return;
             StandIn.Build(() =>
             {
                 Transform canvas = SceneCanvas();
+                if (hub) BuildInGameMenu(false);
                 GameObject menu = inGameMenu;
                 GameObject menuButton = menu.transform.Find("MenuButton").gameObject;
                 GameObject prompt = Ui("ControllerPrompt", canvas, false);
@@ -32,6 +35,11 @@ namespace Host
                     .Set("cursorIAPState", new CursorController.CursorIAPState()).Set("cursorCutsceneState", new CursorController.CursorCutsceneState())
                     .Set("cursorTutorialState", new CursorController.CursorTutorialState())
                     .Set("controlTutorial1Object", new[] { Ui("Layout1", prompt.transform) }).Set("controlTutorial2Object", new[] { Ui("Layout2", prompt.transform) });
+                if (hub)
+                {
+                    controller.settingsUIController = BuildSettings(menu);
+                    return;
+                }
                 GameObject overlay = Ui("JoystickTutorial", canvas, false, typeof(Animator));
                 overlay.AddComponent<JoystickTutorialController>().joystickTutorialAnimator = overlay.GetComponent<Animator>();
                 OnTutorialStep(Ui("JoystickTutorialAgent", canvas), overlay.GetComponent<JoystickTutorialController>());
