@@ -47,7 +47,7 @@ namespace Host
             Tutorials = Asset<TutorialData>("TutorialData").Set("tutorialSteps", steps).Set("onTutorialStepChange", TutorialStepChange);
         }
 
-        /// <summary>The block puzzle's objects of a level; the level's blocks go into the inventory as the column starts.</summary>
+        /// <summary>The block puzzle's objects of a level; the level's blocks go into the inventory as the column starts. The camera zooms in on the character at a chapter's first level.</summary>
         private static void BuildBlocks(string sceneName)
         {
             Inventory inventory = Asset<Inventory>("Blocks");
@@ -60,6 +60,9 @@ namespace Host
             Camera cam = camera.AddComponent<Camera>();
             cam.orthographic = true;
             cam.orthographicSize = 10f;
+            CameraZoom zoom = camera.AddComponent<CameraZoom>();
+            zoom.sceneControls = SceneControls;
+            zoom.zoomCamera = cam;
             for (int x = -9; x <= 9; x += 2)
             {
                 for (int y = 0; y < 4; y++)

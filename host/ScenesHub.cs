@@ -101,6 +101,7 @@ namespace Host
             GameObject camera = Child("Main Camera", rig);
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<CameraZoomWithAspect>();
 
             var canvas = new GameObject("Canvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();

@@ -77,7 +77,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Runs frames of deltaTime seconds (unscaled) each.</summary>
+        /// <summary>Runs frames of deltaTime seconds (unscaled) each, or of 1/Time.captureFramerate while that is set.</summary>
         public static void Step(int frames = 1, float deltaTime = 1f / 60f)
         {
             for (int i = 0; i < frames && !Application.QuitRequested; i++)
@@ -93,6 +93,7 @@ namespace UnityEngine
 
         private static void Frame(float dt)
         {
+            if (Time.captureFramerate > 0) dt = 1f / Time.captureFramerate;
             Input.NextFrame();
             SceneManager.ProcessPendingLoads();
             Time.frameCount++;

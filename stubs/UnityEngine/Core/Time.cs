@@ -18,6 +18,7 @@ namespace UnityEngine
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; internal set; }
+        /// <summary>While above 0, the frame loop runs frames of 1/captureFramerate seconds.</summary>
         public static int captureFramerate { get; set; }
         public static bool inFixedTimeStep { get; internal set; }
         public static float timeScale { get { return timeScaleValue; } set { timeScaleValue = Mathf.Max(0f, value); } }

@@ -27,7 +27,7 @@ namespace UnityEngine
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
     /// <summary>Unity's Application. Facts Unity takes from the device or the player settings are set here through
-    /// stand-in-only Set* methods; Quit, OpenURL and CaptureScreenshot are recorded rather than acted on.</summary>
+    /// stand-in-only Set* methods; Quit and OpenURL are recorded rather than acted on; CaptureScreenshot writes a PNG of the (blank) screen.</summary>
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -80,7 +80,7 @@ namespace UnityEngine
         }
         /// <summary>The last URL passed to OpenURL.</summary>
         public static string LastOpenedURL { get; set; }
-        /// <summary>The last path passed to CaptureScreenshot (no file is written).</summary>
+        /// <summary>The last path CaptureScreenshot wrote.</summary>
         public static string LastScreenshotPath { get; set; }
         /// <summary>Set by Quit; the host's frame loop stops on it. A test may reset it.</summary>
         public static bool QuitRequested { get; set; }
@@ -116,7 +116,23 @@ namespace UnityEngine
             PlayerPrefs.SaveIfLoaded();
         }
 
-        public static void CaptureScreenshot(string filename) => LastScreenshotPath = filename;
-        public static void CaptureScreenshot(string filename, int superSize) => LastScreenshotPath = filename;
+        public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 1);
+
+        /// <summary>Writes a PNG of the screen as ReadPixels reads it, superSize times its size, to filename (relative to the working folder).</summary>
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            int size = Math.Max(superSize, 1);
+            var screen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            screen.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
+            Texture2D shot = screen;
+            if (size > 1)
+            {
+                shot = new Texture2D(Screen.width * size, Screen.height * size, TextureFormat.RGB24, false);
+                for (int y = 0; y < shot.height; y++)
+                    for (int x = 0; x < shot.width; x++) shot.SetPixel(x, y, screen.GetPixel(x / size, y / size));
+            }
+            File.WriteAllBytes(filename, shot.EncodeToPNG());
+            LastScreenshotPath = filename;
+        }
     }
 }
