@@ -157,7 +157,7 @@ namespace Host
                 .Set("availableHintsText", Ui("Count", card.transform, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
                 .Set("availableHintsTextFall", Ui("CountFall", card.transform, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
                 .Set("hintButtons", buttons).Set("playerUICanvas", canvas.GetComponent<Canvas>()).Set("deselectAllEvent", DeselectAll).Set("tutorialData", Tutorials)
-                .Set("tutorialTapFinger", Ui("TapFinger", card.transform, false)).Set("puzzleAlreadySolvedAudio", Asset<AudioCollection>("PuzzleAlreadySolved"))
+                .Set("tutorialTapFinger", Ui("TapFinger", card.transform, false)).Set("puzzleAlreadySolvedAudio", Asset<AudioCollection>("PuzzleAlreadySolved").Set("audios", new[] { Clip() }).Set("setting", effects))
                 .Set("useHintAudio", Clip()).Set("audioPlayer", UiPlayer(card)).Set("hintsUsedAnalytics", Analytic("HintsUsed"));
             OnTutorialStep(card, hints);
         }

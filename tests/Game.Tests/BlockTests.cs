@@ -27,9 +27,6 @@ namespace Game.Tests
         protected BlockTestBase()
         {
             Application.logMessageReceived += Fault;
-            BlockButtonController.AllControllers.Clear();
-            BlockController.AllBlockControllers.Clear();
-            CursorController.UsingController = false;
         }
     }
 

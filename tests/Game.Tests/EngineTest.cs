@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,13 @@ namespace Game.Tests
             Social.Active = null;
             UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Clear();
             Rewired.ReInput.Clear();
+            // The cursor keeps its gamepad reader and controller mode for the process; each test's fresh Rewired players need a new reader.
+            typeof(CursorController).GetField("controllerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(CursorController).GetField("isFirstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(CursorController).GetField("wasUsingController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            CursorController.UsingController = false;
+            BlockButtonController.AllControllers.Clear();
+            Zenrovan.BlockController.AllBlockControllers.Clear();
             typeof(Zenrovan.CameraManager).GetField("currentCameras", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             StandIn.Boot(typeof(LevelLoader).Assembly);
             GameScenes.Register();

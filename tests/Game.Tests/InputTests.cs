@@ -4,6 +4,7 @@ using Host;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using Zenrovan.UI;
@@ -17,10 +18,6 @@ namespace Game.Tests
         public InputTests()
         {
             CrossPlatformInputManager.Clear();
-            // The cursor keeps its gamepad reader for the process; each test's fresh Rewired players need a new one.
-            typeof(CursorController).GetField("controllerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            CursorController.UsingController = false;
-            RememberController(false);
         }
 
         /// <summary>The controller mode the cursor keeps across scenes (as after the first scene of a run).</summary>
@@ -262,6 +259,86 @@ namespace Game.Tests
             EventSystem.current.SetSelectedGameObject(null);
             CursorController.Instance.OnRewind();
             Assert.True(CursorController.UsingController);
+        }
+
+        /// <summary>Opens the hub with that progress, the first visit done unless told otherwise.</summary>
+        private static HubController OpenHub(int unlocked, bool firstVisitDone = true)
+        {
+            Zenrovan.LevelUnlocker.SetUnlockedLevel(unlocked);
+            FirstTimeInHubController.DeleteFirstTimeInHub(!firstVisitDone);
+            if (firstVisitDone) Zenrovan.Singleton<GameSaveManager>.Instance.SetInt("FirstTimeInHub", 0);
+            Load("Hub");
+            return UnityEngine.Object.FindObjectOfType<HubController>();
+        }
+
+        [Fact]
+        public void TheHubGamepadWaitsThenChangesChaptersOpensTheMenuAndEntersTheHighlightedLevel()
+        {
+            HubController hub = OpenHub(20);
+            int chapter = hub.CurrentChapter;
+            Press("RightTrigger");
+            Assert.Equal(chapter, hub.CurrentChapter); // the hub's buttons are blocked for its first 3 s
+            StandIn.Step(180);
+            Press("RightTrigger");
+            Assert.Equal(chapter + 1, hub.CurrentChapter);
+            StandIn.Step(60);
+            Press("LeftTrigger");
+            Assert.Equal(chapter, hub.CurrentChapter);
+            StandIn.Step(60);
+
+            Animator menu = GameObject.Find("InGameMenu").GetComponent<Animator>();
+            Press("Start");
+            Assert.True(menu.GetBool("Enter"));
+            Press("ButtonB");
+            Assert.False(menu.GetBool("Enter"));
+            GameObject.Find("InGameMenu/Settings").transform.Find("ResetConfirm").gameObject.SetActive(true);
+            Press("Start");
+            Assert.False(menu.GetBool("Enter"));
+
+            Press("ButtonA");
+            Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "C2Level5", 120));
+        }
+
+        [Fact]
+        public void ButtonAEndsTheHubsRevealAndTheGamepadGoesBackToTheHub()
+        {
+            HubController hub = OpenHub(8, false);
+            StandIn.Step(200);
+            GameObject reveal = GameObject.Find("Canvas/HubReveal");
+            Assert.True(reveal.activeSelf);
+            int chapter = hub.CurrentChapter;
+            Press("RightTrigger");
+            Assert.Equal(chapter, hub.CurrentChapter); // a cut scene takes the gamepad from the hub
+            Press("ButtonA");
+            Assert.False(reveal.activeSelf);
+            Assert.False(FirstTimeInHubController.IsFirstTimeInHub());
+            Press("RightTrigger");
+            Assert.Equal(chapter + 1, hub.CurrentChapter);
+        }
+
+        [Fact]
+        public void TheTitleStartsOnButtonAAndAFailedSignInBringsBackTheStartButton()
+        {
+            OpenHub(20);
+            XboxStartController title = null;
+            int starts = 0;
+            StandIn.Build(() =>
+            {
+                title = new GameObject("Title").AddComponent<XboxStartController>();
+                title.playButton = new GameObject("Play");
+                title.AButton = new GameObject("A");
+                title.loadingIcon = new GameObject("Loading");
+                title.playButton.SetActive(false);
+                title.AButton.SetActive(false);
+                title.OnButtonA.AddPersistentListener(title, "TryStart");
+            });
+            title.OnStart.AddListener(() => starts++);
+            Press("ButtonA");
+            Assert.Equal(1, starts);
+            title.OnXboxLoginFail();
+            Assert.True(title.playButton.activeSelf);
+            Assert.False(title.AButton.activeSelf);
+            Assert.False(title.loadingIcon.activeSelf);
         }
 
         [Fact]

@@ -288,6 +288,58 @@ namespace Game.Tests
             Assert.Equal(3, Save.GetInt("AvailableHints", 3));
         }
 
+        /// <summary>Takes a block from a tin and drops it on the grid cell at (x, y), where it is put down.</summary>
+        private static void Place(int tin, float x, float y)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
+            Input.SetButton("Fire1", true);
+            ExecuteEvents.Execute(BlockButtonController.AllControllers[tin].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            StandIn.Step(2);
+            Input.SetButton("Fire1", false);
+            StandIn.Step(200);
+        }
+
+        private static BlockController Ghost { get { return BlockController.AllBlockControllers.Single(b => b != null && b.IsHint()); } }
+
+        [Fact]
+        public void EachHintShowsAGhostOfTheFirstBlockNotYetInItsPlace()
+        {
+            LoadLevel();
+            Place(0, 1f, 1.13f);
+            Click("UICanvas/HintsManager/Confirm");
+            StandIn.Step(90);
+            Assert.Equal("Bar", Ghost.PrefabConnection.Prefab.name);
+            Assert.Equal(new Vector3(1f, 3.13f, 0f), Ghost.transform.position);
+            Assert.Equal(new Vector3(1f, -3.13f, 0f), Ghost.MirrorTransform.transform.position);
+            Assert.Equal(2, Save.GetInt("AvailableHints", 3));
+
+            HintsManager.Instance.CheckNextHint();
+            StandIn.Step(90);
+            Assert.Equal("Bar", Ghost.PrefabConnection.Prefab.name); // a new ghost in place of the old, the hint not paid again
+            Assert.Equal(2, Save.GetInt("AvailableHints", 3));
+        }
+
+        [Fact]
+        public void ThePortalShowsOnlyOnceThePlacedBlocksMatchTheSolution()
+        {
+            LoadLevel();
+            PortalController portal = UnityEngine.Object.FindObjectOfType<PortalController>();
+            portal.showIfCorrect = true;
+            Place(0, 1f, 1.13f);
+            portal.CheckSolution();
+            Assert.False(portal.gameObject.activeSelf);
+            Place(1, 1f, 3.13f);
+            portal.CheckSolution();
+            Assert.True(portal.gameObject.activeSelf);
+            portal.showIfCorrect = false;
+            portal.CheckSolution();
+            Assert.False(portal.gameObject.activeSelf);
+            HintsManager.Instance.CheckNextHint(); // solved: no ghost, no hint spent
+            StandIn.Step(90);
+            Assert.DoesNotContain(BlockController.AllBlockControllers, b => b != null && b.IsHint());
+            Assert.Equal(3, Save.GetInt("AvailableHints", 3));
+        }
+
         [Fact]
         public void TheCardStateFollowsWhetherTheFirstWrongHintWasUsed()
         {
