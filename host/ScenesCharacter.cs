@@ -14,7 +14,7 @@ namespace Host
 {
     /// <summary>
     /// The character and the level's objects (area 04): the runner with its sprites, effects, tap control and event
-    /// handlers, the ground, a portal, a spring floor, a falling platform, an ambient creature and the level's end.
+    /// handlers, the ground, a portal, a spring floor, a falling platform, an ambient creature, a watching creature and the level's end.
     /// </summary>
     public static partial class GameScenes
     {
@@ -71,10 +71,11 @@ namespace Host
             return trigger;
         }
 
-        private static EventHandlerAdvanced Handler(GlobalEvent key, Object target, string method)
+        private static EventHandlerAdvanced Handler(GlobalEvent key, Object target, string method, bool? argument = null)
         {
             var handler = new EventHandlerAdvanced { eventKey = key, eventHandler = new UnityEvent() };
-            handler.eventHandler.AddPersistentListener(target, method);
+            if (argument.HasValue) handler.eventHandler.AddPersistentListener(target, method, argument.Value);
+            else handler.eventHandler.AddPersistentListener(target, method);
             return handler;
         }
 
@@ -213,7 +214,31 @@ namespace Host
             MaterialPropertyModifier wave = background.AddComponent<MaterialPropertyModifier>();
             wave.material = new Material(Shader.Find("Sprites/Default"));
             wave.propertyName = "_Wave";
+            background.AddComponent<MeshRenderer>().sharedMaterial = wave.material;
+            background.AddComponent<CommandBufferWave>();
+            BuildWatcher();
             if (sceneName == LevelScene(9, 8)) BuildEnding();
+        }
+
+        /// <summary>
+        /// A creature above the ground line whose spine eye looks at the selected block, or at the character once it is
+        /// tapped to run until a rewind; its atlas material is drawn with the level's tinted one.
+        /// </summary>
+        private static void BuildWatcher()
+        {
+            var watcher = Child(null, "Watcher", new Vector3(-4f, 3f, 0f));
+            MeshRenderer skin = watcher.AddComponent<MeshRenderer>();
+            skin.sharedMaterial = new Material(Shader.Find("Spine/Skeleton")) { name = "WatcherAtlas" };
+            ChangeSpineMaterial tint = watcher.AddComponent<ChangeSpineMaterial>();
+            tint.materialToReplace = skin.sharedMaterial;
+            tint.meterialIWantToUse = new Material(Shader.Find("Spine/Skeleton Tint")) { name = "WatcherTint" };
+            tint.meshRenderer = skin;
+            SpineBoneFollowMouse look = watcher.AddComponent<SpineBoneFollowMouse>();
+            Spine.Bone eye = (look.skeletonRenderer = watcher.AddComponent<SkeletonAnimation>()).skeleton.AddBone("eye");
+            eye.Rotation = 90f; // the eye bone points up
+            eye.Update();
+            look.boneName = "eye";
+            watcher.AddComponent<EventAgent>().Set("handlers", new[] { Handler(MoveEvent, look, "SetMoving", true), Handler(RewindEvent, look, "SetMoving", false) });
         }
 
         /// <summary>The game's ending in its last level: the "Music Loop" and the grid pieces that collapse.</summary>

@@ -381,6 +381,94 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWaveGrabsTheScreenOnceAndTheWatcherIsDrawnWithTheLevelsTint()
+        {
+            Load("C1Level1");
+            StandIn.Step(2);
+            UnityEngine.Rendering.CommandBuffer grab = Assert.Single(Camera.main.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.AfterEverything));
+            int copy = Shader.PropertyToID("_ScreenCopyTexture");
+            Assert.Equal("Grab screen", grab.name);
+            Assert.Equal(new[] { "GetTemporaryRT #" + copy + " -1 -1 0 Trilinear", "Blit CurrentActive #" + copy, "SetGlobalTexture _CommandGrabTexture #" + copy }, grab.Commands);
+            var tint = Object.FindObjectOfType<ChangeSpineMaterial>();
+            Assert.Equal(new[] { tint.meterialIWantToUse }, tint.meshRenderer.sharedMaterials);
+            Object.FindObjectOfType<CommandBufferWave>().enabled = false;
+            Assert.Empty(Camera.main.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.AfterEverything));
+        }
+
+        private static Vector2 Eye(SpineBoneFollowMouse look)
+        {
+            Spine.Bone eye = look.skeletonRenderer.skeleton.FindBone("eye");
+            return new Vector2(eye.X, eye.Y);
+        }
+
+        /// <summary>The watcher's eye bone lies its radius from the watcher, towards the target.</summary>
+        private static void AssertLooksAt(SpineBoneFollowMouse look, Vector3 target)
+        {
+            Vector2 aim = ((Vector2)(target - look.transform.position)).normalized * look.radius;
+            Assert.True(Vector2.Distance(aim, Eye(look)) < 0.001f, Eye(look).ToString());
+        }
+
+        [Fact]
+        public void TheWatchersEyeFollowsTheTappedCharacterUntilTheRewind()
+        {
+            Load("C1Level1");
+            var look = Object.FindObjectOfType<SpineBoneFollowMouse>();
+            StandIn.Step(70);
+            Assert.Equal(Vector2.zero, Eye(look));
+            Runner().OnExitPortal();
+            Runner().OnStartMoveButton(null);
+            StandIn.Step(5);
+            AssertLooksAt(look, Runner().transform.position);
+            Vector2 last = Eye(look);
+            GameScenes.RewindEvent.InvokeGlobal();
+            StandIn.Step();
+            Runner().transform.position = new Vector3(0f, 8f, 0f);
+            StandIn.Step(5);
+            Assert.Equal(last, Eye(look));
+        }
+
+        [Fact]
+        public void BelowTheLineTheEyeFollowsTheEvilCharacterAndASelectedBlockComesFirst()
+        {
+            var evil = new GameObject("Evil") { tag = "Player Evil" };
+            evil.transform.position = new Vector3(2f, -8f, 0f);
+            Object.DontDestroyOnLoad(evil);
+            Load("C1Level2");
+            var look = Object.FindObjectOfType<SpineBoneFollowMouse>();
+            look.transform.position = new Vector3(-4f, -3f, 0f);
+            look.SetMoving(true);
+            StandIn.Step(5);
+            AssertLooksAt(look, evil.transform.position);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(5f, 7.13f, 0f)));
+            Input.SetButton("Fire1", true);
+            ExecuteEvents.Execute(Object.FindObjectOfType<BlockButtonController>().gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            StandIn.Step(5);
+            AssertLooksAt(look, BlockController.AllBlockControllers.Single(b => b.IsSelected).transform.position);
+        }
+
+        [Fact]
+        public void CombiningMergesTheChildMeshesWhereTheyStandAndHidesThem()
+        {
+            var triangle = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+            CombineMesh rocks = new GameObject("Rocks").AddComponent<CombineMesh>();
+            rocks.transform.position = new Vector3(1f, 0f, 0f);
+            var parts = new GameObject[2];
+            for (int i = 0; i < parts.Length; i++)
+            {
+                (parts[i] = new GameObject("Rock" + i, typeof(MeshFilter))).transform.SetParent(rocks.transform, false);
+                parts[i].transform.localPosition = new Vector3(0f, 3f * i, 0f);
+                parts[i].GetComponent<MeshFilter>().sharedMesh = triangle;
+            }
+            rocks.combineNow = true;
+            rocks.SendMessage("OnValidate");
+            Assert.False(rocks.combineNow);
+            Assert.Equal(new[] { new Vector3(1f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(1f, 1f, 0f), new Vector3(1f, 3f, 0f), new Vector3(2f, 3f, 0f), new Vector3(1f, 4f, 0f) },
+                rocks.GetComponent<MeshFilter>().sharedMesh.vertices);
+            Assert.All(parts, p => Assert.False(p.activeSelf));
+            Assert.True(rocks.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AChaptersLastLevelGrowsItsVinesAtTheEnd()
         {
             Run("C2Level8");

@@ -309,5 +309,48 @@ namespace Game.Tests
             Assert.Equal(new[] { "MLayer", "ALayer", "BLayer" }, master.GetComponent<CanvasMerger>().Children.ConvertAll(c => c.name));
             Assert.Equal(3, master.transform.childCount);
         }
+
+        [Fact]
+        public void TestInputAnswersItsInspectorValuesByKey()
+        {
+            UnitTestingInput input = new GameObject("TestInput").AddComponent<UnitTestingInput>();
+            JsonUtility.FromJsonOverwrite(@"{""axisInputs"": [{""key"": ""Horizontal"", ""value"": 0.5, ""changeDelay"": 1}],
+                ""buttonInputs"": [{""key"": ""Fire1"", ""value"": true}, {""key"": ""Jump"", ""value"": false}]}", input);
+            Assert.Equal((0.5f, 0.5f), (input.GetAxis("Horizontal"), input.GetAxisRaw("Horizontal")));
+            Assert.Equal((true, true, false), (input.GetButton("Fire1"), input.GetButtonDown("Fire1"), input.GetButtonUp("Fire1")));
+            Assert.Equal((false, false, true), (input.GetButton("Jump"), input.GetButtonDown("Jump"), input.GetButtonUp("Jump")));
+            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => input.GetAxis("Vertical"));
+        }
+
+        [Fact]
+        public void ATapButtonClicksOnlyForAPressShorterThanATap()
+        {
+            TapButton button = new GameObject("Tap", typeof(RectTransform)).AddComponent<TapButton>();
+            int clicks = 0;
+            button.onClick.AddListener(() => clicks++);
+            var data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerDownHandler);
+            StandIn.Step(8);
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerClickHandler);
+            Assert.Equal(1, clicks);
+
+            button.PointerDown(data);
+            StandIn.Step(10);
+            button.PointerClick(data);
+            Assert.Equal(1, clicks);
+            button.PointerDown(new BaseEventData(EventSystem.current));
+            button.PointerClick(data);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void ATextExtensionShowsTheNumberItIsGiven()
+        {
+            TextExtension label = new GameObject("Count", typeof(RectTransform)).AddComponent<TextExtension>();
+            label.SetIntValue(12);
+            Assert.Equal("12", label.text);
+            label.SetFloatValue(2.5f);
+            Assert.Equal("2.5", label.text);
+        }
     }
 }
