@@ -222,7 +222,8 @@ namespace Host
 
         /// <summary>
         /// A creature above the ground line whose spine eye looks at the selected block, or at the character once it is
-        /// tapped to run until a rewind; its atlas material is drawn with the level's tinted one.
+        /// tapped to run until a rewind; its atlas material is drawn with the level's tinted one. Tapped three times before a
+        /// rewind, it squeaks: the achievement is reported.
         /// </summary>
         private static void BuildWatcher()
         {
@@ -238,7 +239,9 @@ namespace Host
             eye.Rotation = 90f; // the eye bone points up
             eye.Update();
             look.boneName = "eye";
-            watcher.AddComponent<EventAgent>().Set("handlers", new[] { Handler(MoveEvent, look, "SetMoving", true), Handler(RewindEvent, look, "SetMoving", false) });
+            AchievementUnlocker squeak = watcher.AddComponent<AchievementUnlocker>().Set("achievementID", "ACH_SQUEAK").Set("requiredTap", 3);
+            watcher.AddComponent<EventAgent>().Set("handlers", new[] { Handler(MoveEvent, look, "SetMoving", true), Handler(RewindEvent, look, "SetMoving", false),
+                Handler(RewindEvent, squeak, "ResetTapCount") });
         }
 
         /// <summary>The game's ending in its last level: the "Music Loop" and the grid pieces that collapse.</summary>

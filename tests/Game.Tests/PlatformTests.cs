@@ -10,7 +10,7 @@ using Zenrovan.AnalyticData;
 
 namespace Game.Tests
 {
-    /// <summary>Analytics, and the signed-out social platform the game reports to (07).</summary>
+    /// <summary>Analytics, the signed-out social platform the game reports to and the editor's platform (07).</summary>
     public class PlatformTests : EngineTest
     {
         public PlatformTests()
@@ -108,6 +108,51 @@ namespace Game.Tests
             Load("PrologueLevel");
             GameScenes.FinishLevel.InvokeGlobal();
             Assert.Equal("ACH_COMPLETE_PROLOGUE", ((SignedOutPlatform)Social.Active).Reports.Single().Key);
+        }
+
+        [Fact]
+        public void TappingTheWatcherThreeTimesReportsTheSqueakAndARewindStartsTheCountAgain()
+        {
+            Load("C1Level2");
+            GameObject watcher = GameObject.Find("Watcher");
+            var reports = ((SignedOutPlatform)Social.Active).Reports;
+            System.Action<int> tap = times =>
+            {
+                for (int i = 0; i < times; i++) ExecuteEvents.Execute(watcher, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            };
+            tap(2);
+            Assert.Empty(reports);
+            tap(1);
+            Assert.Equal("ACH_SQUEAK", reports.Single().Key);
+            watcher.GetComponent<AchievementUnlocker>().OnExternalClick();
+            Assert.Equal(2, reports.Count);
+            GameScenes.RewindEvent.InvokeGlobal();
+            tap(2);
+            Assert.Equal(2, reports.Count);
+        }
+
+        [Fact]
+        public void TheEditorPlatformTakesEveryReportAndRefusesTheRest()
+        {
+            Load("C1Level2");
+            new GameObject("SocialPlatform").AddComponent<SocialPlatformManager>();
+            bool? reported = null;
+            Social.ReportProgress("ACH_SQUEAK", 100, ok => reported = ok);
+            Assert.True(reported);
+            GameObject.Find("Watcher").GetComponent<AchievementUnlocker>().UnlockAchievement();
+            Assert.Throws<System.NotImplementedException>(() => Social.localUser);
+        }
+
+        [Fact]
+        public void TheXboxShellTakesReportsSilentlyAndIsNeverSignedIn()
+        {
+            XboxLiveManager xbox = new GameObject("XboxLive").AddComponent<XboxLiveManager>();
+            Social.Active = xbox;
+            bool called = false;
+            Social.ReportProgress("ACH_SQUEAK", 100, ok => called = true);
+            Assert.False(called);
+            Assert.False(xbox.IsLoggedIn);
+            Assert.Throws<System.NotImplementedException>(() => Social.localUser);
         }
     }
 }
