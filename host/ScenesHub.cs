@@ -81,7 +81,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The hub: the hub rig moved between nine chapter screens, its swipe panel, a wheel per chapter with its
+        /// The hub: the hub rig moved between nine chapter screens (its camera turned as the player prefers), its swipe panel, a wheel per chapter with its
         /// portal and eight level stones loading their level, the controller "continue", the story cut scenes (button A ends them),
         /// the rate-the-app prompt and the store the unpaid stones open.
         /// </summary>
@@ -101,6 +101,7 @@ namespace Host
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<CameraZoomWithAspect>();
+            camera.AddComponent<CameraRotation>().rotateEvent = new EventHandlerBasic { eventKey = Rotate };
 
             var canvas = new GameObject("Canvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();

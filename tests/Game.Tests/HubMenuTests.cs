@@ -397,5 +397,129 @@ namespace Game.Tests
             StandIn.Step(60 * 31);
             Assert.Equal(Vector2.zero, (Vector2)locked.Get("currentOffset"));
         }
+
+        [Fact]
+        public void ASavedChapterIsKeptWithinProgressAndAFlippedCameraTurnsTheSwipeAround()
+        {
+            PlayerPrefs.SetInt(HubController.CHAPTER_PREF_KEY, 6);
+            PlayerPrefs.SetInt("PrefferedOrientation", 1);
+            OpenHub(16);
+            Assert.Equal(1, Hub.CurrentChapter);
+            Assert.Equal(180f, GameObject.Find("Hub/Main Camera").transform.localEulerAngles.z, 1);
+            Assert.True(GameObject.Find("Canvas/Left").activeSelf);
+            Drag(0.5f, 0.3f);
+            Assert.Equal(0, Hub.CurrentChapter);
+            StandIn.Step(60);
+            Assert.Equal("C1", GameObject.Find("Canvas/Chapter").GetComponent<Text>().text);
+            Assert.False(GameObject.Find("Canvas").transform.Find("Left").gameObject.activeSelf);
+            Drag(0.5f, 0.3f);
+            Assert.Equal(0, Hub.CurrentChapter);
+        }
+
+        [Fact]
+        public void ALockedStoneUnderTheStickNudgesItsPortalInsteadOfOpening()
+        {
+            OpenHub(20);
+            StandIn.Step(180);
+            Stone(2, 8).OnLeftStick(new Vector2(-1f, 1f));
+            Stone(2, 1).OnLeftStick(new Vector2(-1f, 1f));
+            Assert.True(Stone(2, 8).highlight.activeSelf);
+            Assert.False(Stone(2, 1).highlight.activeSelf);
+            Assert.False(Stone(2, 8).SelectButton());
+            Assert.Equal(Time.time, (float)Wheel(2).Get("clickTime"));
+            StandIn.Step(60);
+            Assert.Equal("Hub", Active);
+
+            HubPortalController portal = Wheel(4).hubPortalController;
+            portal.OnPortalOpen();
+            Assert.Equal((true, false, false), (portal.PortalOpenParticle.activeSelf, portal.PortalSmallEffects.activeSelf, portal.ClickHandler.activeSelf));
+            portal.OnPortalClose();
+            Assert.Equal((true, true, true), (portal.PortalCloseParticle.activeSelf, portal.PortalSmallEffects.activeSelf, portal.ClickHandler.activeSelf));
+        }
+
+        [Fact]
+        public void ShownStonesBobAndAShakeSettlesBack()
+        {
+            OpenHub(20);
+            StandIn.Step(120);
+            Transform stone = Stone(2, 1).transform.parent;
+            float y = stone.localPosition.y;
+            StandIn.Step(20);
+            Assert.NotEqual(y, stone.localPosition.y);
+            float x = stone.localPosition.x;
+            Stone(2, 1).Shake();
+            Assert.True(StandIn.StepUntil(() => stone.localPosition.x != x, 10));
+            StandIn.Step(30);
+            Assert.Equal(x, stone.localPosition.x);
+        }
+
+        [Fact]
+        public void ChapterEndPansIntoAPaidNextChapterAndEntersItsFirstLevel()
+        {
+            Save.SetInt("PurchasedLevel", 32);
+            FinishChapterTwoAndReturn();
+            StandIn.Step(2);
+            Assert.True(Object.FindObjectOfType<HubNextLevel>().GoToNextLevel());
+            Assert.Equal(2, Hub.CurrentChapter);
+            StandIn.Step(100);
+            Assert.Equal("Hub", Active);
+            Assert.True(StandIn.StepUntil(() => Active == "C3Level1", 120));
+        }
+
+        [Fact]
+        public void ChapterThreeEndAsksForARatingAndDoesNotContinueIntoAnUnpaidFourth()
+        {
+            Save.SetInt("PurchasedLevel", 32);
+            OpenHub(31);
+            StandIn.Step(180);
+            Click(Stone(3, 8).gameObject);
+            Assert.True(StandIn.StepUntil(() => Active == "C3Level8", 120));
+            GameScenes.FinishLevel.InvokeGlobal();
+            StandIn.Step();
+            Load("Hub");
+            StandIn.Step(2);
+            Assert.False(Object.FindObjectOfType<HubNextLevel>().GoToNextLevel());
+            Assert.Equal(2, Hub.CurrentChapter);
+            Assert.True(StandIn.StepUntil(() => PlayerPrefs.GetInt("AppRatedEnd3") == 1, 600));
+            Assert.True(GameObject.Find("UICanvas/RateAppUI").activeInHierarchy);
+            Assert.Equal(3, Hub.CurrentChapter);
+        }
+
+        [Fact]
+        public void CreditsSkipOnNextLeaveOnExitAndIgnoreTheControllerWhileItsButtonsAreHidden()
+        {
+            LevelUnlocker.SetUnlockedLevel(20);
+            Load("Credits");
+            StandIn.Step(70);
+            CreditsUIController credits = Object.FindObjectOfType<CreditsUIController>();
+            credits.NextScreenFromController();
+            credits.ExitCreditsFromController();
+            StandIn.Step(61);
+            Assert.Equal("Credits", Active);
+            Assert.NotNull(GameObject.Find("Canvas/Page1"));
+            Click(GameObject.Find("Canvas/Next"));
+            StandIn.Step(61);
+            Assert.Null(GameObject.Find("Canvas/Page1"));
+            Assert.NotNull(GameObject.Find("Canvas/Page2"));
+            Click(GameObject.Find("Canvas/Exit"));
+            StandIn.Step();
+            Assert.Equal("Hub", Active);
+        }
+
+        [Fact]
+        public void MenuButtonsSlideOutAndReportIt()
+        {
+            Load("MainMenu");
+            GameObject options = GameObject.Find("Canvas/Buttons/Options");
+            LevelUIAnimation slide = options.GetComponent<LevelUIAnimation>();
+            int exited = 0;
+            ((UnityEngine.Events.UnityEvent)slide.Get("onExitTweenComplete")).AddListener(() => exited++);
+            StandIn.Step(90);
+            float home = options.transform.localPosition.x;
+            slide.StartExit();
+            StandIn.Step(90);
+            Assert.Equal(home + slide.distance, options.transform.localPosition.x, 3);
+            Assert.Equal(1, exited);
+        }
     }
 }
