@@ -43,6 +43,18 @@ namespace Game.Tests
             StandIn.Step(2);
         }
 
+        /// <summary>Drags a block from the first tin onto the grid cell at (x, y) and lets it settle.</summary>
+        private static BlockController Place(float x, float y)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
+            Input.SetButton("Fire1", true);
+            ExecuteEvents.Execute(BlockButtonController.AllControllers[0].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            StandIn.Step(2);
+            Input.SetButton("Fire1", false);
+            StandIn.Step(200);
+            return BlockController.AllBlockControllers.Single(b => b != null);
+        }
+
         [Fact]
         public void TheCharacterLeavesItsPortalInALevelAndStandsIdleInThePrologue()
         {
@@ -547,6 +559,160 @@ namespace Game.Tests
                 Assert.All(clones, c => Assert.Equal(new Vector3(5f, 4f, 0f), c.transform.position));
             }
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, drawn.OrderBy(d => d));
+        }
+
+        [Fact]
+        public void AnInverseCharacterWearsTheInverseSkinAndKeepsItsGlowUntilThePortal()
+        {
+            Load("C1Level1");
+            GameObject good = Runner().gameObject;
+            Part("Glow").SetActive(true); // as an inverse character's scene holds it
+            good.tag = "Player Evil";
+            PlatformerCharacter2D inverse = Object.Instantiate(good).GetComponent<PlatformerCharacter2D>();
+            good.tag = "Player Good";
+            Assert.Same(inverse.Get("inverseSideController"), inverse.SideCharacterRenderer.GetComponent<Animator>().runtimeAnimatorController);
+            Assert.Same(inverse.Get("inverseFrontController"), inverse.FrontCharacter.GetComponent<Animator>().runtimeAnimatorController);
+            var glow = (ParticleSystem)inverse.Get("inverseGlowEffect");
+            Assert.True(glow.gameObject.activeSelf);
+            inverse.Portal();
+            Assert.False(glow.isEmitting);
+        }
+
+        [Fact]
+        public void TheMenuCharacterRunsWithoutMusicPhysicsOrFalling()
+        {
+            Load("Hub");
+            Runner().TryMove();
+            StandIn.Step(5);
+            Assert.False(GameObject.Find("TapControl"));
+            Assert.False(AudioManager.Instance.IsPlaying(MusicKey));
+            Assert.False(Part("Front").GetComponent<Animator>().GetBool("Waiting"));
+            GameScenes.MoveStartEvent.InvokeGlobal();
+            MoveTo(0f, 5f);
+            Assert.True(Sprite("Side").enabled);
+            Assert.True(Body().isKinematic);
+            Assert.False(Part("Collider").activeSelf);
+            Assert.Equal(GameScenes.PlayerLayer, Runner().gameObject.layer);
+        }
+
+        [Fact]
+        public void TheRunWaitsUntilEveryBlockIsStable()
+        {
+            Load("C1Level1");
+            Rigidbody2D block = Place(1f, 1.13f).GetComponent<Rigidbody2D>();
+            block.isKinematic = true;
+            Runner().OnExitPortal();
+            Runner().OnStartMoveButton(null);
+            StandIn.Step(2);
+            Runner().OnWaitingAnimationComplete();
+            StandIn.Step(5);
+            Assert.False(Sprite("Side").enabled);
+            block.isKinematic = false;
+            Runner().OnWaitingAnimationComplete(); // the waiting animation replays while a block is unstable
+            StandIn.Step(2);
+            Assert.True(Sprite("Side").enabled);
+        }
+
+        [Fact]
+        public void ARunnerThatKeepsLeavingItsBoxIsNeverStuck()
+        {
+            Run();
+            for (int i = 1; i <= 4; i++)
+            {
+                MoveTo(-1.5f * i);
+                StandIn.Step(60);
+            }
+            Assert.Empty(Reports());
+            Assert.False(Body().isKinematic);
+        }
+
+        [Fact]
+        public void WarpingTogglesTheBalloonMirrorsWithoutTurningAndTheProloguePortalStopsTheRun()
+        {
+            Run();
+            Runner().Warping();
+            Assert.True(Side().GetBool("Warping"));
+            Runner().Warping();
+            Assert.False(Side().GetBool("Warping"));
+            Runner().Warping();
+            Runner().WarpingOff();
+            Assert.False(Side().GetBool("Warping"));
+            Runner().CatchBalloonReverse();
+            StandIn.Step();
+            Assert.Equal((-1f, 4f), (Runner().transform.localScale.x, Body().velocity.x));
+            Runner().ProloguePortalPrewarm();
+            StandIn.Step();
+            Assert.True(Side().GetBool("EnteringProloguePortal"));
+            Assert.Equal(0f, Body().velocity.x);
+        }
+
+        [Fact]
+        public void ATargetRightOfThePortalOpensItsLeftMaskAndAResetCancelsAPendingOpening()
+        {
+            Load("C1Level1");
+            var portal = Object.FindObjectOfType<PortalController>();
+            var sounds = portal.GetComponent<PortalAnimationEventHandler>();
+            Runner().transform.position = new Vector3(4f, 0f, 0f);
+            portal.EnablePortalMaskBasedOnTargetPosition(Runner());
+            Assert.Equal((true, false), (portal.maskLeft.activeSelf, portal.maskRight.activeSelf));
+            sounds.portalOpenAudio = sounds.portalCloseAudio = null;
+            sounds.PortalOpen();
+            sounds.PortalClose();
+            Assert.False(portal.maskLeft.activeSelf);
+            Assert.False(AudioManager.Instance.IsPlaying(GameScenes.Footsteps.GetInstanceID()));
+            portal.EnablePortalMaskBasedOnTargetPositionDelay(Runner());
+            StandIn.Step(5);
+            portal.Reset();
+            StandIn.Step(20);
+            Assert.False(portal.maskLeft.activeSelf);
+        }
+
+        [Fact]
+        public void ASpringFloorNotSetToOnceStaysArmed()
+        {
+            Run();
+            GameObject.Find("SpringFloor").GetComponent<SpringFloorTrigger>().Set("triggerOnceOnly", false);
+            MoveTo(6f);
+            Assert.True(Body().velocity.y > 0f);
+            Assert.True(GameObject.Find("SpringFloor").GetComponent<Collider2D>().enabled);
+        }
+
+        [Fact]
+        public void TheUFOLeavesTheGoodCharacterAloneInLevelFortyEight()
+        {
+            Load("C5Level8");
+            var ufo = Object.FindObjectOfType<UFOController>();
+            StandIn.Step();
+            Assert.False(ufo.goodZee.gameObject.activeSelf);
+            Assert.Equal(1f, ufo.skeletonRenderer.skeleton.FindBone("caw").ScaleY);
+        }
+
+        [Fact]
+        public void SparksOfALocalSystemAreMovedIntoItsSpace()
+        {
+            Load("C1Level1");
+            var touch = Object.FindObjectOfType<ParticleTouch>();
+            touch.useParticleSystemTransform = true;
+            var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { worldPosition = new Vector3(3f, 4f, 0f) } };
+            ExecuteEvents.Execute(touch.gameObject, data, ExecuteEvents.pointerClickHandler);
+            var particles = new ParticleSystem.Particle[10];
+            Assert.All(particles.Take(touch._particleSystem.GetParticles(particles)), p => Assert.Equal(new Vector3(3f, 4f, 0f), p.position));
+        }
+
+        [Fact]
+        public void TheEndingFreezesThePlacedBlocksAndDropsThemAfterTheirMirrors()
+        {
+            Load(GameScenes.LevelScene(9, 8));
+            BlockController block = Place(1f, 1.13f);
+            Transform mirror = block.MirroredRenderer.transform;
+            Object.FindObjectOfType<EndingController>().StartEnding();
+            StandIn.Step(32);
+            Assert.All(new[] { block.transform, mirror }, t => Assert.Equal((true, 0f), (t.GetComponent<Rigidbody2D>().isKinematic, t.GetComponent<Rigidbody2D>().gravityScale)));
+            Assert.Null(mirror.parent);
+            StandIn.Step(60);
+            Assert.False(mirror.gameObject.activeSelf);
+            Assert.False(block.gameObject.activeSelf);
+            Assert.Equal(0f, block.transform.localPosition.y);
         }
     }
 }
