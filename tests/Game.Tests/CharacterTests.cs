@@ -43,18 +43,6 @@ namespace Game.Tests
             StandIn.Step(2);
         }
 
-        /// <summary>Drags a block from the first tin onto the grid cell at (x, y) and lets it settle.</summary>
-        private static BlockController Place(float x, float y)
-        {
-            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
-            Input.SetButton("Fire1", true);
-            ExecuteEvents.Execute(BlockButtonController.AllControllers[0].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            StandIn.Step(2);
-            Input.SetButton("Fire1", false);
-            StandIn.Step(200);
-            return BlockController.AllBlockControllers.Single(b => b != null);
-        }
-
         [Fact]
         public void TheCharacterLeavesItsPortalInALevelAndStandsIdleInThePrologue()
         {
@@ -599,7 +587,7 @@ namespace Game.Tests
         public void TheRunWaitsUntilEveryBlockIsStable()
         {
             Load("C1Level1");
-            Rigidbody2D block = Place(1f, 1.13f).GetComponent<Rigidbody2D>();
+            Rigidbody2D block = Place(0, 1f, 1.13f).GetComponent<Rigidbody2D>();
             block.isKinematic = true;
             Runner().OnExitPortal();
             Runner().OnStartMoveButton(null);
@@ -703,7 +691,7 @@ namespace Game.Tests
         public void TheEndingFreezesThePlacedBlocksAndDropsThemAfterTheirMirrors()
         {
             Load(GameScenes.LevelScene(9, 8));
-            BlockController block = Place(1f, 1.13f);
+            BlockController block = Place(0, 1f, 1.13f);
             Transform mirror = block.MirroredRenderer.transform;
             Object.FindObjectOfType<EndingController>().StartEnding();
             StandIn.Step(32);

@@ -47,6 +47,19 @@ namespace Game.Tests
             StandIn.Step();
         }
 
+        /// <summary>Takes a block from a tin of the loaded level and drops it on the grid cell at (x, y), where it is put down.</summary>
+        protected static Zenrovan.BlockController Place(int tin, float x, float y)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
+            Input.SetButton("Fire1", true);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(BlockButtonController.AllControllers[tin].gameObject,
+                new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            StandIn.Step(2);
+            Input.SetButton("Fire1", false);
+            StandIn.Step(200);
+            return Zenrovan.BlockController.AllBlockControllers.FindLast(b => b != null);
+        }
+
         public void Dispose()
         {
             StandIn.Reset();

@@ -112,7 +112,7 @@ namespace Game.Tests
         [Fact]
         public void FinishingAChapterCelebratesOnItsStonePansOnAndOffersTheStore()
         {
-            FinishChapterTwoAndReturn();
+            FinishChapterAndReturn(2);
             Assert.Equal(1, Hub.CurrentChapter);
             Assert.False(Wheel(3).enabled);
             Assert.False(Wheel(3).chapterEffectParent.activeSelf);
@@ -185,13 +185,12 @@ namespace Game.Tests
             Assert.True(StandIn.StepUntil(() => Active == "C2Level5", 120));
         }
 
-        private static void FinishChapterTwoAndReturn()
+        private static void FinishChapterAndReturn(int chapter)
         {
-            LevelUnlocker.SetUnlockedLevel(23);
-            OpenHub(23);
+            OpenHub(8 * chapter + 7);
             StandIn.Step(180);
-            Click(Stone(2, 8).gameObject);
-            Assert.True(StandIn.StepUntil(() => Active == "C2Level8", 120));
+            Click(Stone(chapter, 8).gameObject);
+            Assert.True(StandIn.StepUntil(() => Active == GameScenes.LevelScene(chapter, 8), 120));
             GameScenes.FinishLevel.InvokeGlobal();
             StandIn.Step();
             Load("Hub");
@@ -200,7 +199,7 @@ namespace Game.Tests
         [Fact]
         public void LeavingAWheelSoonAfterFocusingItPullsEveryStoneIn()
         {
-            FinishChapterTwoAndReturn();
+            FinishChapterAndReturn(2);
             Assert.True(StandIn.StepUntil(() => Anim(Wheel(3).objectAnimators[0]).GetBool("FadeIn"), 600));
             HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
             next.PreviousChapter();
@@ -214,7 +213,7 @@ namespace Game.Tests
         [Fact]
         public void ChapterEndContinuesOnlyIntoAPaidChapter()
         {
-            FinishChapterTwoAndReturn();
+            FinishChapterAndReturn(2);
             StandIn.Step(2);
             HubNextLevel next = Object.FindObjectOfType<HubNextLevel>();
             Assert.False(next.GoToNextLevel());
@@ -457,7 +456,7 @@ namespace Game.Tests
         public void ChapterEndPansIntoAPaidNextChapterAndEntersItsFirstLevel()
         {
             Save.SetInt("PurchasedLevel", 32);
-            FinishChapterTwoAndReturn();
+            FinishChapterAndReturn(2);
             StandIn.Step(2);
             Assert.True(Object.FindObjectOfType<HubNextLevel>().GoToNextLevel());
             Assert.Equal(2, Hub.CurrentChapter);
@@ -470,13 +469,7 @@ namespace Game.Tests
         public void ChapterThreeEndAsksForARatingAndDoesNotContinueIntoAnUnpaidFourth()
         {
             Save.SetInt("PurchasedLevel", 32);
-            OpenHub(31);
-            StandIn.Step(180);
-            Click(Stone(3, 8).gameObject);
-            Assert.True(StandIn.StepUntil(() => Active == "C3Level8", 120));
-            GameScenes.FinishLevel.InvokeGlobal();
-            StandIn.Step();
-            Load("Hub");
+            FinishChapterAndReturn(3);
             StandIn.Step(2);
             Assert.False(Object.FindObjectOfType<HubNextLevel>().GoToNextLevel());
             Assert.Equal(2, Hub.CurrentChapter);

@@ -288,17 +288,6 @@ namespace Game.Tests
             Assert.Equal(3, Save.GetInt("AvailableHints", 3));
         }
 
-        /// <summary>Takes a block from a tin and drops it on the grid cell at (x, y), where it is put down.</summary>
-        private static void Place(int tin, float x, float y)
-        {
-            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
-            Input.SetButton("Fire1", true);
-            ExecuteEvents.Execute(BlockButtonController.AllControllers[tin].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            StandIn.Step(2);
-            Input.SetButton("Fire1", false);
-            StandIn.Step(200);
-        }
-
         private static BlockController Ghost { get { return BlockController.AllBlockControllers.Single(b => b != null && b.IsHint()); } }
 
         [Fact]
