@@ -106,6 +106,9 @@ namespace Host
             GameObject adsButton = Ui("RewardedAdsButton", ads.transform, true, typeof(Button));
             GameObject box = Ui("MessageBox", root.transform, false);
             GameObject message = Ui("Image", box.transform, true, typeof(Image));
+            LifecycleEvents hintCard = Ui("HintCard", Prefabs(), false, typeof(LifecycleEvents)).GetComponent<LifecycleEvents>();
+            hintCard.onInitialize = new UnityEvent();
+            hintCard.onDeinitialize = new UnityEvent();
             GameObject errorClose = Ui("ErrorClose", box.transform, true, typeof(Button));
             GameObject confirmClose = Ui("ConfirmClose", box.transform, true, typeof(Button));
             foreach (GameObject close in new[] { errorClose, confirmClose })
@@ -132,7 +135,7 @@ namespace Host
                 .Set("rewardedAdsButton", adsButton.GetComponent<Button>()).Set("playIcon", Ui("Play", adsButton.transform)).Set("waitIcon", Ui("Wait", adsButton.transform))
                 .Set("timerText", Ui("Timer", adsButton.transform, true, typeof(Text)).GetComponent<Text>()).Set("adsGlow", Ui("Glow", adsButton.transform))
                 .Set("messageboxGlow", Ui("Glow", box.transform)).Set("errorCloseButton", errorClose).Set("confirmCloseButton", confirmClose)
-                .Set("hintCard", Ui("HintCard", Prefabs(), false)).Set("audioPlayer", UiPlayer(root))
+                .Set("hintCard", hintCard.gameObject).Set("audioPlayer", UiPlayer(root))
                 .Set("purchaseSuccessfulAudio", Clip()).Set("cardDealSound", Ui("CardDealSound", root.transform, false))
                 .Set("backButtonEventHandler", back).Set("enabledButtonAudio", Clip()).Set("disabledButtonAudio", Clip());
             return store;
@@ -140,7 +143,7 @@ namespace Host
 
         /// <summary>
         /// The hint card of a level: the hint button (asks for a hint), the card's confirm button (shows it), three pips,
-        /// the block tins whose spawners hold the level's blocks, and the tutorial's step changes passed to it.
+        /// the block tins whose spawners hold the level's blocks, the tutorial's step changes passed to it, and the dealt cards counting up.
         /// </summary>
         private static void BuildHints(Transform canvas)
         {
@@ -160,6 +163,8 @@ namespace Host
                 .Set("tutorialTapFinger", Ui("TapFinger", card.transform, false)).Set("puzzleAlreadySolvedAudio", Asset<AudioCollection>("PuzzleAlreadySolved").Set("audios", new[] { Clip() }).Set("setting", effects))
                 .Set("useHintAudio", Clip()).Set("audioPlayer", UiPlayer(card)).Set("hintsUsedAnalytics", Analytic("HintsUsed"));
             OnTutorialStep(card, hints);
+            // Each dealt hint card counts the shown number up one step, as the card's animation event does.
+            Prefabs().Find("HintCard").GetComponent<LifecycleEvents>().onInitialize.AddPersistentListener(hints, "UpdateNumberOfHintsForDisplay");
         }
 
         /// <summary>An EventAgent passing the tutorial's step (int) to the target's OnTutorialStepChange.</summary>

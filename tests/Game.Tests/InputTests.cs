@@ -88,6 +88,39 @@ namespace Game.Tests
             Assert.Equal(1f, Card.GetFloat("Confirm"));
         }
 
+        /// <summary>In a level without a tutorial, button A selects the first tin and A again takes its block.</summary>
+        private static Zenrovan.BlockController TakeABlock()
+        {
+            Load("C1Level2");
+            StandIn.Step(70);
+            Press("ButtonA");
+            Press("ButtonA");
+            return Assert.Single(Zenrovan.BlockController.AllBlockControllers);
+        }
+
+        [Fact]
+        public void TheGamepadTakesATinAndTurnsItsBlockExceptEarlyInThePrologue()
+        {
+            Zenrovan.BlockController block = TakeABlock();
+            Press("RightTrigger");
+            StandIn.Step(30);
+            Assert.Equal(270f, block.transform.eulerAngles.z, 1);
+            GameScenes.Tutorials.SetTutorialStep(TutorialData.TutorialStepName.Prologue1_3);
+            Press("RightTrigger");
+            StandIn.Step(30);
+            Assert.Equal(270f, block.transform.eulerAngles.z, 1);
+        }
+
+        [Fact]
+        public void OpeningTheMenuFromTheGamepadPutsTheHeldBlockDown()
+        {
+            Zenrovan.BlockController block = TakeABlock();
+            Assert.True(block.IsSelected);
+            Press("Start");
+            Assert.False(block.IsSelected);
+            Assert.True(GameObject.Find("InGameMenu").GetComponent<Animator>().GetBool("Enter"));
+        }
+
         [Fact]
         public void TheMessageBoxClosesOnButtonA()
         {
@@ -158,6 +191,21 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
             Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Mouse ScrollWheel"));
+        }
+
+        [Fact]
+        public void TwoFingersMovingTogetherPanUntilTheyLift()
+        {
+            LoadLevel();
+            TouchInput.Instance.Set("checkPanGesture", true);
+            Vector2 step = new Vector2(0, 20);
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100, 100), deltaPosition = step, phase = TouchPhase.Moved },
+                new Touch { fingerId = 1, position = new Vector2(300, 100), deltaPosition = step, phase = TouchPhase.Moved });
+            StandIn.Step();
+            Assert.Equal(400f, CrossPlatformInputManager.GetAxis("Vertical"));
+            Input.SetTouches(Touch(0, new Vector2(100, 120), TouchPhase.Ended));
+            StandIn.Step();
+            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Vertical"));
         }
 
         [Fact]
@@ -296,6 +344,24 @@ namespace Game.Tests
             Assert.False(menu.GetBool("Enter"));
 
             Press("ButtonA");
+            Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "C2Level5", 120));
+        }
+
+        [Fact]
+        public void HubButtonXOnAChapterNotYetReachedEntersNothingAndTheGamepadStillWorks()
+        {
+            HubController hub = OpenHub(20);
+            StandIn.Step(180);
+            int chapter = hub.CurrentChapter;
+            Press("RightTrigger");
+            StandIn.Step(60);
+            Press("ButtonX");
+            StandIn.Step(60);
+            Assert.Equal("Hub", SceneManager.GetActiveScene().name);
+            Press("LeftTrigger");
+            Assert.Equal(chapter, hub.CurrentChapter);
+            StandIn.Step(60);
+            Press("ButtonX");
             Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "C2Level5", 120));
         }
 

@@ -94,6 +94,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithEveryChapterOwnedTheStoreButtonOpensTheHintsStore()
+        {
+            Save.SetInt("PurchasedLevel", 80);
+            Load("Hub");
+            Click("UICanvas/IAPButton");
+            Assert.True(Shown("UICanvas/IAP/HintsMenu"));
+            Assert.False(Shown("UICanvas/IAP/ChapterUnlockMenu"));
+        }
+
+        [Fact]
         public void OfflineAStoreButtonShowsTheNetworkError()
         {
             Load("Hub");
@@ -164,6 +174,18 @@ namespace Game.Tests
             StandIn.Step(180);
             Assert.Equal(25, Find("UICanvas/IAP").GetComponentsInChildren<Transform>(true).Count(t => t.name == "HintCard(Clone)"));
             Assert.False(Find("UICanvas/IAP/CardDealSound").activeSelf);
+        }
+
+        [Fact]
+        public void EachDealtCardCountsTheShownHintsUpOne()
+        {
+            LoadLevel();
+            HintsManager.AddHints(5);
+            Store.ShowHintsPurchased(5);
+            Click("UICanvas/IAP/MessageBox/ConfirmClose");
+            Assert.Equal("4", Count);
+            StandIn.Step(60);
+            Assert.Equal("8", Count);
         }
 
         [Fact]
@@ -271,6 +293,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterTheFirstGiftTheHintTutorialOnlyShowsTwoMoreHints()
+        {
+            PlayerPrefs.SetInt("FirstHint", 1);
+            LoadLevel();
+            GameScenes.Tutorials.SetTutorialStep(TutorialData.TutorialStepName.C1L1_3);
+            Assert.Equal("5", Count);
+            Assert.False(Shown("UICanvas/IAP/MessageBox"));
+        }
+
+        [Fact]
         public void ShowingTheNextHintRaisesTheCardAndHidingItPutsItBackUnspent()
         {
             LoadLevel();
@@ -341,6 +373,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InTheHintTutorialPlacingTheBlocksCompletesItsSteps()
+        {
+            LoadLevel();
+            GameScenes.Tutorials.SetTutorialStep(TutorialData.TutorialStepName.C1L1_4);
+            Place(0, 1f, 1.13f);
+            Assert.Equal(TutorialData.TutorialStepName.C1L1_5, GameScenes.Tutorials.CurrentStep);
+            GameScenes.Tutorials.SetTutorialStep(TutorialData.TutorialStepName.C1L1_8);
+            Place(1, 1f, 3.13f);
+            Assert.Equal(TutorialData.TutorialStepName.C1L1_END, GameScenes.Tutorials.CurrentStep);
+        }
+
+        [Fact]
         public void TheCardStateFollowsWhetherTheFirstWrongHintWasUsed()
         {
             LoadLevel();
@@ -386,6 +430,27 @@ namespace Game.Tests
             RateAppManager.Instance.ShowRateAppUI();
             Click("UICanvas/RateAppUI/Cancel");
             Assert.False(Shown("UICanvas/RateAppUI"));
+        }
+
+        [Fact]
+        public void OnAndroidTheRemindersGoToTheJavaNotificationManager()
+        {
+            RuntimePlatform platform = Application.platform;
+            AndroidJavaClass.Calls.Clear();
+            Application.SetPlatform(RuntimePlatform.Android);
+            try
+            {
+                Load("Hub");
+                StandIn.Step();
+                StandIn.SendApplicationPause(true);
+            }
+            finally { Application.SetPlatform(platform); }
+            Assert.Equal(new[] { "ClearShowingNotifications", "CancelPendingNotification", "CancelPendingNotification", "CancelPendingNotification",
+                "SetNotification", "SetNotification", "SetNotification" }, AndroidJavaClass.Calls.Select(c => c.methodName));
+            object[] first = AndroidJavaClass.Calls[4].args;
+            Assert.Equal(1, first[0]);
+            Assert.InRange((long)first[1], 3L * 86400000, 5L * 86400000);
+            Assert.Equal(new object[] { "Come back and play", "notify_icon_small", 0x010101, Application.identifier }, new[] { first[2], first[9], first[10], first[11] });
         }
 
         [Fact]
