@@ -550,7 +550,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnInverseCharacterWearsTheInverseSkinAndKeepsItsGlowUntilThePortal()
+        public void AnInverseCharacterWearsTheInverseSkinAndKeepsItsGlowUntilThePortalAndAfterTheRewind()
         {
             Load("C1Level1");
             GameObject good = Runner().gameObject;
@@ -564,6 +564,8 @@ namespace Game.Tests
             Assert.True(glow.gameObject.activeSelf);
             inverse.Portal();
             Assert.False(glow.isEmitting);
+            inverse.Reset(); // the rewind restarts the glow
+            Assert.True(glow.isEmitting);
         }
 
         [Fact]

@@ -163,7 +163,9 @@ namespace UnityEngine
         public bool isStopped { get { return !playing && !paused; } }
         public int particleCount { get { return particles.Count; } }
 
-        private void Awake() { if (m_PlayOnAwake) Play(false); }
+        /// <summary>Play on awake plays each time the object is activated; deactivating it stops and clears the system.</summary>
+        private void OnEnable() { if (m_PlayOnAwake) Play(false); }
+        private void OnDisable() { Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear); }
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 
