@@ -333,6 +333,12 @@ namespace Game.Tests
             Press("LeftTrigger");
             Assert.Equal(chapter, hub.CurrentChapter);
             StandIn.Step(60);
+            Press("RightShoulderPad");
+            GameObject selected = EventSystem.current.currentSelectedGameObject;
+            Press("RightShoulderPad");
+            Assert.NotSame(selected, EventSystem.current.currentSelectedGameObject);
+            Press("LeftShoulderPad");
+            Assert.Same(selected, EventSystem.current.currentSelectedGameObject);
 
             Animator menu = GameObject.Find("InGameMenu").GetComponent<Animator>();
             Press("Start");
