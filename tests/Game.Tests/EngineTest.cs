@@ -47,6 +47,17 @@ namespace Game.Tests
             StandIn.Step();
         }
 
+        /// <summary>Opens the hub with that progress, the first visit done unless told otherwise, and runs its first second.</summary>
+        protected static HubController OpenHub(int unlocked, bool firstVisitDone = true)
+        {
+            Zenrovan.LevelUnlocker.SetUnlockedLevel(unlocked);
+            FirstTimeInHubController.DeleteFirstTimeInHub(false);
+            if (firstVisitDone) Zenrovan.Singleton<GameSaveManager>.Instance.SetInt("FirstTimeInHub", 0);
+            Load("Hub");
+            StandIn.Step(60);
+            return UnityEngine.Object.FindObjectOfType<HubController>();
+        }
+
         /// <summary>Takes a block from a tin of the loaded level and drops it on the grid cell at (x, y), where it is put down.</summary>
         protected static Zenrovan.BlockController Place(int tin, float x, float y)
         {

@@ -33,15 +33,6 @@ namespace Game.Tests
             ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         }
 
-        /// <summary>Opens the hub with that progress, the first visit done unless told otherwise.</summary>
-        private static void OpenHub(int unlocked, bool firstVisitDone = true)
-        {
-            LevelUnlocker.SetUnlockedLevel(unlocked);
-            if (firstVisitDone) Save.SetInt("FirstTimeInHub", 0);
-            Load("Hub");
-            StandIn.Step(60);
-        }
-
         private static void Drag(float fromX, float toX)
         {
             GameObject panel = GameObject.Find("Canvas/SwipePanel");

@@ -309,16 +309,6 @@ namespace Game.Tests
             Assert.True(CursorController.UsingController);
         }
 
-        /// <summary>Opens the hub with that progress, the first visit done unless told otherwise.</summary>
-        private static HubController OpenHub(int unlocked, bool firstVisitDone = true)
-        {
-            Zenrovan.LevelUnlocker.SetUnlockedLevel(unlocked);
-            FirstTimeInHubController.DeleteFirstTimeInHub(!firstVisitDone);
-            if (firstVisitDone) Zenrovan.Singleton<GameSaveManager>.Instance.SetInt("FirstTimeInHub", 0);
-            Load("Hub");
-            return UnityEngine.Object.FindObjectOfType<HubController>();
-        }
-
         [Fact]
         public void TheHubGamepadWaitsThenChangesChaptersOpensTheMenuAndEntersTheHighlightedLevel()
         {
@@ -389,28 +379,39 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTitleStartsOnButtonAAndAFailedSignInBringsBackTheStartButton()
+        public void TheTitleStartsOnButtonAAndAFailedSignInBringsBackTheStartButtonOfTheInputInUse()
         {
             OpenHub(20);
-            XboxStartController title = null;
-            int starts = 0;
-            StandIn.Build(() =>
+            Func<XboxStartController> build = () =>
             {
-                title = new GameObject("Title").AddComponent<XboxStartController>();
-                title.playButton = new GameObject("Play");
-                title.AButton = new GameObject("A");
-                title.loadingIcon = new GameObject("Loading");
-                title.playButton.SetActive(false);
-                title.AButton.SetActive(false);
-                title.OnButtonA.AddPersistentListener(title, "TryStart");
-            });
+                XboxStartController created = null;
+                StandIn.Build(() =>
+                {
+                    created = new GameObject("Title").AddComponent<XboxStartController>();
+                    created.playButton = new GameObject("Play");
+                    created.AButton = new GameObject("A");
+                    created.loadingIcon = new GameObject("Loading");
+                    created.playButton.SetActive(false);
+                    created.AButton.SetActive(false);
+                    created.OnButtonA.AddPersistentListener(created, "TryStart");
+                });
+                StandIn.Step();
+                return created;
+            };
+            XboxStartController title = build();
+            int starts = 0;
             title.OnStart.AddListener(() => starts++);
             Press("ButtonA");
             Assert.Equal(1, starts);
             title.OnXboxLoginFail();
             Assert.True(title.playButton.activeSelf);
-            Assert.False(title.AButton.activeSelf);
-            Assert.False(title.loadingIcon.activeSelf);
+            Assert.False(title.AButton.activeSelf || title.loadingIcon.activeSelf);
+
+            CursorController.UsingController = true;
+            title = build();
+            title.OnXboxLoginFail();
+            Assert.True(title.AButton.activeSelf);
+            Assert.False(title.playButton.activeSelf || title.loadingIcon.activeSelf);
         }
 
         [Fact]

@@ -144,23 +144,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFailedSignInWithAControllerBringsBackTheAButton()
-        {
-            Load("Hub");
-            CursorController.UsingController = true;
-            XboxStartController title = new GameObject("Title").AddComponent<XboxStartController>();
-            title.playButton = new GameObject("Play");
-            title.AButton = new GameObject("A");
-            title.loadingIcon = new GameObject("Loading");
-            title.playButton.SetActive(false);
-            title.AButton.SetActive(false);
-            StandIn.Step();
-            title.OnXboxLoginFail();
-            Assert.True(title.AButton.activeSelf);
-            Assert.False(title.playButton.activeSelf || title.loadingIcon.activeSelf);
-        }
-
-        [Fact]
         public void TheXboxShellTakesReportsSilentlyAndIsNeverSignedIn()
         {
             XboxLiveManager xbox = new GameObject("XboxLive").AddComponent<XboxLiveManager>();
