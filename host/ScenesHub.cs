@@ -72,12 +72,17 @@ namespace Host
         private static Button Clicks(GameObject target, params (UnityEngine.Object target, string method, object argument)[] calls)
         {
             Button button = target.AddComponent<Button>();
+            AddCalls(button.onClick, calls);
+            return button;
+        }
+
+        private static void AddCalls(UnityEngine.Events.UnityEventBase unityEvent, params (UnityEngine.Object target, string method, object argument)[] calls)
+        {
             foreach (var call in calls)
             {
-                if (call.argument == null) button.onClick.AddPersistentListener(call.target, call.method);
-                else button.onClick.AddPersistentListener(call.target, call.method, call.argument);
+                if (call.argument == null) unityEvent.AddPersistentListener(call.target, call.method);
+                else unityEvent.AddPersistentListener(call.target, call.method, call.argument);
             }
-            return button;
         }
 
         /// <summary>
@@ -129,14 +134,17 @@ namespace Host
             HubCutsceneUIController cutscenes = Child("Cutscenes", canvas).AddComponent<HubCutsceneUIController>();
             cutscenes.hubRevealCutscene = Child("HubReveal", canvas, false);
             FirstTimeInHubController firstVisit = cutscenes.hubRevealCutscene.AddComponent<FirstTimeInHubController>();
-            Clicks(Child("Done", cutscenes.hubRevealCutscene), (firstVisit, "CompleteFirstTimeInHub", null), (cutscenes.hubRevealCutscene, "SetActive", false));
-            CutSceneController revealPad = cutscenes.hubRevealCutscene.AddComponent<CutSceneController>();
-            revealPad.OnButtonA.AddPersistentListener(firstVisit, "CompleteFirstTimeInHub");
-            revealPad.OnButtonA.AddPersistentListener(cutscenes.hubRevealCutscene, "SetActive", false);
+            EndedByDoneOrButtonA(cutscenes.hubRevealCutscene, (firstVisit, "CompleteFirstTimeInHub", null), (cutscenes.hubRevealCutscene, "SetActive", false));
             cutscenes.zeeSplitCutscene = Child("ZeeSplit", canvas, false);
-            Clicks(Child("Done", cutscenes.zeeSplitCutscene), (cutscenes.zeeSplitCutscene, "SetActive", false));
-            cutscenes.zeeSplitCutscene.AddComponent<CutSceneController>().OnButtonA.AddPersistentListener(cutscenes.zeeSplitCutscene, "SetActive", false);
+            EndedByDoneOrButtonA(cutscenes.zeeSplitCutscene, (cutscenes.zeeSplitCutscene, "SetActive", false));
             BuildPlain("Hub");
+        }
+
+        /// <summary>A cut scene whose Done button and gamepad button A make the same calls.</summary>
+        private static void EndedByDoneOrButtonA(GameObject cutscene, params (UnityEngine.Object target, string method, object argument)[] calls)
+        {
+            Clicks(Child("Done", cutscene), calls);
+            AddCalls(cutscene.AddComponent<CutSceneController>().OnButtonA, calls);
         }
 
         /// <summary>A chapter's wheel: its portal (vines, effects, a click that nudges it) and its eight level stones.</summary>
