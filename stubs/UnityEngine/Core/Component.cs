@@ -44,6 +44,9 @@ namespace UnityEngine
         public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObject.SendMessageUpwards(methodName, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(methodName, parameter, options); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, options); }
+
+        /// <summary>Stand-in only: whether OnEnable/OnDisable come with the object's activation (an enabled behaviour; a particle system).</summary>
+        internal virtual bool EnabledWithObject { get { return false; } }
     }
 
     public class Behaviour : Component
@@ -62,6 +65,7 @@ namespace UnityEngine
             }
         }
         public bool isActiveAndEnabled { get { return !destroyed && enabledValue && gameObject.activeInHierarchy; } }
+        internal override bool EnabledWithObject { get { return enabledValue; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -256,7 +256,7 @@ namespace UnityEngine
             return state;
         }
 
-        /// <summary>Awake (once), then OnEnable if the behaviour is enabled (a particle system, as in Unity, is enabled with its object).</summary>
+        /// <summary>Awake (once), then OnEnable if the component is enabled with its object.</summary>
         private static void Wake(Component component)
         {
             LifeState state = State(component);
@@ -265,7 +265,7 @@ namespace UnityEngine
                 state.Awoken = true;
                 Messages.Send(component, "Awake");
             }
-            if ((component is Behaviour behaviour && behaviour.enabled || component is ParticleSystem) && !state.Enabled && !component.destroyed && component.gameObject.activeInHierarchy)
+            if (component.EnabledWithObject && !state.Enabled && !component.destroyed && component.gameObject.activeInHierarchy)
             {
                 state.Enabled = true;
                 Messages.Send(component, "OnEnable");

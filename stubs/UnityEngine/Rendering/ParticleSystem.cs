@@ -164,6 +164,7 @@ namespace UnityEngine
         public int particleCount { get { return particles.Count; } }
 
         /// <summary>Play on awake plays each time the object is activated; deactivating it stops and clears the system.</summary>
+        internal override bool EnabledWithObject { get { return true; } }
         private void OnEnable() { if (m_PlayOnAwake) Play(false); }
         private void OnDisable() { Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear); }
 
