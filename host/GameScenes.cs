@@ -17,7 +17,7 @@ namespace Host
     public static partial class GameScenes
     {
         /// <summary>The menu scenes at the head of the build; the levels follow, chapter by chapter.</summary>
-        private static readonly string[] MenuScenes = { "Start", "PrologueOpener", "Hub", "MainMenu", "Credits", "PrologueLevel" };
+        private static readonly string[] MenuScenes = { "MainMenu", "PrologueOpener", "Hub", "Credits", "PrologueLevel" };
 
         /// <summary>The shared assets the scenes refer to, made anew by each Register.</summary>
         public static SceneControls SceneControls { get; private set; }
@@ -37,7 +37,7 @@ namespace Host
             CreateMenuAssets();
             CreateBlockAssets();
             CreateStoreAssets();
-            SceneManager.AddToBuild("Start", BuildStart);
+            SceneManager.AddToBuild("MainMenu", BuildMainMenu);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
             {
@@ -109,13 +109,18 @@ namespace Host
             return Asset<SceneData>(sceneName).Set("sceneName", sceneName).Set("buildIndex", buildIndex).Set("properties", list);
         }
 
-        /// <summary>The first scene: the managers, the scene's builder, the opener's loader and the splash screen.</summary>
+        /// <summary>
+        /// The start, at the head of the first scene: the kept managers' object (with the localization and the game's own
+        /// social platform), the save manager, the opener's loader and the splash screen. On a later load they find the
+        /// kept ones live and go again.
+        /// </summary>
         private static void BuildStart()
         {
-            new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
-            AddLocalization();
+            var managers = new GameObject("ApplicationManager");
+            managers.AddComponent<ApplicationManager>();
+            AddLocalization(managers);
+            managers.AddComponent<SocialPlatformManager>();
             new GameObject("GameSaveManager").AddComponent<GameSaveManager>();
-            new GameObject("SceneBuilder").AddComponent<SceneBuilder>().Set("sceneName", "Start");
             new GameObject("OpeningSceneLoader").AddComponent<OpeningSceneLoader>();
             new GameObject("SplashScreen").AddComponent<SplashScreen>();
         }

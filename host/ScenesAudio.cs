@@ -1,17 +1,16 @@
 using UnityEngine;
-using Zenrovan;
 
 namespace Host
 {
     /// <summary>
     /// Audio and localization (area 09): AudioManager makes itself on first use; the LocalizationManager sits on the
-    /// Start scene's kept manager object, so labels of every later scene reach it as they wake.
+    /// first scene's kept manager object, so labels of every later scene reach it as they wake.
     /// </summary>
     public static partial class GameScenes
     {
-        private static void AddLocalization()
+        private static void AddLocalization(GameObject managers)
         {
-            Object.FindObjectOfType<ApplicationManager>().gameObject.AddComponent<LocalizationManager>();
+            managers.AddComponent<LocalizationManager>();
         }
     }
 }

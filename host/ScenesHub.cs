@@ -53,10 +53,10 @@ namespace Host
             dissolve = Asset<AudioCollection>("Dissolve").Set("audios", new[] { blankClip }).Set("setting", effects);
         }
 
-        /// <summary>The builder of a menu scene: the hub, the main menu or the credits.</summary>
+        /// <summary>The builder of a menu scene after the opener: the hub or the credits.</summary>
         private static Action MenuBuilder(string sceneName)
         {
-            return sceneName == "Hub" ? BuildHub : sceneName == "MainMenu" ? BuildMainMenu : (Action)BuildCredits;
+            return sceneName == "Hub" ? BuildHub : (Action)BuildCredits;
         }
 
         private static GameObject Child(string name, GameObject parent, bool active = true)
@@ -228,9 +228,10 @@ namespace Host
             return controller;
         }
 
-        /// <summary>The main menu: its buttons slide in (mirrored for the left-handed option); play enters the hub from the menu.</summary>
+        /// <summary>The first scene, the main menu: the start, then its buttons slide in (mirrored for the left-handed option); play enters the hub.</summary>
         private static void BuildMainMenu()
         {
+            BuildStart();
             BuildPlain("MainMenu");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var canvas = new GameObject("Canvas", typeof(RectTransform));
@@ -239,8 +240,7 @@ namespace Host
             GameObject buttons = Child("Buttons", canvas);
             GameObject play = Child("Play", buttons);
             Slide(play);
-            HubNextLevel entry = play.AddComponent<HubNextLevel>();
-            Clicks(play, (entry, "EnterHubFromMenu", null), (LevelLoader, "LoadLevel", "Hub"));
+            Clicks(play, (LevelLoader, "LoadLevel", "Hub"));
             Slide(Child("Options", buttons));
             DeviceOrientationUIFlip flip = buttons.AddComponent<DeviceOrientationUIFlip>();
             flip.flipWithDevice = true;
@@ -298,7 +298,7 @@ namespace Host
 
         /// <summary>
         /// A level's in-game menu: the menu button opens and closes it, resume closes it, hub goes back to the hub from the menu.
-        /// The hub's menu has no hub button.
+        /// The hub's menu has no hub button. The buttons stand one above the other, for the gamepad's moves between them.
         /// </summary>
         private static GameObject inGameMenu;
 
@@ -310,10 +310,11 @@ namespace Host
             GameObject resume = Child("ResumeText", canvas, false);
             InGameMenuUIController menu = canvas.AddComponent<InGameMenuUIController>().Set("audioMixer", Mixer)
                 .Set("animator", canvas.AddComponent<Animator>()).Set("resumeText", resume);
-            Clicks(Child("MenuButton", canvas), (menu, "ToggleMenu", null), (menu, "ShowResumeText", null));
+            Clicks(Child("MenuButton", canvas), (menu, "ToggleMenu", null), (menu, "ShowResumeText", null)).transform.localPosition = new Vector3(0f, 100f, 0f);
             Clicks(Child("Resume", canvas), (menu, "CloseMenu", null), (menu, "ShowResumeText", null));
             if (!hubButton) return;
             GameObject toHub = Child("Hub", canvas);
+            toHub.transform.localPosition = new Vector3(0f, -100f, 0f);
             HubNextLevel entry = toHub.AddComponent<HubNextLevel>();
             Clicks(toHub, (menu, "ReloadUnlockedLevel", null), (entry, "EnterHubFromMenu", null), (LevelLoader, "LoadLevel", "Hub"));
         }

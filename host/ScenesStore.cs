@@ -119,6 +119,14 @@ namespace Host
             BackButtonEventHandler back = root.AddComponent<BackButtonEventHandler>();
             back.onBackKeyPressed = new UnityEvent();
             back.onBackKeyPressed.AddPersistentListener(store, "CloseMenu");
+            // The menu that keeps the back key after an error dialog closes the store and gives the key back.
+            foreach (GameObject menu in new[] { chapterMenu, hintsMenu })
+            {
+                BackButtonEventHandler menuBack = menu.AddComponent<BackButtonEventHandler>();
+                menuBack.onBackKeyPressed = new UnityEvent();
+                menuBack.onBackKeyPressed.AddPersistentListener(store, "CloseMenu");
+                menuBack.onBackKeyPressed.AddPersistentListener(menuBack, "ClearFocus");
+            }
             ControllerButtonEventsHandler pad = box.AddComponent<ControllerButtonEventsHandler>();
             foreach (string e in new[] { "OnButtonA", "OnButtonB", "OnButtonX", "OnButtonY", "OnSelect", "OnStart" }) pad.Set(e, new UnityEvent());
             pad.OnButtonA.AddPersistentListener(box, "SetActive", false);

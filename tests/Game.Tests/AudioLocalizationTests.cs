@@ -248,7 +248,7 @@ namespace Game.Tests
         public void TheStartScenesManagerLooksUpTheLanguageAndKeepsAcrossScenes()
         {
             Application.SetSystemLanguage(SystemLanguage.French);
-            Load("Start");
+            Load("MainMenu");
             Load("C1Level1");
             LocalizationManager manager = LocalizationManager.Instance;
             Assert.NotNull(manager);
@@ -266,7 +266,7 @@ namespace Game.Tests
         [Fact]
         public void LabelsShowTheirKeysTextAndFollowLanguageChangesAndNewKeys()
         {
-            Load("Start");
+            Load("MainMenu");
             Text label = null;
             TextMeshProUGUI tmp = null;
             StandIn.Build(() =>

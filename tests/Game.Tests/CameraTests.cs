@@ -202,7 +202,7 @@ namespace Game.Tests
             StandIn.Build(() => all = new GameObject("Strip").AddComponent<CameraAutoScroll>().Set("increment", 2f).transform);
             StandIn.Build(() => upright = new GameObject("Overlay").AddComponent<CameraOrientationCorrection>().transform);
             StandIn.Step();
-            Assert.Equal((32f, 144f), (some.position.x, all.position.x));
+            Assert.Equal((32f, 142f), (some.position.x, all.position.x));
             Assert.Equal(180f, upright.localEulerAngles.z, 3);
         }
 

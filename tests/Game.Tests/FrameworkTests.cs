@@ -19,7 +19,7 @@ namespace Game.Tests
             GameSaveManager created = Singleton<GameSaveManager>.Instance;
             Assert.NotNull(created);
             OpeningSceneLoader.opened = true;
-            Load("Start");
+            Load("MainMenu");
             StandIn.Step();
             Assert.Same(created, Singleton<GameSaveManager>.Instance);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<GameSaveManager>());
@@ -48,8 +48,8 @@ namespace Game.Tests
             Assert.Null(controls.CurrentScene);
             Assert.Equal(0, controls.GetSceneProperty<int>(null, "Chapter"));
             Assert.Equal(0, controls.GetSceneProperty<int>(99, "Chapter"));
-            Load("Start");
-            Assert.Equal("Start", controls.CurrentScene.name);
+            Load("MainMenu");
+            Assert.Equal("MainMenu", controls.CurrentScene.name);
             Assert.Equal(0, controls.GetSceneProperty<int>(controls.CurrentScene, "LevelNumber"));
             controls.LoadNextScene();
             StandIn.Step();

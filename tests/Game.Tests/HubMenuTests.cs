@@ -176,6 +176,7 @@ namespace Game.Tests
             Assert.True(StandIn.StepUntil(() => Active == "C2Level5", 120));
         }
 
+        /// <summary>Enters the chapter's last level from its stone, finishes it, and plays on from the main menu it leads to.</summary>
         private static void FinishChapterAndReturn(int chapter)
         {
             OpenHub(8 * chapter + 7);
@@ -184,7 +185,9 @@ namespace Game.Tests
             Assert.True(StandIn.StepUntil(() => Active == GameScenes.LevelScene(chapter, 8), 120));
             GameScenes.FinishLevel.InvokeGlobal();
             StandIn.Step();
-            Load("Hub");
+            Assert.Equal("MainMenu", Active);
+            Click(GameObject.Find("Canvas/Buttons/Play"));
+            Assert.True(StandIn.StepUntil(() => Active == "Hub", 120));
         }
 
         [Fact]
@@ -243,7 +246,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MenuButtonsSlideInMirroredAndPlayEntersTheHubFromTheMenu()
+        public void MenuButtonsSlideInMirroredAndPlayEntersTheHub()
         {
             PlayerPrefs.SetInt("UIOption", 1);
             LevelUnlocker.SetUnlockedLevel(20);
@@ -260,7 +263,7 @@ namespace Game.Tests
             Assert.Equal(1, entered);
 
             Click(play);
-            Assert.True(HubNextLevel.enterHubFromMenu);
+            Assert.False(HubNextLevel.enterHubFromMenu);
             Assert.True(StandIn.StepUntil(() => Active == "Hub", 120));
             StandIn.Step(2);
             Assert.False(HubNextLevel.enterHubFromMenu);

@@ -122,6 +122,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InTheMenuTheDPadMovesBetweenItsButtonsAndAPressesOne()
+        {
+            Load("C1Level2");
+            StandIn.Step(70);
+            Press("Start");
+            Assert.Same(GameObject.Find("InGameMenu/Resume"), EventSystem.current.currentSelectedGameObject);
+            Press("Up");
+            Assert.Same(GameObject.Find("InGameMenu/MenuButton"), EventSystem.current.currentSelectedGameObject);
+            StandIn.Step(6);
+            Press("Down");
+            StandIn.Step(6);
+            Press("Down");
+            Assert.Same(GameObject.Find("InGameMenu/Hub"), EventSystem.current.currentSelectedGameObject);
+            Press("ButtonA");
+            Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "Hub", 120));
+        }
+
+        [Fact]
         public void TheMessageBoxClosesOnButtonA()
         {
             LoadLevel();

@@ -11,7 +11,15 @@ namespace Game.Tests
     /// <summary>Level progress: finishing a level saves it and goes on (02.18-02.20).</summary>
     public class LevelTests : EngineTest
     {
-        private static string[] Reports() { return ((SignedOutPlatform)Social.Active).Reports.Select(r => r.Key).ToArray(); }
+        /// <summary>The signed-out platform of a run that did not come through the main menu (which installs the game's own).</summary>
+        private readonly SignedOutPlatform platform;
+
+        public LevelTests()
+        {
+            platform = (SignedOutPlatform)Social.Active;
+        }
+
+        private string[] Reports() { return platform.Reports.Select(r => r.Key).ToArray(); }
 
         private static void Finish(string level, float seconds)
         {

@@ -78,7 +78,7 @@ namespace Game.Tests
         public void AutoLockUsesTheLastDeviceOrientation()
         {
             ApplicationUtilities utilities = Utilities(false, Setting("land", ScreenOrientation.LandscapeLeft, true, true, false, false));
-            Load("Start");
+            Load("MainMenu");
             Input.SetDeviceOrientation(DeviceOrientation.LandscapeRight);
             StandIn.Step();
             Input.SetDeviceOrientation(DeviceOrientation.FaceUp);

@@ -87,7 +87,7 @@ namespace Game.Tests
             var (sender, b) = Metric("B", focus: true);
             a.Set(1);
             b.Set(2);
-            Load("Start");
+            Load("MainMenu");
             Assert.Equal(0, cleared.GetData<int>("A"));
             StandIn.SendApplicationFocus(false);
             Assert.Equal(2, Analytics.SentEvents.Single().Value["B"]);
@@ -134,8 +134,8 @@ namespace Game.Tests
         [Fact]
         public void TheEditorPlatformTakesEveryReportAndRefusesTheRest()
         {
+            Load("MainMenu");
             Load("C1Level2");
-            new GameObject("SocialPlatform").AddComponent<SocialPlatformManager>();
             bool? reported = null;
             Social.ReportProgress("ACH_SQUEAK", 100, ok => reported = ok);
             Assert.True(reported);

@@ -27,7 +27,7 @@ namespace Game.Tests
                 string output = host.StandardOutput.ReadToEnd();
                 host.WaitForExit();
                 Assert.Equal(0, host.ExitCode);
-                Assert.Contains("Ran 30 frames; active scene: Start; loaded: Start, PrologueOpener", output);
+                Assert.Contains("Ran 30 frames; active scene: MainMenu; loaded: MainMenu, PrologueOpener", output);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void LoadLevelRaisesItsEventsOnTimeThenLoadsTheLevel()
         {
-            Load("Start");
+            Load("MainMenu");
             LevelLoader loader = GameScenes.LevelLoader;
             var log = new List<string>();
             Listen(loader.preEnterLevelEvent, log);
@@ -62,12 +62,12 @@ namespace Game.Tests
         [Fact]
         public void OpenerLoadsOnlyOncePerRun()
         {
-            Load("Start");
+            Load("MainMenu");
             StandIn.Step();
             Assert.True(IsLoaded("PrologueOpener"));
             Assert.True(OpeningSceneLoader.opened);
 
-            Load("Start");
+            Load("MainMenu");
             StandIn.Step();
             Assert.False(IsLoaded("PrologueOpener"));
         }
@@ -82,7 +82,7 @@ namespace Game.Tests
         [Fact]
         public void OpenerSkipsWhenShownOrAlreadySeen()
         {
-            Load("Start");
+            Load("MainMenu");
             StandIn.Step();
             var controller = Object.FindObjectOfType<PrologueOpenerController>();
             controller.image.color = new Color(1f, 1f, 1f, 0.5f);
@@ -94,13 +94,17 @@ namespace Game.Tests
             ClickOpener();
             Assert.Null(GameObject.Find("Canvas/PrologueOpener"));
             Assert.Equal(1, PlayerPrefs.GetInt("PrologueOpenerCanSkip"));
+
+            // The main menu lies under the opener: its Play enters the hub.
+            ExecuteEvents.Execute(GameObject.Find("Canvas/Buttons/Play"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Assert.True(StandIn.StepUntil(() => SceneManager.GetActiveScene().name == "Hub", 120));
         }
 
         [Fact]
         public void OpenerSkipsAtOnceOnceSeen()
         {
             PlayerPrefs.SetInt("PrologueOpenerCanSkip", 1);
-            Load("Start");
+            Load("MainMenu");
             StandIn.Step();
             Object.FindObjectOfType<PrologueOpenerController>().image.color = Color.clear;
             ClickOpener();
@@ -132,7 +136,7 @@ namespace Game.Tests
             StandIn.Step();
             Assert.True(IsLoaded("PrologueOpener"));
 
-            Load("Start");
+            Load("MainMenu");
             Assert.NotNull(GameObject.Find("Plain"));
             builder.Unload();
             StandIn.Step();
@@ -144,7 +148,7 @@ namespace Game.Tests
         public void BuilderAddsAndLoadsANewScene()
         {
             OpeningSceneLoader.opened = true;
-            Load("Start");
+            Load("MainMenu");
             SceneBuilder builder = Object.FindObjectOfType<SceneBuilder>();
             builder.AddNewScene("PrologueOpener");
             StandIn.Step();

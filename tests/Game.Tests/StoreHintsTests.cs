@@ -75,7 +75,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingTheChaptersFailsUnpaidAndSaysWhy()
+        public void BuyingTheChaptersFailsUnpaidSaysWhyAndTheBackKeyStillClosesTheStore()
         {
             Load("Hub");
             Click("UICanvas/IAPButton");
@@ -91,6 +91,17 @@ namespace Game.Tests
             Click("UICanvas/IAP/MessageBox/ErrorClose");
             Assert.False(Shown("UICanvas/IAP/MessageBox"));
             Assert.True(Shown("UICanvas/IAP/ChapterUnlockMenu"));
+
+            // The back key closes the menu it was handed to, then, handed back, any menu.
+            foreach (string menu in new[] { "ChapterUnlockMenu", "HintsMenu" })
+            {
+                Input.SetKey(KeyCode.Escape, true);
+                StandIn.Step();
+                Input.SetKey(KeyCode.Escape, false);
+                Assert.False(Shown("UICanvas/IAP/" + menu));
+                Store.ShowHintsMenu(null);
+                StandIn.Step();
+            }
         }
 
         [Fact]
