@@ -83,7 +83,7 @@ namespace Game.Tests
             Entity boss = Asset<Entity>("Boss"), grunt = Asset<Entity>("Grunt");
             Make<GlobalSensor>("Radar", Vector3.zero, s => (GlobalSensor)Sense(s, 20f, new Interest { entity = boss }, new Interest { entity = grunt }).Set("key", radar));
             Targeter targeter = Asset<Targeter>("Targeter").Set("updateInterval", 0.1f).Set("sensorKey", radar).Set("preferedTargets", new List<Entity> { boss, grunt });
-            Aim aim = Make<Aim>("Ai", Vector3.zero, a => { a.gameObject.AddComponent<UtilityMachine>().Set("controllers", new AIController[] { targeter }); a.gameObject.AddComponent<Identity>().key = grunt; a.gameObject.AddComponent<BoxCollider>(); return a; });
+            Aim aim = Make<Aim>("Ai", Vector3.zero, a => { a.gameObject.AddComponent<UtilityMachine>().Set("controllers", new AIController[] { targeter }); a.gameObject.AddComponent<Identity>().Set("key", grunt); a.gameObject.AddComponent<BoxCollider>(); return a; });
             Identity big = Thing("Big", boss, new Vector3(9, 0, 0)), far = Thing("Far", grunt, new Vector3(6, 0, 0)), near = Thing("Near", grunt, new Vector3(0, 0, -3));
             StandIn.Step(10);
             Assert.Same(big.transform, aim.OurTarget.Transform);

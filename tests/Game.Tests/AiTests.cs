@@ -10,9 +10,6 @@ using static Game.Tests.Wiring;
 
 namespace Game.Tests
 {
-    /// <summary>An object that stands for an entity, as a game's identity component would.</summary>
-    public class Identity : MonoBehaviour, IIdentity { public Entity key; public GameObject RepresentedObject { get { return gameObject; } } public Entity Key { get { return key; } } }
-
     public class Locker : AIController
     {
         public int updates, lost;
@@ -42,7 +39,7 @@ namespace Game.Tests
 
         internal static Identity Thing(string name, Entity entity, Vector3 position)
         {
-            return Make<Identity>(name, position, i => { i.gameObject.AddComponent<BoxCollider>(); i.key = entity; return i; });
+            return Make<Identity>(name, position, i => { i.gameObject.AddComponent<BoxCollider>(); return i.Set("key", entity); });
         }
 
         internal static Sensor Sense(Sensor sensor, float radius, params Interest[] interests)
@@ -161,7 +158,7 @@ namespace Game.Tests
         public void SensorKeepsTaggedObjectsAndSkipsItselfAndStrangers()
         {
             Entity foe = Asset<Entity>("Foe");
-            Sensor sensor = Make<Sensor>("Eyes", Vector3.zero, s => { Sense(s, 5f).Set("tagMask", "Enemy"); s.gameObject.AddComponent<Identity>().key = foe; s.gameObject.AddComponent<BoxCollider>(); return s; });
+            Sensor sensor = Make<Sensor>("Eyes", Vector3.zero, s => { Sense(s, 5f).Set("tagMask", "Enemy"); s.gameObject.AddComponent<Identity>().Set("key", foe); s.gameObject.AddComponent<BoxCollider>(); return s; });
             sensor.tag = "Enemy";
             Identity tagged = Thing("Tagged", foe, new Vector3(2, 0, 0)), plain = Thing("Plain", foe, new Vector3(1, 0, 0));
             tagged.tag = "Enemy";

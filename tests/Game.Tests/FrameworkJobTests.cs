@@ -5,6 +5,7 @@ using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using Zenrovan;
 using Zenrovan.Behavioural;
+using Zenrovan.Collections.InventorySystem;
 using Zenrovan.FauxPhysics;
 using Zenrovan.Generation;
 using Zenrovan.Generation.Building;
@@ -321,5 +322,26 @@ public class FrameworkJobTests : EngineTest
         eye.OurTarget = new Target(Vector3.one);
         StandIn.Step();
         Assert.Equal(new[] { "LookAt currently does not support Target with position" }, errors);
+    }
+
+    [Fact]
+    public void IdentitiesStandForTheirEntityWhileEnabledAndFillAnInventory()
+    {
+        Entity crate = Asset<Entity>("Crate");
+        var shelf = new GameObject("Shelf").transform;
+        Identity first = null, second = null;
+        StandIn.Build(() =>
+        {
+            first = new GameObject("First").AddComponent<Identity>().Set("key", crate);
+            second = new GameObject("Second").AddComponent<Identity>().Set("key", crate);
+            first.transform.SetParent(shelf);
+            second.transform.SetParent(shelf);
+        });
+        Assert.Same(first, crate.FirstIdentity());
+        first.gameObject.SetActive(false);
+        Assert.Same(second, crate.FirstIdentity());
+        Inventory items = ScriptableObject.CreateInstance<Inventory>();
+        items.AddAllChildren(shelf);
+        Assert.Equal(2, items.GetCount(crate));
     }
 }
