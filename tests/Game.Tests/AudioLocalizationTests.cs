@@ -69,6 +69,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASourceFreedFromALocalPlayStaysWhereItIsNextPlayedInTheWorld()
+        {
+            AudioSetting setting = Asset<AudioSetting>("Effects");
+            AudioPlayer caller = Player(setting);
+            AudioClip clip = Clip("Hit", 1f);
+            caller.PlayLocalAudio(clip);
+            AudioSource source = Audio.GetAudioSource(clip.GetInstanceID());
+            StandIn.Step(76);
+            Assert.Same(source, Audio.PlayWorldAudio(clip, new Vector3(2f, 0f, 0f), setting));
+            caller.transform.position = new Vector3(5f, 0f, 0f);
+            Object.Destroy(caller.gameObject);
+            StandIn.Step();
+            Assert.True(source);
+            Assert.Equal(new Vector3(2f, 0f, 0f), source.transform.position);
+        }
+
+        [Fact]
         public void ASecondPlayUnderAKeyOutlivesTheFirstsTimerAndReplacesALoop()
         {
             AudioSetting setting = Asset<AudioSetting>("Effects");

@@ -1,6 +1,6 @@
 /*
  * Hands out copies of one poolable prefab. Spawn reuses an inactive, undestroyed copy made before,
- * or instantiates a new one; a copy goes back to the pool when it is killed (deactivated).
+ * or instantiates a new one under the pool; a killed copy is deactivated and goes back under the pool.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -51,7 +51,7 @@ namespace Zenrovan.Generation
 
         private Poolable Create()
         {
-            Poolable poolable = Instantiate(poolablePrefab);
+            Poolable poolable = Instantiate(poolablePrefab, transform);
             poolable.gameObject.SetActive(false);
             poolable.Pool = this;
             instances.Add(poolable);

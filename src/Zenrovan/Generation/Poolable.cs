@@ -1,6 +1,6 @@
 /*
- * An object that a Pool hands out and takes back. Kill deactivates it so its pool can hand it out
- * again; an object that came from no pool is destroyed instead.
+ * An object that a Pool hands out and takes back. Kill deactivates it and puts it back under its pool,
+ * so the pool can hand it out again; an object that came from no pool is destroyed instead.
  */
 namespace Zenrovan.Generation
 {
@@ -22,6 +22,7 @@ namespace Zenrovan.Generation
             if (Pool)
             {
                 gameObject.SetActive(false);
+                transform.SetParent(Pool.transform);
             }
             else
             {
