@@ -435,7 +435,7 @@ namespace Game.Tests
         private static Vector3 Normal(Vector3[] v, int[] t, int i) { return Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]).normalized; }
 
         [Fact]
-        public void SplitVerticesMergeBackOnlyWhereTheNormalsAgree()
+        public void SplitVerticesMergeBackOnlyWhereTheNormalsAgreeAndKeepTheirUVs()
         {
             // Two flat triangles and a third folded up along p1-p3: the fold's copies must stay apart.
             var points = new[] { Vector3.zero, Vector3.right, Vector3.up, new Vector3(1, 1, 0), new Vector3(2, 0, 1) };
@@ -446,6 +446,9 @@ namespace Game.Tests
             Assert.Equal(7, smart.SmartVertices.Count);
             smart.UpdateMesh();
             Assert.Equal(7, smart.Mesh.vertexCount);
+            Assert.Equal(smart.Mesh.vertices.Select(p => new Vector2(p.x, p.y)), smart.Mesh.uv);
+            smart.ExtrudeEdges(smart.GetOutsideEdge(), Vector3.forward, false);
+            Assert.Equal(smart.Mesh.vertexCount, smart.Mesh.uv.Length);
         }
 
         [Fact]

@@ -225,6 +225,7 @@ namespace Zenrovan.Rendering.Meshes
                 mesh.triangles = newTriangles;
                 mesh.vertices = newVertices;
             }
+            mesh.uv = SmartVertices.Select(vertex => vertex.uv).ToArray();
 
             mesh.RecalculateBounds();
             mesh.RecalculateNormals();
