@@ -258,12 +258,14 @@ public class VehicleTests : EngineTest
     }
 
     [Fact]
-    public void WheelParticlesShareOneGroundHitPerColliderAndFadeWithoutSlip()
+    public void WheelParticlesShareOneGroundHitPerColliderGrowWithDriveAndFadeWhenCoasting()
     {
+        Box("Ground", new Vector3(0, -1.2f, 0));
         WheelParticles smoke = null;
+        WheelCollider collider = null;
         StandIn.Build(() =>
         {
-            WheelCollider collider = new GameObject("Wheel").AddComponent<WheelCollider>();
+            collider = new GameObject("Wheel").AddComponent<WheelCollider>();
             foreach (string name in new[] { "Smoke", "Dust" })
             {
                 var go = new GameObject(name);
@@ -273,9 +275,13 @@ public class VehicleTests : EngineTest
             }
         });
         ParticleSystem system = smoke.GetComponent<ParticleSystem>();
-        system.SetEmissionRate(10);
+        collider.motorTorque = 2000f;
         StandIn.Step(3);
-        Assert.True(system.emission.rateOverTime.constantMax < 10f);
+        float rate = system.emission.rateOverTime.constantMax;
+        Assert.Equal((true, 10f), (rate > 0f, system.main.startLifetime.constantMax));
+        collider.motorTorque = 0f;
+        StandIn.Step(3);
+        Assert.True(system.emission.rateOverTime.constantMax < rate);
         Assert.Equal(0f, system.main.startLifetime.constantMax);
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for Unity's 3D colliders (Unity's engine is not available here): shapes whose world bounds come from their transform; no dynamics.
+// A grounded wheel's forward slip is plain: its drive less its brake torque, over its radius, against the suspension force of its hit, clamped to -1..1.
 namespace UnityEngine
 {
     /// <summary>The game uses it as a key only.</summary>
@@ -122,7 +123,9 @@ namespace UnityEngine
             if (!Physics.Cast(new Ray(transform.TransformPoint(m_Center), down), 0f, reach, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore,
                 c => c == this || (body != null && c.attachedRigidbody == body), out RaycastHit ground))
                 return false;
-            hit = new WheelHit { collider = ground.collider, point = ground.point, normal = ground.normal, force = m_SuspensionSpring.spring * (reach - ground.distance) };
+            float force = m_SuspensionSpring.spring * (reach - ground.distance), torque = motorTorque - brakeTorque;
+            hit = new WheelHit { collider = ground.collider, point = ground.point, normal = ground.normal, force = force,
+                forwardSlip = torque == 0f ? 0f : Mathf.Clamp(torque / m_Radius / force, -1f, 1f) };
             return true;
         }
 
