@@ -198,7 +198,7 @@ namespace Host
             block.transform.SetParent(prefabs, false);
             Rigidbody2D body = block.AddComponent<Rigidbody2D>();
             block.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
-            block.AddComponent<Animator>();
+            block.AddComponent<Animator>().SetDefaultBool("Showing", true);
             block.AddComponent<DotweenAnimator>();
             GameObject sprite = Child(block, "Sprite"), error = Child(block, "Error"), control = Child(block, "UIControl");
             sprite.AddComponent<BoxCollider2D>();

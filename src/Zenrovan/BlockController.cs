@@ -968,7 +968,7 @@ namespace Zenrovan
 			{
 				for (int i = 0; i < controllers.Count; ++i)
 				{
-					if (controllers[i].animator.GetBool("Showing") == false)
+					if (controllers[i].animator.GetBool("Showing") == false || controllers[i].IsHint())
 					{
 						continue;
 					}
@@ -997,7 +997,7 @@ namespace Zenrovan
 			// Find the closest block in the direction from the passed in block
 			for (int i = 0; i < controllers.Count; ++i)
 			{
-				if (controllers[i].animator.GetBool("Showing") == false)
+				if (controllers[i].animator.GetBool("Showing") == false || controllers[i].IsHint())
 				{
 					continue;
 				}

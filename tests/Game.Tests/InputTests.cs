@@ -112,6 +112,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDPadMovesFromBlockToBlockAndFromATinOntoTheNearestBlock()
+        {
+            Load("C2Level3");
+            StandIn.Step(70);
+            Zenrovan.BlockController left = Place(0, -3f, 1.13f), right = Place(0, 3f, 1.13f);
+            Press("Left");
+            Assert.Same(left.gameObject, EventSystem.current.currentSelectedGameObject);
+            StandIn.Step(10);
+            Press("Left");
+            Assert.NotNull(EventSystem.current.currentSelectedGameObject.GetComponent<BlockButtonController>());
+            StandIn.Step(10);
+            Press("Left");
+            Assert.Same(right.gameObject, EventSystem.current.currentSelectedGameObject);
+        }
+
+        [Fact]
         public void OpeningTheMenuFromTheGamepadPutsTheHeldBlockDown()
         {
             Zenrovan.BlockController block = TakeABlock();

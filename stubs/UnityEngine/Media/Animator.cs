@@ -32,7 +32,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Holds parameters by Animator.StringToHash id and the current state of each layer, whose time advances with the frame loop.
-    /// Stand-in only: the controller's content is given with AddBehaviour, SetStateLength, AddTransition and defaultState.
+    /// Stand-in only: the controller's content is given with AddBehaviour, SetStateLength, AddTransition, SetDefaultBool and defaultState.
     /// Like Unity, the animator resets its parameters and state when disabled and enters its state machine when enabled.
     /// </summary>
     public sealed class Animator : Behaviour
@@ -43,12 +43,15 @@ namespace UnityEngine
         private class StateLength { public string state; public float length; }
         [Serializable]
         private class Transition { public string from, to, parameter; public float value; }
+        [Serializable]
+        private class BoolDefault { public string name; public bool value; }
         private sealed class Layer { public string state; public float time, length; }
 
         [SerializeField] private RuntimeAnimatorController controller;
         [SerializeField] private List<Slot> slots = new List<Slot>();
         [SerializeField] private List<StateLength> lengths = new List<StateLength>();
         [SerializeField] private List<Transition> transitions = new List<Transition>();
+        [SerializeField] private List<BoolDefault> boolDefaults = new List<BoolDefault>();
         private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         private readonly HashSet<int> triggers = new HashSet<int>();
         private readonly Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
@@ -91,6 +94,8 @@ namespace UnityEngine
         /// with no parameter, when the state has run its length.
         /// </summary>
         public void AddTransition(string from, string to, string parameter = null, float value = 1f) { transitions.Add(new Transition { from = from, to = to, parameter = parameter, value = value }); }
+        /// <summary>Stand-in only: the value a bool parameter holds each time the state machine starts (false if not given).</summary>
+        public void SetDefaultBool(string name, bool value) { boolDefaults.Add(new BoolDefault { name = name, value = value }); }
         #endregion
 
         #region Parameters
@@ -177,6 +182,7 @@ namespace UnityEngine
         private void Begin()
         {
             isInitialized = true;
+            foreach (BoolDefault d in boolDefaults) parameters[StringToHash(d.name)] = d.value;
             foreach (Slot slot in slots.Where(s => s.state == null).ToArray()) slot.behaviour.OnStateMachineEnter(this, StringToHash("Base Layer"));
             if (!string.IsNullOrEmpty(defaultState)) Enter(defaultState, 0, 0f);
         }
