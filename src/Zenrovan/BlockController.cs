@@ -191,7 +191,7 @@ namespace Zenrovan
 				// Then check to see if the remaining controllers are stable
 				for (int i = 0; i < controllers.Count; ++i)
 				{
-					if (controllers[i] != null && controllers[i].IsStable() == false)
+					if (controllers[i] != null && controllers[i].IsHint() == false && controllers[i].IsStable() == false)
 					{
 						return false;
 					}

@@ -341,6 +341,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABlockPutOnTheGhostLetsTheNextHintShow()
+        {
+            LoadLevel();
+            Click("UICanvas/HintsManager/Confirm");
+            StandIn.Step(90);
+            Assert.Equal(new Vector3(1f, 1.13f, 0f), Ghost.transform.position);
+            Assert.Equal(new Vector3(1f, 1.13f, 0f), Place(0, 1f, 1.13f).transform.position);
+            Click("UICanvas/HintsManager/Confirm");
+            StandIn.Step(90);
+            Assert.Equal(new Vector3(1f, 3.13f, 0f), Ghost.transform.position);
+            Assert.Equal("1", Count);
+        }
+
+        [Fact]
         public void ThePortalShowsOnlyOnceThePlacedBlocksMatchTheSolution()
         {
             LoadLevel();
