@@ -178,12 +178,14 @@ namespace Game.Tests
         public void TheInventoryComesBackFromItsSave()
         {
             Take(0, 3f, 3.13f);
-            Inventory blocks = Blocks();
-            typeof(Inventory).GetMethod("OnDisable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(blocks, null);
-            Inventory loaded = ScriptableObject.CreateInstance<Inventory>();
-            loaded.name = "Blocks";
-            loaded.Set("emptyOnEnable", false);
-            typeof(Inventory).GetMethod("OnEnable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(loaded, null);
+            Object.DestroyImmediate(Blocks());
+            PlayerPrefs.Reload();
+            Inventory loaded = null;
+            StandIn.Build(() =>
+            {
+                loaded = ScriptableObject.CreateInstance<Inventory>().Set("emptyOnEnable", false);
+                loaded.name = "Blocks";
+            });
             Assert.Equal(2, loaded.Count);
             Assert.Equal(1, loaded.GetCount(Kind(0)));
             Assert.Same(Kind(1), loaded.GetEntity(1));

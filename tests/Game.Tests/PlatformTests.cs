@@ -41,12 +41,15 @@ namespace Game.Tests
 
         private static (AnalyticsManager manager, CustomAnalytics metric) Metric(string name, string sendOn = null, bool clear = false, bool focus = false)
         {
-            // Awake again, as the asset wakes when loaded with these values.
-            AnalyticsManager manager = ScriptableObject.CreateInstance<AnalyticsManager>().Set("sendAnalytic", sendOn).Set("clearOnSceneStart", clear).Set("sendOnFocusLost", focus);
-            typeof(AnalyticsManager).GetMethod("Awake", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(manager, null);
-            manager.name = "Session";
-            CustomAnalytics metric = ScriptableObject.CreateInstance<CustomAnalytics>().Set("analyticsManagers", new[] { manager });
-            metric.name = name;
+            AnalyticsManager manager = null;
+            CustomAnalytics metric = null;
+            StandIn.Build(() =>
+            {
+                manager = ScriptableObject.CreateInstance<AnalyticsManager>().Set("sendAnalytic", sendOn).Set("clearOnSceneStart", clear).Set("sendOnFocusLost", focus);
+                manager.name = "Session";
+                metric = ScriptableObject.CreateInstance<CustomAnalytics>().Set("analyticsManagers", new[] { manager });
+                metric.name = name;
+            });
             return (manager, metric);
         }
 

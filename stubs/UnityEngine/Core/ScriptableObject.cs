@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ScriptableObject (Unity's engine is not available here): assets created
-// in code or loaded by Resources.Load; CreateInstance sends Awake and OnEnable.
+// in code or loaded by Resources.Load; CreateInstance sends Awake and OnEnable (inside StandIn.Build, when it ends).
 using System;
 
 namespace UnityEngine
@@ -16,7 +16,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject asset = Construct(type);
-            Awaken(asset);
+            StandIn.AssetCreated(asset);
             return asset;
         }
 

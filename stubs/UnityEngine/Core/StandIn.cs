@@ -27,6 +27,7 @@ namespace UnityEngine
         private static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
         private static readonly Dictionary<Component, LifeState> states = new Dictionary<Component, LifeState>();
         private static readonly List<Component> deferred = new List<Component>();
+        private static readonly List<ScriptableObject> deferredAssets = new List<ScriptableObject>();
         private static readonly List<(Object target, float time)> destroyQueue = new List<(Object, float)>();
         private static readonly List<Assembly> assemblies = new List<Assembly>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
@@ -209,6 +210,7 @@ namespace UnityEngine
             assets.Clear();
             states.Clear();
             deferred.Clear();
+            deferredAssets.Clear();
             destroyQueue.Clear();
             Coroutines.Clear();
             deferDepth = 0;
@@ -227,7 +229,7 @@ namespace UnityEngine
         internal static void Register(GameObject go) { gameObjects.Add(go); }
         internal static void Register(ScriptableObject asset) { assets.Add(asset); }
 
-        /// <summary>Runs code that builds objects as a scene or prefab holds them: Awake and OnEnable are sent when it ends, after its field values are set.</summary>
+        /// <summary>Runs code that builds objects and assets as a scene or prefab holds them: Awake and OnEnable are sent when it ends, after their field values are set (assets first).</summary>
         public static void Build(Action build)
         {
             deferDepth++;
@@ -240,8 +242,13 @@ namespace UnityEngine
 
         private static void FlushDeferred()
         {
-            while (deferred.Count > 0)
+            while (deferred.Count > 0 || deferredAssets.Count > 0)
             {
+                ScriptableObject[] pendingAssets = deferredAssets.ToArray();
+                deferredAssets.Clear();
+                foreach (ScriptableObject asset in pendingAssets)
+                    if (!asset.destroyed)
+                        ScriptableObject.Awaken(asset);
                 Component[] pending = deferred.ToArray();
                 deferred.Clear();
                 foreach (Component component in pending)
@@ -285,6 +292,12 @@ namespace UnityEngine
         {
             if (deferDepth > 0) deferred.Add(component);
             else if (component.gameObject.activeInHierarchy) Wake(component);
+        }
+
+        internal static void AssetCreated(ScriptableObject asset)
+        {
+            if (deferDepth > 0) deferredAssets.Add(asset);
+            else ScriptableObject.Awaken(asset);
         }
 
         internal static void ActiveChanged(GameObject go, bool active)
