@@ -30,13 +30,17 @@ namespace Host
 
         public static void Register()
         {
-            SceneControls = CreateSceneControls();
-            LevelLoader = CreateLevelLoader();
-            FinishLevel = Asset<GlobalEvent>("FinishLevel");
-            CreateCharacterAssets();
-            CreateMenuAssets();
-            CreateBlockAssets();
-            CreateStoreAssets();
+            // The assets wake as Unity loads them: with their values set.
+            StandIn.Build(() =>
+            {
+                SceneControls = CreateSceneControls();
+                LevelLoader = CreateLevelLoader();
+                FinishLevel = Asset<GlobalEvent>("FinishLevel");
+                CreateCharacterAssets();
+                CreateMenuAssets();
+                CreateBlockAssets();
+                CreateStoreAssets();
+            });
             SceneManager.AddToBuild("Start", BuildStart);
             SceneManager.AddToBuild("PrologueOpener", BuildPrologueOpener);
             for (int i = 2; i < MenuScenes.Length - 1; i++)
