@@ -21,7 +21,9 @@ namespace Host
 
         private static void CreateStoreAssets()
         {
-            analytics = Asset<AnalyticsManager>("Analytics");
+            // The session's metrics, cleared as each scene starts and sent with its name when the game loses focus.
+            analytics = Asset<AnalyticsManager>("Analytics").Set("sceneControls", SceneControls).Set("addSceneName", true)
+                .Set("clearOnSceneStart", true).Set("sendOnFocusLost", true);
         }
 
         private static bool IsLevel(string sceneName) { return sceneName.EndsWith("Level") || sceneName.StartsWith("C") && sceneName.Contains("Level"); }

@@ -101,6 +101,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHintUsedInALevelIsSentWithTheSceneNameWhenTheGameLosesFocus()
+        {
+            Load("Start");
+            Load("C1Level1");
+            ExecuteEvents.Execute(GameObject.Find("UICanvas/HintsManager/Confirm"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            StandIn.Step(90);
+            StandIn.SendApplicationFocus(false);
+            var sent = Analytics.SentEvents.Single(e => e.Key == "Analytics").Value;
+            Assert.Equal(1, sent["HintsUsed"]);
+            Assert.Equal("C1Level1", sent["Scene Name"]);
+        }
+
+        [Fact]
         public void AchievementsReachTheSignedOutPlatformWhichRefusesSignIn()
         {
             bool? signedIn = null;
