@@ -148,6 +148,37 @@ public class PhysicsGenerationTests : EngineTest
     }
 
     [Fact]
+    public void HardHitsDentTheColliderMeshNearTheContactAndTheRepairKeyRestoresIt()
+    {
+        GameObject ground = Box("Ground", Under), car = null;
+        var mesh = new Mesh { vertices = new[] { new Vector3(0, -0.5f, 0), new Vector3(0, 0.5f, 0) } };
+        CollisionDeformation deformation = null;
+        StandIn.Build(() =>
+        {
+            car = Box("Car", Vector3.zero, true);
+            car.AddComponent<MeshCollider>().sharedMesh = mesh;
+            deformation = car.AddComponent<CollisionDeformation>().Set("meshes", new MeshFilter[0]).Set("nodes", new Transform[0]).Set("multiplier", 0.001f);
+            deformation.colliders = new[] { car.GetComponent<MeshCollider>() };
+        });
+        car.GetComponent<Rigidbody>().velocity = Vector3.down;
+        StandIn.Step(3);
+        Assert.True(mesh.vertices[0].y == -0.5f && deformation.colliderDamage == 0f);
+
+        ground.transform.position = new Vector3(0, -9, 0);
+        StandIn.Step(2);
+        car.GetComponent<Rigidbody>().velocity = Fall;
+        ground.transform.position = Under;
+        StandIn.Step(2);
+        Assert.True(mesh.vertices[0].y > -0.5f && mesh.vertices[1].y == 0.5f && deformation.colliderDamage > 0f);
+        Assert.Same(mesh, car.GetComponent<MeshCollider>().sharedMesh);
+
+        Input.SetKey(KeyCode.R, true);
+        StandIn.Step();
+        Input.SetKey(KeyCode.R, false);
+        Assert.True(mesh.vertices[0].y == -0.5f && deformation.colliderDamage == 0f);
+    }
+
+    [Fact]
     public void HitsOnTheMaskAboveTheThresholdSpawnPooledEffectsAndRaiseForceEvents()
     {
         var spark = new GameObject("Spark");

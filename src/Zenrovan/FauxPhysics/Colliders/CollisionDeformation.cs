@@ -376,7 +376,16 @@ namespace Zenrovan.FauxPhysics.Colliders
 
 		private float DeformColliders(Vector3 contactPoint, Vector3 impactVelocity)
 		{
-			return 0.0f;
+			float colliderDamage = 0f;
+			for(int i = 0, n = colliders.Length; i < n; i++)
+			{
+				Mesh mesh = colliders[i].sharedMesh;
+				colliderDamage += DeformMesh(mesh, m_originalColliders[i], colliders[i].transform, contactPoint, impactVelocity);
+				// A collider rebuilds its shape only when its mesh is assigned anew.
+				colliders[i].sharedMesh = null;
+				colliders[i].sharedMesh = mesh;
+			}
+			return colliderDamage;
 		}
 
 		/// <summary>
@@ -474,6 +483,14 @@ namespace Zenrovan.FauxPhysics.Colliders
 
 		private void RestoreColliders()
 		{
+			for(int i = 0, n = colliders.Length; i < n; i++)
+			{
+				Mesh mesh = colliders[i].sharedMesh;
+				mesh.vertices = m_originalColliders[i];
+				mesh.RecalculateBounds();
+				colliders[i].sharedMesh = null;
+				colliders[i].sharedMesh = mesh;
+			}
 		}
 	}
 }
