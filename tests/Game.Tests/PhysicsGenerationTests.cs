@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Host;
@@ -581,7 +582,32 @@ public class PhysicsGenerationTests : EngineTest
         one.onMapUpdated += () => updates++;
         one.SetDetail(0, 0, 0);
         one.RemoveDetail(1, 0);
-        Assert.True(updates == 2 && !one.Map[1].notEmpty && one.Spawn(0).Length == 0);
+        Assert.True(updates == 2 && !one.Map[1].notEmpty);
+    }
+
+    [Fact]
+    public void DetailMapSpawnsTheStylesPooledPrefabOnEachFilledCellOfTheSegment()
+    {
+        GameObject rock = new GameObject("Rock"), bush = new GameObject("Bush");
+        rock.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var styles = new[] { new DetailMap.DetailStyle { prefab = rock }, new DetailMap.DetailStyle { prefab = bush } };
+        Array.ForEach(styles, style => style.prefab.AddComponent<Poolable>());
+        DetailMap map = Asset<DetailMap>("Details").Set("size", new Int2(10, 10)).Set("seed", 3).Set("emptySpace", 100).Set("detailStyles", styles).Set("heightMapObject", Tiles());
+        map.Build();
+        foreach (int segment in new[] { 0, 3 })
+        {
+            Int2 corner = map.GetSegmentCoordinates(segment) * 5;
+            int filled = Enumerable.Range(0, 25).Count(i => map.Map[map.GetIndex(corner.x + i % 5, corner.y + i / 5)].notEmpty);
+            Poolable[] spawned = map.Spawn(segment);
+            Assert.True(filled > 0 && filled < 25 && spawned.Select(p => p.transform.position).Distinct().Count() == filled);
+            foreach (Poolable poolable in spawned)
+            {
+                Int2 cell = map.GetCoordinates(poolable.transform.position);
+                MapBit bit = map.Map[map.GetIndex(cell.x, cell.y)];
+                Assert.True(bit.notEmpty && map.GetSegmentIndex(cell.x / 5, cell.y / 5) == segment && poolable.gameObject.activeSelf);
+                Assert.True(poolable.Pool.poolablePrefab.gameObject == styles[bit.id].prefab && poolable.transform.rotation == styles[bit.id].prefab.transform.rotation);
+            }
+        }
     }
 
     [Fact]

@@ -42,6 +42,8 @@ namespace Zenrovan.Generation.MapBuilding
 
                     if (map[index].notEmpty)
                     {
+                        Poolable prefab = Styles[map[index].id].prefab.GetComponent<Poolable>();
+                        poolables.Push(PoolManager.Spawn(prefab, GetPosition(x, z), GetRotation(x, z)));
                     }
                 }
             }
