@@ -75,7 +75,7 @@ namespace UnityEngine
         public float targetPosition;
     }
 
-    /// <summary>No tyre model: the slips stay 0; force is the suspension spring's push at the contact's compression.</summary>
+    /// <summary>No tyre model: the sideways slip stays 0 and the forward slip is plain (see the top); force is the suspension spring's push at the contact's compression.</summary>
     public struct WheelHit
     {
         public Collider collider { get; set; }
