@@ -157,8 +157,8 @@ namespace Host
             TutorialDragBlock hand = finger.AddComponent<TutorialDragBlock>().Set("tutorialDragData", new List<TutorialDragBlock.TutorialDragData> { drag });
             TutorialStepCheck check = caption.AddComponent<TutorialStepCheck>().Set("tutorialStepIDs", new List<int> { 1, 2 });
             var step = new EventHandlerAdvanced { eventKey = TutorialStepChange, eventHandler = new UnityEngine.Events.UnityEvent(), parameterType = VariableType.INT };
-            step.eventHandler.AddPersistentListener(hand, "OnTutorialStepChange");
-            step.eventHandler.AddPersistentListener(check, "CurrentStep");
+            step.eventHandler.AddPersistentListener(hand, "OnTutorialStepChange", 0);
+            step.eventHandler.AddPersistentListener(check, "CurrentStep", 0);
             tutorial.AddComponent<EventAgent>().Set("handlers", new[] { step });
             var target = new GameObject("SquareTarget");
             target.transform.position = drag.dragEndPosition;
@@ -183,7 +183,7 @@ namespace Host
                 .Set("buttonAnimator", tin.AddComponent<Animator>()).Set("canvasGroup", tin.AddComponent<CanvasGroup>())
                 .Set("tutorialData", Tutorials).Set("buttonDisplayObject", display);
             var step = new EventHandlerAdvanced { eventKey = TutorialStepChange, eventHandler = new UnityEngine.Events.UnityEvent(), parameterType = VariableType.INT };
-            step.eventHandler.AddPersistentListener(button, "OnTutorialStepChange");
+            step.eventHandler.AddPersistentListener(button, "OnTutorialStepChange", 0);
             tin.AddComponent<EventAgent>().Set("handlers", new[] { step });
             return tin;
         }

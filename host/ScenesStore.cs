@@ -181,7 +181,7 @@ namespace Host
         private static void OnTutorialStep(GameObject holder, Component target)
         {
             var handler = new EventHandlerAdvanced { eventKey = TutorialStepChange, parameterType = VariableType.INT, eventHandler = new UnityEvent() };
-            handler.eventHandler.AddPersistentListener(target, "OnTutorialStepChange");
+            handler.eventHandler.AddPersistentListener(target, "OnTutorialStepChange", 0);
             holder.AddComponent<EventAgent>().Set("handlers", new[] { handler });
         }
     }

@@ -9,14 +9,17 @@ using Zenrovan.Control;
 
 namespace Game.Tests
 {
-    /// <summary>Base of the block puzzle's tests: no block or tin is left from an earlier test, and every test runs without an error logged.</summary>
+    /// <summary>Base of the block puzzle's tests: no block or tin is left from an earlier test, and every test runs without an error or a broken event wiring logged.</summary>
     public abstract class BlockTestBase : EngineTest, System.IDisposable
     {
         private readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
 
-        private void Fault(string message, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) faults.Add(message + stack); }
+        private void Fault(string message, string stack, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error || message.StartsWith("UnityEvent: no method")) faults.Add(message + stack);
+        }
 
-        /// <summary>Every test of the puzzle runs without an error logged.</summary>
+        /// <summary>Every test of the puzzle runs without an error or a broken event wiring logged.</summary>
         public new void Dispose()
         {
             Application.logMessageReceived -= Fault;

@@ -362,18 +362,53 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnreachableImageFallsBackToTheDefault()
+        public void AnImageServedOnLocalhostIsPutOnTheMaterialAndAClosedPortGivesTheDefault()
         {
+            var image = new Texture2D(3, 2);
+            image.SetPixel(0, 0, Color.red);
+            image.SetPixel(2, 1, Color.blue);
+            byte[] png = image.EncodeToPNG();
+            int served = FreePort(), closed = FreePort();
+            using var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://localhost:" + served + "/");
+            listener.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                System.Net.HttpListenerContext context = listener.GetContext();
+                context.Response.OutputStream.Write(png, 0, png.Length);
+                context.Response.Close();
+            });
             var fallback = new Texture2D(2, 2);
-            MeshRenderer poster = null;
+            MeshRenderer poster = null, broken = null;
             StandIn.Build(() =>
             {
                 poster = new GameObject("Poster").AddComponent<MeshRenderer>();
                 poster.sharedMaterial = NewMaterial();
-                poster.gameObject.AddComponent<NetworkTexture>().Set("url", "https://example.com/poster.png").Set("defaultImage", fallback);
+                poster.gameObject.AddComponent<NetworkTexture>().Set("url", "http://localhost:" + served + "/poster.png").Set("defaultImage", fallback);
+                broken = new GameObject("Broken").AddComponent<MeshRenderer>();
+                broken.sharedMaterial = NewMaterial();
+                broken.gameObject.AddComponent<NetworkTexture>().Set("url", "http://localhost:" + closed + "/poster.png").Set("defaultImage", fallback);
             });
-            StandIn.Step();
-            Assert.Same(fallback, poster.material.mainTexture);
+            for (int i = 0; i < 500 && (poster.material.mainTexture == null || broken.material.mainTexture == null); i++)
+            {
+                StandIn.Step();
+                System.Threading.Thread.Sleep(10);
+            }
+            var texture = (Texture2D)poster.material.mainTexture;
+            Assert.Equal((3, 2), (texture.width, texture.height));
+            Assert.Equal(Color.red, texture.GetPixel(0, 0));
+            Assert.Equal(Color.blue, texture.GetPixel(2, 1));
+            Assert.Equal(new Color(0, 0, 0, 0), texture.GetPixel(1, 0));
+            Assert.Same(fallback, broken.material.mainTexture);
+        }
+
+        private static int FreePort()
+        {
+            var socket = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            socket.Start();
+            int port = ((System.Net.IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
         }
 
         [Fact]
