@@ -36,6 +36,8 @@ public class BlockButtonController : Selectable, IConfirmButtonHandler
     {
         if( startFromCurrentIndex )
         {
+            if( currentIndex >= controllers.Count ) currentIndex = 0;
+
             int prevIndex = currentIndex;
 
             do

@@ -30,9 +30,9 @@ public class CombineMesh : MonoBehaviour
 		for (int i = 0; i < meshFilters.Length; i++)
 		{
 			combine[i].mesh = meshFilters[i].sharedMesh;
-			// Uses world matrices, so the merged vertices keep each child's placement in the
-			// scene.
-			combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			// Uses matrices relative to this object, so the merged vertices keep each child's
+			// placement in the scene.
+			combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
 	
 			meshFilters[i].gameObject.SetActive (false);
 		}

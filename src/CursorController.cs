@@ -409,7 +409,8 @@ public class CursorController : Singleton<CursorController>
 
             if (currentState == cursorInGameHintState)
             {
-                EventSystem.current.SetSelectedGameObject(BlockButtonController.GetNextAvailableBlockButton().gameObject);
+                BlockButtonController blockButton = BlockButtonController.GetNextAvailableBlockButton();
+                EventSystem.current.SetSelectedGameObject(blockButton != null ? blockButton.gameObject : null);
                 ChangeState(cursorInGameState);
             }
             else if (currentState == cursorInGameState)

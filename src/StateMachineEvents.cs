@@ -16,9 +16,9 @@ public class StateMachineEvents : StateMachineBehaviour
 	{
 		if (!string.IsNullOrEmpty(onStateEnterMethod))
 		{
-			animator.SendMessage(onStateEnterMethod, SendMessageOptions.DontRequireReceiver);
-
-			if (sendMessageUpwards)
+			if (!sendMessageUpwards)
+				animator.SendMessage(onStateEnterMethod, SendMessageOptions.DontRequireReceiver);
+			else
 				animator.SendMessageUpwards(onStateEnterMethod, SendMessageOptions.DontRequireReceiver);
 		}
 	}
@@ -27,9 +27,9 @@ public class StateMachineEvents : StateMachineBehaviour
 	{
 		if (!string.IsNullOrEmpty(onStateExitMethod))
 		{
-			animator.SendMessage(onStateExitMethod, SendMessageOptions.DontRequireReceiver);
-
-			if (sendMessageUpwards)
+			if (!sendMessageUpwards)
+				animator.SendMessage(onStateExitMethod, SendMessageOptions.DontRequireReceiver);
+			else
 				animator.SendMessageUpwards(onStateExitMethod, SendMessageOptions.DontRequireReceiver);
 		}
 	}

@@ -775,11 +775,11 @@ namespace Zenrovan
 							if (transform.position.y > -GridStepSize + 0.5f && transform.position.y < 0f)
 							{
 								// Trying to move to where the mirror line is
-								transform.Translate(Vector3.up * (GridStepSize + GridMirrorLineSize));
+								transform.Translate(Vector3.up * (GridStepSize + GridMirrorLineSize), Space.World);
 							}
 							else
 							{
-								transform.Translate(Vector3.up * GridStepSize);
+								transform.Translate(Vector3.up * GridStepSize, Space.World);
 							}
 						}
 						break;
@@ -789,24 +789,24 @@ namespace Zenrovan
 							if (transform.position.y > 0f && transform.position.y < GridStepSize - 0.5f)
 							{
 								// Trying to move to where the mirror line is
-								transform.Translate(Vector3.down * (GridStepSize + GridMirrorLineSize));
+								transform.Translate(Vector3.down * (GridStepSize + GridMirrorLineSize), Space.World);
 							}
 							else
 							{
-								transform.Translate(Vector3.down * GridStepSize);
+								transform.Translate(Vector3.down * GridStepSize, Space.World);
 							}
 						}
 						break;
 					case MoveDirection.Left:
 						if (transform.position.x > GridMinX + 0.5f)
 						{
-							transform.Translate(Vector3.left * GridStepSize);
+							transform.Translate(Vector3.left * GridStepSize, Space.World);
 						}
 						break;
 					case MoveDirection.Right:
 						if (transform.position.x < GridMaxX - 0.5f)
 						{
-							transform.Translate(Vector3.right * GridStepSize);
+							transform.Translate(Vector3.right * GridStepSize, Space.World);
 						}
 						break;
 				}

@@ -78,7 +78,9 @@ namespace Zenrovan {
     /// </summary>
     public void TurnOnCurrentCameras() {
       for (int i = 0; i < currentCameras.Length; i++) {
-        currentCameras[i].gameObject.SetActive(true);
+        if (currentCameras[i]) {
+          currentCameras[i].gameObject.SetActive(true);
+        }
       }
     }
 
@@ -87,7 +89,9 @@ namespace Zenrovan {
     /// </summary>
     public void TurnOffCurrentCameras() {
       for (int i = 0; i < currentCameras.Length; i++) {
-        currentCameras[i].gameObject.SetActive(false);
+        if (currentCameras[i]) {
+          currentCameras[i].gameObject.SetActive(false);
+        }
       }
     }
 

@@ -53,6 +53,8 @@ namespace Game.Tests
             StandIn.Step(30);
             Assert.Equal(270f, block.transform.eulerAngles.z, 1);
             Assert.Equal(1, mismatches);
+            Move(block.gameObject, MoveDirection.Up);
+            Assert.Equal(new Vector3(7f, 7.13f, 0f), block.transform.position);
             Confirm(block.gameObject);
             Assert.False(block.IsSelected);
             Assert.NotNull(block);
@@ -284,6 +286,58 @@ namespace Game.Tests
             Assert.Equal(new Vector2(2.5f, 1.5f), (Vector2)drag.transform.position);
             drag.ForceDeselect();
             Assert.Equal(1, snaps);
+
+            drag.Set("onlySnapWhenReleased", true).transform.position = new Vector3(2.2f, 1.6f, 0f);
+            drag.ForceSelect();
+            StandIn.Step();
+            Assert.Equal(new Vector2(2.2f, 1.6f), (Vector2)drag.transform.position); // held where it was taken
+            drag.ForceDeselect();
+            Assert.Equal(new Vector2(2.5f, 1.5f), (Vector2)drag.transform.position);
+        }
+
+        [Fact]
+        public void ASnappingDragableSkipsATakenTargetAndADragOnAPartMovesTheWholeWithThePointer()
+        {
+            Zenrovan.Control.DragableSnapping drag = null;
+            StandIn.Build(() =>
+            {
+                foreach (float x in new[] { -3f, 3f })
+                {
+                    var cell = new GameObject(x < 0f ? "Free" : "Taken") { layer = GameScenes.GridLayer };
+                    cell.AddComponent<BoxCollider>().isTrigger = true;
+                    cell.transform.position = new Vector3(x, 1f, 0f);
+                }
+                new GameObject("Nut").transform.SetParent(GameObject.Find("Taken").transform);
+                drag = new GameObject("Piece").AddComponent<Zenrovan.Control.DragableSnapping>().Set("inputObject", GameScenes.UserInput).Set("snappingLayermask", (LayerMask)(1 << GameScenes.GridLayer))
+                    .Set("ignoreSnappingIfHasChildren", true).Set("onlySnapWhenReleased", true);
+            });
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(-3f, 1f, 0f)));
+            Input.SetButton("Fire1", true);
+            drag.ForceSelect();
+            StandIn.Step();
+            Assert.Equal("Free", drag.SnappedObject.name);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(3f, 1f, 0f)));
+            StandIn.Step();
+            drag.ForceDeselect();
+            Assert.Null(drag.SnappedObject);
+            Assert.True(new Vector2(6f, 0f) == (Vector2)drag.transform.position);
+
+            Transform whole = null;
+            StandIn.Build(() =>
+            {
+                whole = new GameObject("Whole").transform;
+                whole.SetParent(new GameObject("Shelf").transform);
+                whole.position = new Vector3(-4f, -4f, 0f);
+                drag = new GameObject("Handle").AddComponent<Zenrovan.Control.DragableSnapping>().Set("inputObject", GameScenes.UserInput).Set("draggingTransform", whole).Set("clearParentWhenDrag", true);
+                drag.transform.SetParent(whole, false);
+                drag.transform.localPosition = new Vector3(1f, 0f, 0f);
+            });
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(-3f, -4f, 0f)));
+            drag.ForceSelect();
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(-1f, -3f, 0f)));
+            StandIn.Step();
+            Assert.True(new Vector2(-2f, -3f) == (Vector2)whole.position);
+            Assert.Equal((null, "Whole"), (whole.parent, drag.transform.parent.name));
         }
 
         [Fact]
@@ -322,6 +376,17 @@ namespace Game.Tests
             Transform shown = GameObject.Find("List").transform.GetChild(0);
             Assert.Equal("Nut", shown.GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("3", shown.Find("Count").GetComponent<UnityEngine.UI.Text>().text);
+
+            InventoryAccessor watcher = null;
+            StandIn.Build(() => watcher = new GameObject("Watcher").AddComponent<InventoryAccessor>().Set("initializeOnAwake", true).Set("inventory", items).Set("key", nut));
+            watcher.onInventoryUpdated = new UnityEngine.Events.UnityEvent();
+            var changes = new System.Collections.Generic.List<string>();
+            (watcher.onInventoryPopulated = new UnityEngine.Events.UnityEvent()).AddListener(() => changes.Add("populated"));
+            (watcher.onInventoryEmptied = new UnityEngine.Events.UnityEvent()).AddListener(() => changes.Add("emptied"));
+            StandIn.Step();
+            items.Remove(nut, 3);
+            items.Add(nut, 1);
+            Assert.Equal(new[] { "emptied", "populated" }, changes);
         }
     }
 }

@@ -138,6 +138,8 @@ namespace Game.Tests
             Assert.True(BlockButtonController.AllControllers[1].IsEmpty());
             Assert.Same(BlockButtonController.AllControllers[0], BlockButtonController.GetNextAvailableBlockButton(true, true));
             Assert.Same(BlockButtonController.AllControllers[0], BlockButtonController.GetNextAvailableBlockButton(true, false, true));
+            typeof(BlockButtonController).GetField("currentIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 3); // left by a level with four tins
+            Assert.Same(BlockButtonController.AllControllers[0], BlockButtonController.GetNextAvailableBlockButton(true, true, true));
         }
 
         [Fact]
@@ -175,6 +177,16 @@ namespace Game.Tests
             Assert.Same(second, first.navigation.selectOnUp);
             Assert.Same(second, first.navigation.selectOnDown);
             Assert.Same(first, second.navigation.selectOnUp);
+
+            Key kept = Kind(0), extra = ScriptableObject.CreateInstance<Key>();
+            extra.name = "Extra";
+            Blocks().Add(extra, 1); // a third kind, with no place for its tin
+            Blocks().Empty();
+            StandIn.Step();
+            Blocks().Add(kept, 1);
+            first = BlockButtonController.AllControllers[0];
+            second = BlockButtonController.AllControllers[1];
+            Assert.Equal((second, second, first), (first.navigation.selectOnUp, first.navigation.selectOnDown, second.navigation.selectOnUp));
         }
 
         [Fact]

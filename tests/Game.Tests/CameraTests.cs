@@ -179,13 +179,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AManagerWithNoCameraRegisteredLogsAnErrorAndGivesNone()
+        public void AManagerWithNoCameraRegisteredLogsAnErrorAndGivesNoneUntilSwitchedToOne()
         {
             List<string> logs = Wiring.Logs();
-            StandIn.Build(() => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
+            Camera main = null;
+            StandIn.Build(() => main = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
             StandIn.Build(() => new GameObject("CameraManager").AddComponent<CameraManager>());
             Assert.Null(CameraManager.Current);
             Assert.Contains("Error: No camera is set to the index of 0 even though the camera manager is set to 1 cameras", logs);
+            CameraManager.Instance.SwitchCameras(main);
+            Assert.Same(main, CameraManager.Current);
         }
 
         [Fact]

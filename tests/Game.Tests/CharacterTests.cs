@@ -463,7 +463,7 @@ namespace Game.Tests
             rocks.SendMessage("OnValidate");
             Assert.False(rocks.combineNow);
             Assert.Equal(new[] { new Vector3(1f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(1f, 1f, 0f), new Vector3(1f, 3f, 0f), new Vector3(2f, 3f, 0f), new Vector3(1f, 4f, 0f) },
-                rocks.GetComponent<MeshFilter>().sharedMesh.vertices);
+                rocks.GetComponent<MeshFilter>().sharedMesh.vertices.Select(rocks.transform.TransformPoint));
             Assert.All(parts, p => Assert.False(p.activeSelf));
             Assert.True(rocks.gameObject.activeSelf);
         }

@@ -57,6 +57,16 @@ namespace Game.Tests
 
             Press("ButtonB");
             Assert.Equal(-1f, Card.GetFloat("Confirm"));
+
+            LoadLevel();
+            ((Zenrovan.Collections.InventorySystem.Inventory)UnityEngine.Object.FindObjectOfType<Zenrovan.Collections.InventorySystem.SamsaraInventoryDisplayBuilder>().Get("inventory")).Empty();
+            StandIn.Step(); // no tin is left
+            Press("Select");
+            Press("Select");
+            Assert.Equal(-1f, Card.GetFloat("Confirm"));
+            Assert.Null(EventSystem.current.currentSelectedGameObject);
+            Press("Select");
+            Assert.Same(HintsManager.Instance.gameObject, EventSystem.current.currentSelectedGameObject);
         }
 
         [Fact]

@@ -87,20 +87,26 @@ namespace Game.Tests
         {
             Load(GameScenes.LevelScene(2, 5));
             Animator vines = null, prologueVines = null;
-            Receiver receiver = null;
+            Receiver receiver = null, bed = null;
             StandIn.Build(() =>
             {
                 var go = new GameObject("Vines");
                 receiver = go.AddComponent<Receiver>();
+                bed = new GameObject("Bed").AddComponent<Receiver>();
+                go.transform.SetParent(bed.transform);
                 vines = go.AddComponent<Animator>();
                 vines.AddBehaviour(ScriptableObject.CreateInstance<EvilVineStateMachine>().Set("sceneControls", GameScenes.SceneControls));
                 vines.AddBehaviour(ScriptableObject.CreateInstance<RandomStateMachine>().Set("parameterName", "Variant").Set("animationCount", 3));
                 vines.AddBehaviour(ScriptableObject.CreateInstance<StateMachineEvents>().Set("onStateEnterMethod", "Entered"), "Grow");
+                vines.AddBehaviour(ScriptableObject.CreateInstance<StateMachineEvents>().Set("onStateEnterMethod", "Entered").Set("sendMessageUpwards", true), "Wilt");
             });
             Assert.Equal(6, vines.GetInteger("Level"));
             Assert.InRange(vines.GetInteger("Variant"), 0, 2);
             vines.Play("Grow");
             Assert.Equal(new[] { "Entered" }, receiver.calls);
+            vines.Play("Wilt");
+            Assert.Equal(new[] { "Entered", "Entered" }, receiver.calls);
+            Assert.Equal(new[] { "Entered" }, bed.calls);
 
             Load("PrologueLevel");
             StandIn.Build(() =>

@@ -138,7 +138,7 @@ namespace Zenrovan.Control
 
 			if(maintainPointerOffset)
 			{
-				dragOffset = transform.position - GetDragPosition();
+				dragOffset = draggingTransform.position - (draggingTransform is RectTransform ? GetUIDragPosition() : GetDragPosition());
 			}
 
 			if(clearParentWhenDrag)
@@ -149,7 +149,7 @@ namespace Zenrovan.Control
                 }
                 else
                 {
-                    transform.SetParent(null);
+                    draggingTransform.SetParent(null);
                 }
 			}
 		}

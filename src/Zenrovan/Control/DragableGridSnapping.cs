@@ -24,6 +24,7 @@ namespace Zenrovan.Control
         public UnityEvent onSnap;
 
         protected Collider snappedObject;
+        private Vector3 snapPosition;
         public bool IsSnapped => snappedObject;
         public Collider SnappedObject => snappedObject;
 
@@ -39,10 +40,11 @@ namespace Zenrovan.Control
                 if (Physics.Raycast(ray, out hit, Mathf.Infinity, snappingLayermask, QueryTriggerInteraction.Collide))
                 {
                     snappedObject = hit.collider;
+                    snapPosition = SnapPosition(hit.point);
 
                     if(!onlySnapWhenReleased)
                     {
-                        draggingTransform.position = SnapPosition(hit.point);
+                        draggingTransform.position = snapPosition;
                     }
                 }
                 else
@@ -77,7 +79,7 @@ namespace Zenrovan.Control
 
                 if(onlySnapWhenReleased)
                 {
-                    draggingTransform.position = snappedObject.transform.position;
+                    draggingTransform.position = snapPosition;
                 }
 
                 onSnap.Invoke();

@@ -71,6 +71,7 @@ namespace Zenrovan.Control
                     //If the target to snap to has children, and we should ignore that
                     if (ignoreSnappingIfHasChildren && hit.collider.transform.childCount > 0)
                     {
+                        snappedObject = null;
                         return;
                     }
 

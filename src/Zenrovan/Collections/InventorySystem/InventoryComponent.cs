@@ -12,8 +12,7 @@ namespace Zenrovan.Collections.InventorySystem {
 
     protected virtual void Start() {
       if (initializeOnAwake) {
-        inventory.onStateChanged += InventoryUpdated;
-        InventoryUpdated();
+        Initialize(inventory, key);
       }
     }
 

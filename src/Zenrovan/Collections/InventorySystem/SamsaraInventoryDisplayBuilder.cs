@@ -45,6 +45,10 @@ namespace Zenrovan.Collections.InventorySystem
             //Remove remaining displays
             if (inventory.Items.Count < displays.Count)
             {
+                for (int i = inventory.Items.Count; i < displays.Count; i++)
+                {
+                    Destroy(displays[i]);
+                }
                 displays.RemoveRange(inventory.Items.Count, displays.Count - inventory.Items.Count);
             }
 
@@ -53,7 +57,7 @@ namespace Zenrovan.Collections.InventorySystem
             {
                 if (i >= placeholders.Count)
                 {
-                    return; //ignore extra items
+                    break; //ignore extra items
                 }
 
                 //Instantiate if we don't already have an object
