@@ -111,28 +111,32 @@ namespace Zenrovan
         public void SetLocalZVelocity(float velocity)
         {
             //This only cares about Z AND is rotation sensitive
-            RigidBody.velocity = transform.TransformVector(new Vector3(RigidBody.velocity.x, RigidBody.velocity.y, velocity));
+            Vector3 localVelocity = transform.InverseTransformVector(RigidBody.velocity);
+            RigidBody.velocity = transform.TransformVector(new Vector3(localVelocity.x, localVelocity.y, velocity));
         }
         /// <summary>
         /// Sets the local velocity of just the y axis.
         /// </summary>
         public void SetLocalYVelocity(float velocity)
         {
-            RigidBody.velocity = transform.TransformVector(new Vector3(RigidBody.velocity.x, velocity, RigidBody.velocity.z));
+            Vector3 localVelocity = transform.InverseTransformVector(RigidBody.velocity);
+            RigidBody.velocity = transform.TransformVector(new Vector3(localVelocity.x, velocity, localVelocity.z));
         }
         /// <summary>
         /// Sets the local y axis spin. Use this to get things to spin about their own axis. This is useful when doing slap turns.
         /// </summary>
         public void SetLocalYAngularVelocity(float velocity)
         {
-            RigidBody.angularVelocity = transform.TransformVector(new Vector3(RigidBody.angularVelocity.x, velocity, RigidBody.angularVelocity.z));
+            Vector3 localAngularVelocity = transform.InverseTransformVector(RigidBody.angularVelocity);
+            RigidBody.angularVelocity = transform.TransformVector(new Vector3(localAngularVelocity.x, velocity, localAngularVelocity.z));
         }
         /// <summary>
         /// Sets the local x axis angular velocity.
         /// </summary>
         public void SetLocalXAngularVelocity(float velocity)
         {
-            RigidBody.angularVelocity = transform.TransformVector(new Vector3(velocity, RigidBody.angularVelocity.y, RigidBody.angularVelocity.z));
+            Vector3 localAngularVelocity = transform.InverseTransformVector(RigidBody.angularVelocity);
+            RigidBody.angularVelocity = transform.TransformVector(new Vector3(velocity, localAngularVelocity.y, localAngularVelocity.z));
         }
         /// <summary>
         /// Adds force forwards.

@@ -79,8 +79,8 @@ namespace Zenrovan
         private bool useSpawnPointScale;
 
         /// <summary>
-        /// Cached Poolable of the current prefab. It stays null when pooling is off or the prefab
-        /// has no Poolable, and Spawn then falls back to Instantiate.
+        /// Cached Poolable of the current prefab. It is null when the prefab has no Poolable; Spawn
+        /// then, as when pooling is off, falls back to Instantiate.
         /// </summary>
         private float spawnDelayOffset;
         private Poolable poolablePrefab;
@@ -184,8 +184,8 @@ namespace Zenrovan
                 InvokeSpawnEvents(spawnedObject);
             }
             // Keeps re-scheduling itself every SpawnRate seconds until LoopSpawning is set to
-            // false.
-            if(LoopSpawning) {
+            // false; one chain at a time, however many spawns a call makes.
+            if(LoopSpawning && !IsInvoking("Spawn")) {
                 Invoke("Spawn", SpawnRate);
             }
         }
@@ -237,9 +237,10 @@ namespace Zenrovan
 
         public void ContextChanged(object obj) {
             // Only GameObject contexts are taken, and they are assigned directly without the
-            // pooling check that SetSpawnObject performs.
+            // pooling check that SetSpawnObject performs; their Poolable is refreshed with them.
             if(obj is GameObject) {
                 prefabToSpawn = (GameObject)obj;
+                poolablePrefab = prefabToSpawn.GetComponent<Poolable>();
             }            
         }
 

@@ -130,16 +130,30 @@ namespace Game.Tests
         {
             var prefab = new GameObject("Crate");
             prefab.AddComponent<Poolable>();
-            Spawner spawner = null;
+            Spawner spawner = null, stack = null;
             StandIn.Build(() =>
             {
                 spawner = new GameObject("Spawner").AddComponent<Spawner>().Set("prefabToSpawn", prefab);
+                stack = new GameObject("Stack").AddComponent<Spawner>().Set("prefabToSpawn", prefab).Set("shouldPool", true);
                 Type mode = typeof(Spawner).GetNestedType("SpawnableType", System.Reflection.BindingFlags.NonPublic);
                 new GameObject("Pooled").AddComponent<Spawner>().Set("spawnableType", Enum.ToObject(mode, 1)).Set("shouldPool", true)
                     .Set("prefabCollection", ScriptableObject.CreateInstance<PrefabCollection>().Set("prefabs", new[] { prefab })).Spawn();
             });
             spawner.SpawnAtPositions(new[] { new Vector3(1f, 0f, 0f), new Vector3(3f, 0f, 0f) });
             Assert.Equal(new[] { 0f, 1f, 3f }, Object.FindObjectsOfType<Poolable>().Where(p => p.gameObject != prefab).Select(p => p.transform.position.x).OrderBy(x => x));
+
+            // A new context prefab is pooled in place of the old one, and a looping spawner keeps one chain however many it spawns at once.
+            var barrel = new GameObject("Barrel");
+            barrel.AddComponent<Poolable>();
+            stack.ContextChanged(barrel);
+            stack.Spawn();
+            Assert.Single(Object.FindObjectsOfType<Poolable>(), p => p.name.StartsWith("Barrel("));
+            spawner.LoopSpawning = true;
+            spawner.SpawnRate = 1f;
+            spawner.Spawn(3);
+            StandIn.Step(70);
+            spawner.LoopSpawning = false;
+            Assert.Equal(7, Object.FindObjectsOfType<Poolable>().Count(p => p.name.StartsWith("Crate(")));
         }
 
         private class Identity : IIdentity

@@ -369,6 +369,49 @@ public class PhysicsGenerationTests : EngineTest
         StandIn.Step(3);
         Assert.True(spring.Grounded && car.velocity.y > 0f);
         Assert.Equal(-0.4f, wheel.localPosition.y, 3);
+
+        // Damping alone: landing from the air compresses the spring, and a steady sink is damped alike in every step.
+        spring.Set("rebound", 0f).Set("damping", 200f);
+        car.transform.position = new Vector3(0, 2, 0);
+        StandIn.Step(3);
+        car.velocity = Vector3.zero;
+        car.transform.position = new Vector3(0, 0.45f, 0);
+        StandIn.Step(3);
+        Assert.True(spring.Grounded && car.velocity.y > 0f, "landing kick: " + car.velocity.y);
+        Sink sink = car.gameObject.AddComponent<Sink>();
+        StandIn.Step(20);
+        Assert.All(sink.pushes.Skip(2), push => Assert.Equal(0.04f, push, 4));
+    }
+
+    /// <summary>Sinks its body 0.5 units a second, noting and clearing the velocity the last step gave it.</summary>
+    private class Sink : MonoBehaviour
+    {
+        public readonly List<float> pushes = new List<float>();
+        private void FixedUpdate()
+        {
+            Rigidbody body = GetComponent<Rigidbody>();
+            pushes.Add(body.velocity.y);
+            body.velocity = Vector3.zero;
+            transform.position += Vector3.down * 0.5f * Time.fixedDeltaTime;
+        }
+    }
+
+    [Fact]
+    public void LocalVelocitySettersChangeOneLocalAxisOfATurnedMovingBody()
+    {
+        RigidbodyExtension kart = null;
+        StandIn.Build(() => kart = new GameObject("Kart").AddComponent<RigidbodyExtension>());
+        kart.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Rigidbody body = kart.RigidBody;
+        body.velocity = body.angularVelocity = new Vector3(1, 2, 3);
+        kart.SetLocalZVelocity(5);
+        Near(new Vector3(5, 2, 3), body.velocity);
+        kart.SetLocalYVelocity(7);
+        Near(new Vector3(5, 7, 3), body.velocity);
+        kart.SetLocalYAngularVelocity(4);
+        Near(new Vector3(1, 4, 3), body.angularVelocity);
+        kart.SetLocalXAngularVelocity(6);
+        Near(new Vector3(1, 4, -6), body.angularVelocity);
     }
 
     [Fact]
@@ -475,13 +518,15 @@ public class PhysicsGenerationTests : EngineTest
         Box("Ball", new Vector3(10.5f, 0, 0), true).GetComponent<Collider>().sharedMaterial = rubber;
         Box("Other", new Vector3(9.5f, 0, 0), true);
         new GameObject("Disc").AddComponent<Rigidbody2D>().gameObject.AddComponent<BoxCollider2D>();
-        GameObject inside = Box("Inside", new Vector3(20.3f, 0, 0), true);
+        var scene = new GameObject("Scene").transform;
+        scene.position = new Vector3(-50, 0, 0);
+        GameObject inside = Box("Inside", new Vector3(20.3f, 0, 0), true), nested = Box("Nested", new Vector3(19.8f, 0, 0), true, scene);
         Box("Edge", new Vector3(20.9f, 0, 0), true);
         StandIn.Step(4);
         Assert.Empty(logs);
         Assert.Equal(new[] { "rubber" }, probe.calls);
         Assert.Equal(new[] { wall.GetComponent<Collider>() }, new HashSet<Component>(hits));
-        Assert.Equal(new[] { inside.GetComponent<Collider>() }, new HashSet<Component>(stays));
+        Assert.Equal(new[] { inside.GetComponent<Collider>(), nested.GetComponent<Collider>() }, new HashSet<Component>(stays));
     }
 
     [Fact]

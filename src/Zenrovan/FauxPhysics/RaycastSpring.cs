@@ -109,7 +109,7 @@ namespace Zenrovan.FauxPhysics
                 rBody.AddForceAtPosition(appliedForce, forcePoint.position);
             }
 
-            lastDistance = springHit.distance;
+            lastDistance = Grounded ? springHit.distance : length;
         }
 
         void OnDrawGizmos()
@@ -216,7 +216,7 @@ namespace Zenrovan.FauxPhysics
 
         private void SpringRayCheck()
         {
-            if (Time.time - lastRaycastTime > Time.fixedDeltaTime)
+            if (Time.inFixedTimeStep || Time.time - lastRaycastTime > Time.fixedDeltaTime)
             {
                 worldDirection = transform.TransformDirection(direction);
                 springRay.origin = transform.position;

@@ -108,11 +108,10 @@ namespace Zenrovan.FauxPhysics.Triggers
                 else
                 {
                     // if the object is not perfectly within the bounds
-                    if (!(trigger as Collider).bounds.Contains(collider.transform.root.position))
+                    if (!(trigger as Collider).bounds.Contains(collider.transform.position))
                     {
-                        // In 3D the test uses the position of the collider's root transform. A
-                        // child collider therefore counts by where its root sits, not where the
-                        // collider itself is.
+                        // In 3D the test uses the collider's own transform position, so a
+                        // collider nested under a container counts by where it sits itself.
                         return false;
                     }
                 }
