@@ -635,7 +635,8 @@ public class HintsManager : MonoBehaviour, IConfirmButtonHandler, IDismissButton
 			// Hint card is showing, let's hide it
 			HideHints ();
 
-			EventSystem.current.SetSelectedGameObject (BlockButtonController.GetNextAvailableBlockButton (false, false, false).gameObject);
+			BlockButtonController blockButton = BlockButtonController.GetNextAvailableBlockButton (false, false, false);
+			EventSystem.current.SetSelectedGameObject (blockButton != null ? blockButton.gameObject : null);
 		}
 		else
 		{
@@ -656,6 +657,7 @@ public class HintsManager : MonoBehaviour, IConfirmButtonHandler, IDismissButton
 			OnDeselect ();
 		}
 
-		EventSystem.current.SetSelectedGameObject (BlockButtonController.GetNextAvailableBlockButton (false, false, false).gameObject);
+		BlockButtonController blockButton = BlockButtonController.GetNextAvailableBlockButton (false, false, false);
+		EventSystem.current.SetSelectedGameObject (blockButton != null ? blockButton.gameObject : null);
 	}
 }

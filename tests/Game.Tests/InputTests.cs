@@ -67,6 +67,9 @@ namespace Game.Tests
             Assert.Null(EventSystem.current.currentSelectedGameObject);
             Press("Select");
             Assert.Same(HintsManager.Instance.gameObject, EventSystem.current.currentSelectedGameObject);
+            Press("ButtonB");
+            Assert.Equal(-1f, Card.GetFloat("Confirm"));
+            Assert.Null(EventSystem.current.currentSelectedGameObject);
         }
 
         [Fact]
