@@ -116,6 +116,16 @@ namespace Game.Tests
             StandIn.Step(100);
             Assert.Equal(0f, source.volume);
             Assert.False(Audio.IsPlaying(9));
+
+            // A sound killed mid-fade: its pooled source plays the next sound untouched by the old fade.
+            Assert.Same(source, Audio.PlayWorldAudio(Clip("Loop", 1f), Vector3.zero, loop, 9));
+            Audio.FadeAudio(source, 9, 0f, 1f);
+            StandIn.Step(10);
+            Audio.KillAudio(9);
+            Assert.Same(source, Audio.PlayWorldAudio(Clip("Next", 1f), Vector3.zero, loop, 9));
+            StandIn.Step(100);
+            Assert.True(Audio.IsPlaying(9));
+            Assert.Equal(loop.volume, source.volume);
         }
 
         [Fact]
@@ -176,7 +186,7 @@ namespace Game.Tests
             {
                 slider = new GameObject("Music").AddComponent<Slider>();
                 slider.minValue = -80f;
-                control = slider.gameObject.AddComponent<MixerControl>().Set("audioMixer", mixer).Set("parameterName", "MusicVolume");
+                control = slider.gameObject.AddComponent<MixerControl>().Set("audioMixer", mixer).Set("parameterName", "MusicVolume").Set("value", -5f);
                 var effects = new GameObject("Effects").AddComponent<Toggle>();
                 toggle = effects.gameObject.AddComponent<MixerControl>().Set("audioMixer", mixer).Set("parameterName", "MusicVolume")
                     .Set("isToggle", true).Set("onValue", 0f).Set("offValue", -80f);

@@ -199,6 +199,11 @@ namespace Game.Tests
 
             snapshot.SetParent(block, platform);
             Assert.Same(platform, block.parent);
+
+            // A snapshot of a transform that had no parent falls back to the root.
+            var loose = new TransformSerializer(new GameObject("Loose").transform);
+            loose.SetParent(block, copy);
+            Assert.Same(copy, block.parent);
         }
     }
 }

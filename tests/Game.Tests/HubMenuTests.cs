@@ -368,6 +368,14 @@ namespace Game.Tests
             StandIn.Step(2);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(DataPath, "Shot.png")));
             Assert.True(preview.activeSelf);
+
+            // A save that fails (the folder is deleted while the game runs) still shows them again.
+            string shots = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(DataPath, "shots")).FullName;
+            Zenrovan.Utility.ScreenShotManager.workingFolderURL = shots;
+            System.IO.Directory.Delete(shots);
+            Zenrovan.Utility.ScreenShotManager.Instance.TakeScreenShot("Lost");
+            StandIn.Step(2);
+            Assert.True(preview.activeSelf);
         }
 
         [Fact]

@@ -260,6 +260,13 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Equal(1, entered);
             Assert.Equal(1, ownEvents);
+
+            // A destroyed listener leaves the registry and hears no later entry.
+            UnityEngine.Object.Destroy(listener.gameObject);
+            StandIn.Step();
+            level.Reset();
+            StandIn.Step();
+            Assert.Equal((1, 2), (entered, ownEvents));
         }
 
         [Fact]
@@ -497,6 +504,28 @@ namespace Game.Tests
             Vector3 normal = first.normal;
             first.Flip();
             Same(-normal, first.normal);
+            SmartTriangle last = strip.SmartTriangles[3];
+            strip.RemoveTriangles(new[] { last });
+            Assert.Equal(5, strip.GetOutsideEdge().Length);
+            Assert.DoesNotContain(last, strip.SmartTriangles[2].adjacentTriangles);
+        }
+
+        [Fact]
+        public void MeshesWithoutUVsAndWithNearlyEqualNormalsSplitAndMergeIntoTheirOwnTriangles()
+        {
+            var bare = new SmartMesh(new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } });
+            bare.SplitSharedVertices();
+            Assert.Equal(3, bare.SmartVertices.Count);
+
+            // Three triangles meeting at the origin, tilted 0, 0.016 and 0.008 rad: the last one's
+            // normal is within the tolerance of both others, which are not within it of each other.
+            var points = new List<Vector3>();
+            foreach (float t in new[] { 0f, 0.016f, 0.008f })
+                points.AddRange(new[] { Vector3.zero, Vector3.right * (points.Count + 1), new Vector3(0, Mathf.Cos(t), Mathf.Sin(t)) * (points.Count + 1) });
+            SmartMesh fan = Smart(points.ToArray(), Enumerable.Range(0, 9).ToArray());
+            fan.MergeSharedVertices();
+            fan.UpdateMesh();
+            Assert.Equal(points, fan.Mesh.triangles.Select(i => fan.Mesh.vertices[i]));
         }
 
         [Fact]

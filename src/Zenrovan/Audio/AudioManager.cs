@@ -186,6 +186,11 @@ namespace Zenrovan.Audio {
         }
 
         AudioSource source = poolable.GetCachedComponent<AudioSource>();
+        // A fade left running from the pooled source's previous sound must not act on this one.
+        if (scheduledFades.ContainsKey(source) && scheduledFades[source] != null) {
+          StopCoroutine(scheduledFades[source]);
+        }
+        scheduledFades.Remove(source);
         Poolable replaced = GetAudio(key);
         if (replaced && replaced.GetCachedComponent<AudioSource>().loop) {
           KillAudio(key);

@@ -3,7 +3,7 @@
  * chosen level in PlayerPrefs under the parameter name. Start runs Initialize, which builds the
  * prefs key and pushes the saved level into the mixer, then sets the UI from the saved value.
  * SetValue and Toggle write the mixer and, when save is on, the prefs. Update also pushes the
- * public value field into the mixer whenever it changes.
+ * public value field into the mixer whenever it changes, but not over a saved level at start.
  */
 namespace Zenrovan.Audio {
   using UnityEngine;
@@ -105,6 +105,10 @@ namespace Zenrovan.Audio {
       // Prefixing keeps each parameter's saved value under its own key.
       playerprefsKey = PREFS_KEY + parameterName;
       Value = SavedParameterValue;
+      // A saved level wins over the value field, which Update then pushes only once it changes.
+      if (save && PlayerPrefs.HasKey(playerprefsKey)) {
+        lastValue = value;
+      }
     }
 
     /// <summary>
@@ -165,8 +169,8 @@ namespace Zenrovan.Audio {
     }
 
     private void Update() {
-      // lastValue starts at 0, so a nonzero value at start is pushed on the first frame, after
-      // Start has applied the saved level.
+      // lastValue starts at 0, so a nonzero value at start is pushed on the first frame, unless
+      // Start has applied a saved level.
       if (value != lastValue) {
         Value = value;
       }

@@ -1,7 +1,8 @@
 /*
  * Extends LODLevel with a static registry that maps a key to listener components, so that entering
  * or exiting this level also fires the events of every LODKeyLevelListener registered under the
- * same key. The registry is shared by all instances, and listeners are only ever added to it.
+ * same key. The registry is shared by all instances; listeners join it in Awake and leave it when
+ * destroyed.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -19,6 +20,12 @@ namespace Zenrovan.LOD {
             }
 
             keyLODLevels[listener.key].Add(listener);
+		}
+
+		public static void Unregister(LODKeyLevelListener listener) {
+			foreach(List<LODKeyLevelListener> listeners in keyLODLevels.Values) {
+				listeners.Remove(listener);
+			}
 		}
 
 		#region Overridden Methods

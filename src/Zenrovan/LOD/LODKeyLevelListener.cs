@@ -1,6 +1,7 @@
 /*
- * Component that joins the shared LODKeyLevel registry under its key in Awake and relays enter and
- * exit calls from any LODKeyLevel with that key to its own inspector events.
+ * Component that joins the shared LODKeyLevel registry under its key in Awake, leaves it in
+ * OnDestroy, and relays enter and exit calls from any LODKeyLevel with that key to its own
+ * inspector events.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -24,6 +25,10 @@ namespace Zenrovan.LOD {
         /// </summary>
         void Awake() {
             LODKeyLevel.Register(this);
+        }
+
+        void OnDestroy() {
+            LODKeyLevel.Unregister(this);
         }
 
         public void EnterLOD() {

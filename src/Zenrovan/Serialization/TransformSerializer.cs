@@ -51,8 +51,9 @@ namespace Zenrovan.Serialization {
         public void SetParent(Transform transform, Transform root) {
            
             // Tries three lookups in turn: the exact saved path, the same path with Unity's
-            // "(Clone)" suffix for instantiated copies, and finally the root itself.
-            var parentValue = root.Find(parent);
+            // "(Clone)" suffix for instantiated copies, and finally the root itself, which is
+            // also taken at once when no parent path was saved.
+            var parentValue = parent == null ? root : root.Find(parent);
             if(!parentValue) {
                 parentValue = root.Find(parent + CLONE);
             }

@@ -2,7 +2,7 @@
  * Counts a value down from a set time each frame and fires onTimerEnd once it goes below zero. It
  * can be driven directly or through two event handlers that Awake subscribes and OnDestroy
  * releases. StopTimer is the reset path, setting the value back to time and pausing, while
- * PauseTimer only freezes it. UnityTime exposes Unity's clock as an ITimeKeeper.
+ * PauseTimer only freezes it.
  */
 using Zenrovan.Events;
 using UnityEngine;
@@ -96,10 +96,5 @@ namespace Zenrovan.Timing {
             PauseTimer();
             Value = time;
         }
-    }
-
-    [CreateAssetMenu(menuName = "Scriptable Object/Timing/Unity Time")]
-    public class UnityTime : ScriptableObject, ITimeKeeper {
-        public float Time { get { return UnityEngine.Time.time; } }
     }
 }

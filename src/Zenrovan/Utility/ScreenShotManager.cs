@@ -175,19 +175,27 @@ namespace Zenrovan.Utility
             {
                 image.sprite = Sprite.Create(screenGrab, new Rect(0, 0, screenGrab.width, screenGrab.height), centerPivot);
             }
-            if (!string.IsNullOrEmpty(name))
+            // The objects are shown again even when the save or a handler throws, e.g. on a
+            // missing folder.
+            try
             {
-                byte[] bytes = screenGrab.EncodeToPNG();
-                // Writes name.png inside the working folder and overwrites any existing file with
-                // that name.
-                File.WriteAllBytes(workingFolderURL + "/" + name + ".png", bytes);
-                print("New screen shot saved to file " + workingFolderURL + "/" + name);
+                if (!string.IsNullOrEmpty(name))
+                {
+                    byte[] bytes = screenGrab.EncodeToPNG();
+                    // Writes name.png inside the working folder and overwrites any existing file with
+                    // that name.
+                    File.WriteAllBytes(workingFolderURL + "/" + name + ".png", bytes);
+                    print("New screen shot saved to file " + workingFolderURL + "/" + name);
+                }
+                if (OnNewScreenCapture != null)
+                {
+                    OnNewScreenCapture(screenGrab);
+                }
             }
-            if (OnNewScreenCapture != null)
+            finally
             {
-                OnNewScreenCapture(screenGrab);
+                ShowObjects();
             }
-            ShowObjects();
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Zenrovan.Rendering.Meshes
             {
                 newTriangles[i] = i;
                 newVertices[i] = vertices[triangles[i]];
-                newUV[i] = uv[triangles[i]];
+                newUV[i] = triangles[i] < uv.Length ? uv[triangles[i]] : Vector2.zero;
             }
 
             mesh.vertices = newVertices;
@@ -60,7 +60,8 @@ namespace Zenrovan.Rendering.Meshes
                 for (int i = 0; i < sv.jointVertices.Length; i++)
                 {
                     SmartVertex jVertex = sv.jointVertices[i];
-                    if (x != jVertex.index)
+                    // A joint vertex merged into another one earlier in the loop is already gone
+                    if (x != jVertex.index && SmartVertices.Contains(jVertex))
                     {
                         if (!compareNormals || normals[sv].EqualsVector(normals[jVertex], vectorTolerance))
                         {
@@ -113,6 +114,10 @@ namespace Zenrovan.Rendering.Meshes
             {
                 SmartTriangles.Remove(smartTriangles[i]);
             }
+
+            UpdateVertices();
+            UpdateEdges();
+            UpdateTriangles();
         }
         public void AddTriangles(SmartTriangle[] smartTriangles)
         {
@@ -263,7 +268,7 @@ namespace Zenrovan.Rendering.Meshes
             
             for (int i = 0; i < vertices.Length; i++)
             {
-                result.Add(new SmartVertex(i, vertices[i], uvCoordinates[i]));
+                result.Add(new SmartVertex(i, vertices[i], i < uvCoordinates.Length ? uvCoordinates[i] : Vector2.zero));
             }
 
             return result;
