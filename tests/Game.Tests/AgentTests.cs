@@ -293,6 +293,10 @@ namespace Game.Tests
             Assert.Equal((false, false), (agent.enabled, nav.Moving));
             nav.Avoid(nav.transform.position + Vector3.right);
             Assert.True(agent.enabled && Vector3.Distance(nav.transform.position + Vector3.left * 2, agent.destination) < 0.001f);
+            Time.timeScale = 0f;
+            StandIn.Step();
+            nav.GetComponent<Animator>().Update(1f / 60f);
+            Assert.False(float.IsNaN(agent.velocity.x));
         }
 
         [Fact]

@@ -139,6 +139,17 @@ namespace Game.Tests
             car.transform.position = new Vector3(0, 0, 0.3f);
             StandIn.Step(2);
             Assert.Same(first.transform, car.Target);
+
+            Waypoint third = Make<Waypoint>("W3", new Vector3(0, 0, 20), w => w.Set("key", route).Set("addMethod", InitializeMethod.ENABLE));
+            Waypoint fourth = Make<Waypoint>("W4", new Vector3(0, 0, 30), w => w.Set("key", route).Set("addMethod", InitializeMethod.ENABLE));
+            Object.Destroy(fast.gameObject);
+            StandIn.Step();
+            third.enabled = false;
+            Assert.Equal((1, 2), ((int)first.Get("indexInPath"), (int)fourth.Get("indexInPath")));
+            third.enabled = true;
+            var path = ((Dictionary<Entity, List<Waypoint>>)typeof(Waypoint).GetField("wayPoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))[route];
+            Assert.Equal(new[] { first, fourth, third }, path);
+            Assert.Equal(3, (int)third.Get("indexInPath"));
         }
     }
 }

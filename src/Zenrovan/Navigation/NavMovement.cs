@@ -126,7 +126,7 @@ namespace Zenrovan.Navigation
         /// </summary>
         private void OnAnimatorMove()
         {
-            if (rootMotionMovement)
+            if (rootMotionMovement && Time.deltaTime > 0f)
             {
                 // Converts this frame's root-motion displacement into a per-second velocity for
                 // the agent. Because this callback exists, Unity leaves applying root motion to

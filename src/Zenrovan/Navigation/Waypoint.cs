@@ -2,7 +2,8 @@
  * Each waypoint registers itself, in the lifecycle callback that addMethod selects, into a list
  * shared by every waypoint with the same key, and records its 1-based place in that list. When an
  * agent with a matching key enters the trigger, this waypoint becomes the agent's target. Removal
- * in the matching callback raises OnPathShortened, and AdjustIndex shifts later indices down.
+ * in the matching callback takes it out of the list, has AdjustIndex shift the later indices down,
+ * and raises OnPathShortened.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -73,6 +74,7 @@ namespace Zenrovan.Navigation
             // waypoint.
             if(addMethod == InitializeMethod.ENABLE)
             {
+                RemoveFromPath();
                 if (OnPathShortened != null)
                 {
                     OnPathShortened(indexInPath);
@@ -84,6 +86,7 @@ namespace Zenrovan.Navigation
         {
             if (addMethod == InitializeMethod.AWAKE || addMethod == InitializeMethod.START)
             {
+                RemoveFromPath();
                 if (OnPathShortened != null)
                 {
                     OnPathShortened(indexInPath);
@@ -102,6 +105,17 @@ namespace Zenrovan.Navigation
             // Read after adding, so the first waypoint for a key gets index 1.
             indexInPath = wayPoints[key].Count;
             OnPathShortened += AdjustIndex;
+        }
+
+        private void RemoveFromPath()
+        {
+            List<Waypoint> path;
+            if (wayPoints.TryGetValue(key, out path) && path.Remove(this))
+            {
+                path.ForEach(waypoint => waypoint.AdjustIndex(indexInPath));
+            }
+            // Initialize subscribes again when the waypoint is re-enabled.
+            OnPathShortened -= AdjustIndex;
         }
 
         private void AdjustIndex(int destroyedIndex)
