@@ -239,6 +239,9 @@ namespace Game.Tests
 
             Make<MapObstacle>("Rock", new Vector3(-3.5f, 0, 0.5f), o => o.Set("map", map).Set("points", new List<Vector3> { Vector3.zero }));
             Assert.True(StandIn.StepUntil(() => reached == 2, 500));
+            agent.OurTarget = new Target(agent.transform.position);
+            StandIn.Step(30);
+            Assert.Equal(3, reached);
         }
 
         [Fact]

@@ -187,6 +187,10 @@ namespace Game.Tests
             Assert.Null(GlobalSensor.GetSensor(radar));
             GlobalSensor next = Make<GlobalSensor>("Radar", Vector3.zero, s => (GlobalSensor)Sense(s, 10f).Set("key", radar));
             Assert.Same(next, GlobalSensor.GetSensor(radar));
+            GlobalSensor twin = Make<GlobalSensor>("Radar", Vector3.zero, s => (GlobalSensor)Sense(s, 10f).Set("key", radar));
+            UnityEngine.Object.Destroy(next.gameObject);
+            StandIn.Step();
+            Assert.Same(twin, GlobalSensor.GetSensor(radar));
         }
     }
 }
