@@ -239,6 +239,9 @@ namespace Game.Tests
 
             Make<MapObstacle>("Rock", new Vector3(-3.5f, 0, 0.5f), o => o.Set("map", map).Set("points", new List<Vector3> { Vector3.zero }));
             Assert.True(StandIn.StepUntil(() => reached == 2, 500));
+            agent.OurTarget = new Target(agent.transform.position);
+            StandIn.Step(30);
+            Assert.Equal(3, reached);
         }
 
         [Fact]
@@ -293,6 +296,10 @@ namespace Game.Tests
             Assert.Equal((false, false), (agent.enabled, nav.Moving));
             nav.Avoid(nav.transform.position + Vector3.right);
             Assert.True(agent.enabled && Vector3.Distance(nav.transform.position + Vector3.left * 2, agent.destination) < 0.001f);
+            Time.timeScale = 0f;
+            StandIn.Step();
+            nav.GetComponent<Animator>().Update(1f / 60f);
+            Assert.False(float.IsNaN(agent.velocity.x));
         }
 
         [Fact]
