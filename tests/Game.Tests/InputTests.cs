@@ -203,6 +203,7 @@ namespace Game.Tests
             Input.SetTouches(Touch(0, new Vector2(100, 200), TouchPhase.Ended));
             StandIn.Step();
             Assert.False(CrossPlatformInputManager.GetButton("Fire1"));
+            Assert.Equal(Vector2.zero, TouchInput.GetTouches()[0].adjustedDeltaPosition); // a touch of no delta time
         }
 
         [Fact]
@@ -216,7 +217,8 @@ namespace Game.Tests
             foreach (float degrees in new[] { 170f, 178f, 186f })
             {
                 Vector2 offset = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * radius;
-                Input.SetTouches(Touch(0, centre - offset, TouchPhase.Moved), Touch(1, centre + offset, TouchPhase.Moved));
+                TouchPhase phase = degrees == 170f ? TouchPhase.Began : TouchPhase.Moved;
+                Input.SetTouches(Touch(0, centre - offset, phase), Touch(1, centre + offset, phase));
                 StandIn.Step();
             }
             Assert.InRange(Mathf.Abs(CrossPlatformInputManager.GetAxis("Horizontal")), 7f, 9f);
@@ -225,6 +227,7 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
             Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Mouse ScrollWheel"));
+            Assert.False(CrossPlatformInputManager.GetButton("Fire1")); // the lifted finger's button
         }
 
         [Fact]
@@ -232,11 +235,13 @@ namespace Game.Tests
         {
             LoadLevel();
             TouchInput.Instance.Set("checkPanGesture", true);
-            Vector2 step = new Vector2(0, 20);
-            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100, 100), deltaPosition = step, phase = TouchPhase.Moved },
-                new Touch { fingerId = 1, position = new Vector2(300, 100), deltaPosition = step, phase = TouchPhase.Moved });
-            StandIn.Step();
-            Assert.Equal(400f, CrossPlatformInputManager.GetAxis("Vertical"));
+            foreach (Vector2 step in new[] { new Vector2(0, 20), new Vector2(0, -20) })
+            {
+                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100, 100), deltaPosition = step, phase = TouchPhase.Moved },
+                    new Touch { fingerId = 1, position = new Vector2(300, 100), deltaPosition = step + Vector2.one, phase = TouchPhase.Moved });
+                StandIn.Step();
+                Assert.Equal(step.y / Screen.width, CrossPlatformInputManager.GetAxis("Vertical"));
+            }
             Input.SetTouches(Touch(0, new Vector2(100, 120), TouchPhase.Ended));
             StandIn.Step();
             Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Vertical"));
@@ -261,13 +266,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ScriptSetAndTiltInputReadBackAndRefuseUnknownNames()
+        public void ScriptSetInputReadsUnsetNamesAsZeroAndEdgesOnceAndTiltInputReadsBack()
         {
             var input = ScriptableObject.CreateInstance<CustomInput>();
+            Assert.Equal((0f, 0f, false, false, false), (input.GetAxis("Swipe"), input.GetAxisRaw("Swipe"), input.GetButton("Swipe"), input.GetButtonDown("Swipe"), input.GetButtonUp("Swipe")));
             input.SetAxis("Swipe", 0.5f);
             Assert.Equal(0.5f, input.GetAxis("Swipe"));
             Assert.True(input.GetButton("Swipe"));
-            Assert.ThrowsAny<Exception>(() => input.GetAxis("Other"));
+            foreach (var edges in new[] { (true, false), (false, false), (false, true), (false, false) })
+            {
+                if (edges.Item2) input.SetAxis("Swipe", 0);
+                StandIn.Step();
+                Assert.Equal(edges, (input.GetButtonDown("Swipe"), input.GetButtonUp("Swipe")));
+            }
 
             var tilt = ScriptableObject.CreateInstance<AccelerometerInput>();
             Input.SetAxis("Horizontal", 0.7f);

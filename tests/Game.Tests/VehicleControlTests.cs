@@ -55,7 +55,7 @@ public class VehicleControlTests : EngineTest
     }
 
     [Fact]
-    public void HubMoverEasesInWorldSpaceToItsDefaultPlusInputWhileInputIsEnabled()
+    public void HubMoverEasesInWorldSpaceToItsDefaultPlusInputWhileInputIsEnabledOrPlacesItWithoutLerp()
     {
         TransformExactMovement screens = null;
         StandIn.Build(() =>
@@ -80,6 +80,9 @@ public class VehicleControlTests : EngineTest
         screens.DefaultPosition = Vector3.zero;
         StandIn.Step();
         Assert.InRange(screens.transform.position.x, 0.1f, 19.9f);
+        screens.Set("lerpMovement", false);
+        StandIn.Step();
+        Assert.Equal(Vector3.zero, screens.transform.position);
     }
 
     [Fact]
@@ -128,6 +131,14 @@ public class VehicleControlTests : EngineTest
         StandIn.Step(3);
         Assert.True(body.velocity.z < -2);
         Assert.NotEqual(0f, body.angularVelocity.y);
+        body.velocity = body.angularVelocity = Vector3.zero;
+        CrossPlatformInputManager.SetAxis("Vertical", 0);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0);
+        StandIn.Step(3);
+        Assert.Equal(0f, car.ForwardSpeed);
+        CrossPlatformInputManager.SetAxis("Vertical", -1);
+        StandIn.Step(3);
+        Assert.True(car.ForwardSpeed < 0, "reverses from a standstill");
     }
 
     private static Motor Engine(GameObject car, UnityEngine.Object input)
@@ -174,6 +185,7 @@ public class VehicleControlTests : EngineTest
     public void EngineLayersFadeByRpmAndFollowTheMotorsOwnThrottle()
     {
         EngineAudio player = null, rival = null;
+        EngineAudio.RPMAudio playerLayer = null;
         StandIn.Build(() =>
         {
             foreach (bool human in new[] { true, false })
@@ -182,7 +194,7 @@ public class VehicleControlTests : EngineTest
                 Engine(car, human ? Player() : null);
                 var layer = new EngineAudio.RPMAudio { rpm = 0.5f, clip = AudioClip.Create("Idle", 44100 * 60, 1, 44100, false), setting = ScriptableObject.CreateInstance<Zenrovan.Audio.AudioSetting>() };
                 EngineAudio audio = car.AddComponent<EngineAudio>().Set("rpmAudios", new[] { layer });
-                if (human) player = audio; else rival = audio;
+                if (human) (player, playerLayer) = (audio, layer); else rival = audio;
             }
         });
         CrossPlatformInputManager.SetAxis("Vertical", 1);
@@ -197,6 +209,17 @@ public class VehicleControlTests : EngineTest
         player.Playing = false;
         StandIn.Step();
         Assert.False(source.isPlaying);
+        playerLayer.desiredInput = 0.5f;
+        CrossPlatformInputManager.SetAxis("Vertical", 0.5f);
+        player.Playing = true;
+        StandIn.Step();
+        Assert.Equal(Mathf.Sqrt(0.5f), source.volume, 3);
+        playerLayer.active = false;
+        for (int frame = 0; frame < 2; frame++)
+        {
+            StandIn.Step();
+            Assert.False(source.isPlaying);
+        }
         Input.SetAxis("Vertical", 0);
     }
 

@@ -12,6 +12,8 @@ namespace Zenrovan.UserInput {
 
         // The input device
         private Dictionary<string, float> input = new Dictionary<string, float>();
+        // The frame each button was last pressed or released in, read as down or up in the frame after
+        private Dictionary<string, int> changedFrames = new Dictionary<string, int>();
 
         // The mouse position
         public Vector3 mousePosition {
@@ -19,32 +21,35 @@ namespace Zenrovan.UserInput {
         }
 
         public void SetAxis(string axis, float value) {
+            if ((GetAxis(axis) == 0) != (value == 0)) {
+                changedFrames[axis] = Time.frameCount;
+            }
             input[axis] = value;
         }
 
         // Axis input that is filtered by the system's dead zone
         public float GetAxis(string axis) {
-            return input[axis];
+            return input.TryGetValue(axis, out float value) ? value : 0;
         }
 
         // Axis input with zero filter
         public float GetAxisRaw(string axis) {
-            return input[axis];
+            return input.TryGetValue(axis, out float value) ? value : 0;
         }
 
         // Returns if a button is being pressed
         public bool GetButton(string buttonName) {
-            return input[buttonName] == 0 ? false : true;
+            return GetAxis(buttonName) == 0 ? false : true;
         }
 
         // Returns on the first frame a button is pressed
         public bool GetButtonDown(string buttonName) {
-            return input[buttonName] == 0 ? false : true;
+            return GetButton(buttonName) && changedFrames.TryGetValue(buttonName, out int frame) && frame == Time.frameCount - 1;
         }
 
         // Returns on the last frame a button is pressed
         public bool GetButtonUp(string buttonName) {
-            return input[buttonName] == 1 ? false : true;
+            return !GetButton(buttonName) && changedFrames.TryGetValue(buttonName, out int frame) && frame == Time.frameCount - 1;
         }
     }
 

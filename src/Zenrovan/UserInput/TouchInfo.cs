@@ -25,7 +25,7 @@ namespace Zenrovan.UserInput {
         // Updates the touch 
         public void Update(Touch touch) {
             this.touch = touch;
-            adjustedDeltaPosition = touch.deltaPosition * Time.deltaTime / touch.deltaTime;
+            adjustedDeltaPosition = touch.deltaTime > 0 ? touch.deltaPosition * Time.deltaTime / touch.deltaTime : touch.deltaPosition;
         }
 
         // Resets the touch

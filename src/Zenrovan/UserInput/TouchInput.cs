@@ -68,7 +68,7 @@ namespace Zenrovan.UserInput {
         [SerializeField]
         [Header("Pan Gesture")]
         private bool checkPanGesture;
-        [Tooltip("How strict we need to be when checking for a pan, lower means more strict, higher is easier to detect")]
+        [Tooltip("How strict we need to be when checking for a pan as a percentage of the screen width, lower means more strict, higher is easier to detect")]
         [SerializeField]
         private float panGestureDetectionDampening = 0.1f;
         [Tooltip("The minimum distances the finger must move to trigger a pan gesture")]
@@ -158,6 +158,12 @@ namespace Zenrovan.UserInput {
         /// </summary>
         private void CheckTouches() {
             if (rotationGesture.monitoring || panGesture.monitoring || pinchGesture.monitoring) {
+                //Touches that end during a gesture still release their buttons
+                for (int i = 0; i < Input.touchCount; i++) {
+                    if (InTouchArea(Input.touches[i].position) && (Input.touches[i].phase == TouchPhase.Ended || Input.touches[i].phase == TouchPhase.Canceled)) {
+                        EndTouch(i);
+                    }
+                }
                 return;
             }
 
@@ -280,7 +286,7 @@ namespace Zenrovan.UserInput {
             if (checkPanGesture && (Input.touchCount >= 2 && InTouchArea(Input.touches[0].position) && InTouchArea(Input.touches[1].position))) {
 
                 //If the change in position of both fingers are close to eachother
-                if((Input.touches[0].deltaPosition - Input.touches[1].deltaPosition).sqrMagnitude < Mathf.Pow(panGestureDetectionDampening, 2)) {
+                if((Input.touches[0].deltaPosition - Input.touches[1].deltaPosition).sqrMagnitude < Mathf.Pow(panGestureDetectionDampening * Screen.width, 2)) {
                     //If the delta position reaches a minimum movement
                     if(Input.touches[0].deltaPosition.sqrMagnitude > Mathf.Pow(minPanGestureMovement, 2)) {
                         //Monitor the pan gesture
@@ -289,7 +295,7 @@ namespace Zenrovan.UserInput {
                         panGesture.information[DELTA_POSITION] = Input.touches[0].deltaPosition;
 
                         //Set the axis to use the gesture
-                        CrossPlatformInputManager.SetAxis(panInputKey, Input.touches[0].deltaPosition.sqrMagnitude);
+                        CrossPlatformInputManager.SetAxis(panInputKey, Input.touches[0].deltaPosition.y / Screen.width);
                         panGesture.monitoring = true;
                         return;
                     }

@@ -132,7 +132,7 @@ namespace Zenrovan.Vehicle
             {
                 Brake(input);
             }
-            else if (ForwardSpeed < 0 && input > 0)
+            else if (ForwardSpeed <= 0 && input > 0)
             {
                 Accelerate(-Mathf.Abs(input));
             }

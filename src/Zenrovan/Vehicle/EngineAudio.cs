@@ -134,7 +134,7 @@ namespace Zenrovan.Vehicle
                 if (!audio.isPlaying)
                 {
                     //play it!
-                    if (playing)
+                    if (playing && active)
                     {
                         audio.Play();
                     }
@@ -155,7 +155,7 @@ namespace Zenrovan.Vehicle
                 if (active)
                 {
                     //calculate how similar our desired and input values are
-                    matchedInput = Mathf.Abs((1 - input) - desiredInput);
+                    matchedInput = 1 - Mathf.Abs(input - desiredInput);
                     //reset levels to full
                     volume = 1;
                     pitch = 1;

@@ -7,7 +7,7 @@ namespace Zenrovan.Control.Movement
         [Header("Control")]
         [SerializeField]
         [Tooltip("If we should lerp the movement")]
-        private bool lerpMovement;
+        private bool lerpMovement = true;
         [Tooltip("All of the movement controls to implement")]
         [SerializeField]
         private ControlInput[] movementControls;
@@ -36,7 +36,7 @@ namespace Zenrovan.Control.Movement
                 }
             }
 
-            transform.position = Vector3.Lerp(transform.position, translation, lerpMultiplier * Time.deltaTime);
+            transform.position = lerpMovement ? Vector3.Lerp(transform.position, translation, lerpMultiplier * Time.deltaTime) : translation;
         }
     }
 }
