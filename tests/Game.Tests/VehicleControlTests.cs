@@ -377,7 +377,8 @@ public class VehicleControlTests : EngineTest
         Assert.True(body.velocity.z > 0);
         ai.TargetWaypoint = null;
         ai.PursueTarget = prey;
-        foreach (var style in new[] { Zenrovan.Vehicle.AIDriver.DrivingStyle.Pursue, Zenrovan.Vehicle.AIDriver.DrivingStyle.Attack })
+        foreach (var style in new[] { Zenrovan.Vehicle.AIDriver.DrivingStyle.Pursue, Zenrovan.Vehicle.AIDriver.DrivingStyle.Attack,
+            Zenrovan.Vehicle.AIDriver.DrivingStyle.Cruise, Zenrovan.Vehicle.AIDriver.DrivingStyle.TargetDistance })
         {
             ai.SetDrivingStyle(style);
             body.angularVelocity = Vector3.zero;

@@ -133,6 +133,9 @@ namespace Zenrovan.Vehicle
         {
             desiredSpeed = 0;
             float cautiousnessRequired = locomotiveSimulator.RigidBody.angularVelocity.magnitude * cautiousAngularVelocityFactor;
+            // Corners and distance are read from TargetWaypoint, or from PursueTarget when there
+            // is no waypoint, as for the aim point.
+            Transform target = TargetWaypoint != null ? TargetWaypoint : PursueTarget.transform;
 
             switch (drivingStyle)
             {
@@ -143,7 +146,7 @@ namespace Zenrovan.Vehicle
                 case DrivingStyle.TargetDirectionDifference:
                 case DrivingStyle.Cruise:
                 {
-                    float approachingCornerAngle = Vector3.Angle(TargetWaypoint.forward, transform.forward);
+                    float approachingCornerAngle = Vector3.Angle(target.forward, transform.forward);
 
                     // add this to the minimum cautiousness required and keep within limits
                     cautiousnessRequired = Mathf.InverseLerp(0, cautiousMaxAngle,
@@ -160,7 +163,7 @@ namespace Zenrovan.Vehicle
 
                 case DrivingStyle.TargetDistance:
                 {
-                    Vector3 delta = TargetWaypoint.position - transform.position;
+                    Vector3 delta = target.position - transform.position;
                     float distanceCautiousFactor = Mathf.InverseLerp(cautiousMaxDistance, 0, delta.magnitude);
                     // set the desired speed to reflect the cautiousness required
                     float maxCautiousAngleOrDistance = Mathf.Max(Mathf.InverseLerp(0, cautiousMaxAngle, cautiousnessRequired), distanceCautiousFactor);
