@@ -219,10 +219,10 @@ namespace Zenrovan.Vehicle
 			}
 
 			// Get the circumference of the wheel
-			float y1 = Mathf.PI * 2f * driveWheel.radius;
+			float circumference = Mathf.PI * 2f * driveWheel.radius;
 
 			// Get the speed of the wheel surface per second
-			this.DriveWheelSpeed = Mathf.Abs(y1 * driveWheel.rpm / VehicleController.SECONDS_PER_MINUTE);
+			this.DriveWheelSpeed = Mathf.Abs(circumference * driveWheel.rpm / VehicleController.SECONDS_PER_MINUTE);
 
 			if (this.MaxSpeed != 0f)
 			{
