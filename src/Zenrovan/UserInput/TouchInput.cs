@@ -37,7 +37,7 @@ namespace Zenrovan.UserInput {
 
         #endregion
 
-        #region Inspector Settings X
+        #region Inspector Settings
 
         [Header("General")]
         [Tooltip("If multi touch input should be enabled")]
