@@ -12,18 +12,18 @@ using System;
 namespace Zenrovan.LOD {
 	[Serializable]
 	public class LODKeyLevel : LODLevel {
-		static Dictionary<string, List<LODKeyLevelListener>> keyLODLevels = new Dictionary<string, List<LODKeyLevelListener>>();
+		static Dictionary<string, List<LODKeyLevelListener>> keyListeners = new Dictionary<string, List<LODKeyLevelListener>>();
 
 		public static void Register(LODKeyLevelListener listener) {
-			if(!keyLODLevels.ContainsKey(listener.key)) {
-                keyLODLevels.Add(listener.key, new List<LODKeyLevelListener>());
+			if(!keyListeners.ContainsKey(listener.key)) {
+                keyListeners.Add(listener.key, new List<LODKeyLevelListener>());
             }
 
-            keyLODLevels[listener.key].Add(listener);
+            keyListeners[listener.key].Add(listener);
 		}
 
 		public static void Unregister(LODKeyLevelListener listener) {
-			foreach(List<LODKeyLevelListener> listeners in keyLODLevels.Values) {
+			foreach(List<LODKeyLevelListener> listeners in keyListeners.Values) {
 				listeners.Remove(listener);
 			}
 		}
@@ -35,9 +35,9 @@ namespace Zenrovan.LOD {
 		protected override void EnterLOD() {
 			base.EnterLOD();
 			
-			if(keyLODLevels.ContainsKey(key)) {
-				for(int i = 0; i < keyLODLevels[key].Count; i++) {
-                    keyLODLevels[key][i].EnterLOD();
+			if(keyListeners.ContainsKey(key)) {
+				for(int i = 0; i < keyListeners[key].Count; i++) {
+                    keyListeners[key][i].EnterLOD();
                 }
 			}
 		}
@@ -45,9 +45,9 @@ namespace Zenrovan.LOD {
 		protected override void ExitLOD() {
 			base.ExitLOD();
 			
-			if(keyLODLevels.ContainsKey(key)) {
-				for(int i = 0; i < keyLODLevels[key].Count; i++) {
-                    keyLODLevels[key][i].ExitLOD();
+			if(keyListeners.ContainsKey(key)) {
+				for(int i = 0; i < keyListeners[key].Count; i++) {
+                    keyListeners[key][i].ExitLOD();
                 }
 			}
 		}
