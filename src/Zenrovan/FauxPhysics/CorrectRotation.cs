@@ -90,7 +90,7 @@ namespace Zenrovan.FauxPhysics
 
 			// Casts up to 100 units against every layer; with no hit or no rigidbody, nothing is
 			// applied that step.
-			if (rBody && Physics.Raycast(ray, out hit, 100f, -1, QueryTriggerInteraction.UseGlobal)) 
+			if (rBody && Physics.Raycast(ray, out hit, 100f, Physics.AllLayers, QueryTriggerInteraction.UseGlobal)) 
 			{
 				Quaternion cRot = Quaternion.FromToRotation (rBody.gameObject.transform.up, hit.normal);
 				rBody.AddTorque (new Vector3 (cRot.x, cRot.y, cRot.z) * force);
