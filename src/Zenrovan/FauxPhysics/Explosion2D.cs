@@ -27,7 +27,7 @@ namespace Zenrovan.FauxPhysics
         {
             yield return null;
             
-            var colliders = Physics2D.OverlapCircleAll(transform.position, radius, (int)layermask);
+            var colliders = Physics2D.OverlapCircleAll(transform.position, radius, layermask);
             var rigidbodies = colliders.GetComponentInParents<Rigidbody2D>();
 
             for (int i = 0; i < rigidbodies.Length; i++)
