@@ -76,7 +76,7 @@ namespace Zenrovan.Generation.MapBuilding
 
         public override Quaternion GetRotation(int x, int y)
         {
-            return Styles[(int)map[GetIndex(x, y)].id].prefab.transform.rotation;
+            return Styles[map[GetIndex(x, y)].id].prefab.transform.rotation;
         }
 
         public void SetDetail(int x, int y, byte style)
