@@ -133,17 +133,17 @@ namespace Zenrovan.Generation.MapBuilding
 
         private int[] GetStyleOds()
         {
-            List<int> files = new List<int>();
+            List<int> styleOds = new List<int>();
 
             for (int i = 0; i < detailStyles.Length; i++)
             {
                 for (int j = 0; j < detailStyles[i].rarity; j++)
                 {
-                    files.Add(i);
+                    styleOds.Add(i);
                 }
             }
 
-            return files.ToArray();
+            return styleOds.ToArray();
         }
     }
 }
