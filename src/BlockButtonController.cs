@@ -232,16 +232,16 @@ public class BlockButtonController : Selectable, IConfirmButtonHandler
 
     public void OnTutorialStepChange( int step )
     {
-        if(step == 1 && controllers.IndexOf( this ) == 1
-           || (step == 4 && controllers.IndexOf( this ) == 1)
-            || (step == 12 && controllers.IndexOf(this) == 1)
-            || (step == 22 && controllers.IndexOf(this) == 1)
-           || (step == 23 && controllers.IndexOf(this) == 1)
-           || (step == 25 && controllers.IndexOf(this) == 1))
+        if(step == (int)TutorialData.TutorialStepName.Prologue1_1 && controllers.IndexOf( this ) == 1
+           || (step == (int)TutorialData.TutorialStepName.Prologue1_4 && controllers.IndexOf( this ) == 1)
+            || (step == (int)TutorialData.TutorialStepName.C1L1_3 && controllers.IndexOf(this) == 1)
+            || (step == (int)TutorialData.TutorialStepName.C7L1_1 && controllers.IndexOf(this) == 1)
+           || (step == (int)TutorialData.TutorialStepName.C7L1_2 && controllers.IndexOf(this) == 1)
+           || (step == (int)TutorialData.TutorialStepName.C7L1_4 && controllers.IndexOf(this) == 1))
         {
             buttonDisplayObject.SetActive( false );
         }
-        else if((step == 24 && controllers.IndexOf( this ) == 1) || (step == 3 && controllers.IndexOf( this ) == 1 && !CursorController.UsingController))
+        else if((step == (int)TutorialData.TutorialStepName.C7L1_3 && controllers.IndexOf( this ) == 1) || (step == (int)TutorialData.TutorialStepName.Prologue1_3 && controllers.IndexOf( this ) == 1 && !CursorController.UsingController))
         {
             buttonDisplayObject.SetActive( true );
         }

@@ -66,10 +66,10 @@ public class BlockInitializer : MonoBehaviour
 	
 	public void OnRewind() {
 		if (currentSection == 0) {
-			tutorialData.UndoCompleteTutorial(5);
+			tutorialData.UndoCompleteTutorial(TutorialData.TutorialStepName.Prologue1_5);
 		}
 		else if (currentSection == 1) {
-			tutorialData.UndoCompleteTutorial(9);
+			tutorialData.UndoCompleteTutorial(TutorialData.TutorialStepName.Prologue2_4);
 		}
 	}
 

@@ -11,7 +11,7 @@ public class JoystickTutorialController : MonoBehaviour
             gameObject.SetActive(false);
             return;
         }
-        if (id > 9)
+        if (id > (int)TutorialData.TutorialStepName.Prologue2_4)
         {
             RectTransform rt = transform as RectTransform;
             rt.anchorMax = new Vector2(0.25f, 0.4f);
@@ -19,21 +19,21 @@ public class JoystickTutorialController : MonoBehaviour
         }
         switch (id)
         {
-            case 1:
-            case 3:
-            case 6:
-            case 19:
-            case 22:
-            case 24:
+            case (int)TutorialData.TutorialStepName.Prologue1_1:
+            case (int)TutorialData.TutorialStepName.Prologue1_3:
+            case (int)TutorialData.TutorialStepName.Prologue2_1:
+            case (int)TutorialData.TutorialStepName.C5L1_1:
+            case (int)TutorialData.TutorialStepName.C7L1_1:
+            case (int)TutorialData.TutorialStepName.C7L1_3:
             {
                 gameObject.SetActive(true);
                 joystickTutorialAnimator.SetInteger("id", 1);
             }
                 break;
-            case 5:
-            case 9:
-            case 21:
-            case 26:
+            case (int)TutorialData.TutorialStepName.Prologue1_5:
+            case (int)TutorialData.TutorialStepName.Prologue2_4:
+            case (int)TutorialData.TutorialStepName.C5L1_END:
+            case (int)TutorialData.TutorialStepName.C7L1_END:
             {
                 gameObject.SetActive(true);
                 if (Zenrovan.Singleton<CursorController>.Instance.AlternativeControl)
@@ -42,24 +42,24 @@ public class JoystickTutorialController : MonoBehaviour
                     joystickTutorialAnimator.SetInteger("id", 2);
             }
                 break;
-            case 2:
-            case 4:
-            case 7:
-            case 20:
-            case 23:
-            case 25:
+            case (int)TutorialData.TutorialStepName.Prologue1_2:
+            case (int)TutorialData.TutorialStepName.Prologue1_4:
+            case (int)TutorialData.TutorialStepName.Prologue2_2:
+            case (int)TutorialData.TutorialStepName.C5L1_2:
+            case (int)TutorialData.TutorialStepName.C7L1_2:
+            case (int)TutorialData.TutorialStepName.C7L1_4:
             {
                 gameObject.SetActive(true);
                 joystickTutorialAnimator.SetInteger("id", 3);
             }
                 break;
-            case 8:
+            case (int)TutorialData.TutorialStepName.Prologue2_3:
             {
                 gameObject.SetActive(true);
                 joystickTutorialAnimator.SetInteger("id", 4);
             }            
                 break;
-            case 0:
+            case (int)TutorialData.TutorialStepName.Default:
             default:
                 joystickTutorialAnimator.SetInteger("id", 0);
                 gameObject.SetActive(false);
