@@ -135,7 +135,7 @@ public class ButtonLoader : MonoBehaviour
         }
 
         AnimateSelect();
-        lastLevelPlayed = chapterNumber * 8 + number;
+        lastLevelPlayed = chapterNumber * levelsPerChapter + number;
         currentGlow.SetBool("Glow", false);
         levelLoader.LoadLevel("C" + this.chapterNumber + "Level" + this.number);
     }
@@ -281,7 +281,7 @@ public class ButtonLoader : MonoBehaviour
 
     void SetUpLevelButton(int unlockedLevel)
     {
-        var adjustedLevelNumber = chapterNumber * 8 + number;
+        var adjustedLevelNumber = chapterNumber * levelsPerChapter + number;
 
         if (lastLevelPlayed == adjustedLevelNumber)
         {
@@ -316,7 +316,7 @@ public class ButtonLoader : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
         lastLevelPlayed = -1;
 
-        if (number == 8 && chapterNumber != 9 && adjustedLevelNumber == unlockedLevel && lastLevelCompleted)
+        if (number == levelsPerChapter && chapterNumber != 9 && adjustedLevelNumber == unlockedLevel && lastLevelCompleted)
         {
             StartCoroutine(AnimateUnlockChapter());
         }
@@ -391,7 +391,7 @@ public class ButtonLoader : MonoBehaviour
 
         unblockButtonEvent.InvokeGlobal();
 
-        if(number == 8 && lastLevelCompleted)
+        if(number == levelsPerChapter && lastLevelCompleted)
         {
             if(chapterNumber == 3 && PlayerPrefs.GetInt("AppRatedEnd3", 0) == 0)
             {
