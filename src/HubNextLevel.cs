@@ -266,7 +266,7 @@ public class HubNextLevel : MonoBehaviour
         {
             hubController.CurrentChapter++;
 
-            if (hubController.CurrentChapter >= 9)
+            if (hubController.CurrentChapter >= maxChapter)
             {
                 hubController.CurrentChapter = 8;
             }
