@@ -22,15 +22,15 @@ public class SpineBoneFollowMouse : MonoBehaviour
         mainCamera = Camera.main;
         cameraTransform = mainCamera.transform;
 
-        GameObject obj = GameObject.FindGameObjectWithTag("Player Good");
-        GameObject obj2 = GameObject.FindGameObjectWithTag("Player Evil");
-        if (obj != null)
+        GameObject goodPlayer = GameObject.FindGameObjectWithTag("Player Good");
+        GameObject evilPlayer = GameObject.FindGameObjectWithTag("Player Evil");
+        if (goodPlayer != null)
         {
-            characterGood = obj.transform;            
+            characterGood = goodPlayer.transform;            
         }
-        if(obj2 != null)
+        if(evilPlayer != null)
         {
-            characterEvil = obj2.transform;
+            characterEvil = evilPlayer.transform;
         }
     }
 	
