@@ -98,7 +98,7 @@ namespace Zenrovan.AnalyticData
                 }
 
                 // send the analytic
-                AnalyticsResult result = Analytics.CustomEvent(this.name, (IDictionary<string, object>)data);
+                AnalyticsResult result = Analytics.CustomEvent(this.name, data);
 
                 MonitorResult(result);
                 data.Clear();

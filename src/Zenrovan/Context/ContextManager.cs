@@ -140,7 +140,7 @@ namespace Zenrovan.Context {
 
 		private void Load() {
 			if (PlayerPrefs.HasKey(PREFS_PREFIX + name)) {
-        Context = (object)Serialize.Load(PREFS_PREFIX + name);
+        Context = Serialize.Load(PREFS_PREFIX + name);
       }
 		}
 
