@@ -1043,7 +1043,7 @@ namespace Zenrovan
 			var r = Mathf.Abs(rBody.transform.eulerAngles.z);
 			return dead == false && isSleeping == true &&
 				(Mathf.Abs((Mathf.Round(r / 90f) * 90f) - r) > rotationErrorThreshold ||
-				Mathf.Abs(Mathf.Abs(rBody.position.x % 2f) - 1f) > positionErrorThreshold);
+				Mathf.Abs(Mathf.Abs(rBody.position.x % GridStepSize) - 1f) > positionErrorThreshold);
 		}
 
 		private bool IsStable()
