@@ -10,7 +10,7 @@ namespace Zenrovan
 		public void TryLoadNext()
 		{
 			// Level 8n
-			if (sceneControls.GetSceneProperty<int>(sceneControls.CurrentScene, "LevelNumber") % 8 != 0) {
+			if (sceneControls.GetSceneProperty<int>(sceneControls.CurrentScene, "LevelNumber") % ButtonLoader.levelsPerChapter != 0) {
 				sceneControls.LoadNextScene();
 			}
 			else {

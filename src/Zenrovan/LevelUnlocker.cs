@@ -30,7 +30,7 @@ namespace Zenrovan
         {
             get
             {
-                return GetUnlockedLevel() / 8;
+                return GetUnlockedLevel() / ButtonLoader.levelsPerChapter;
             }
         }
 
@@ -42,7 +42,7 @@ namespace Zenrovan
         {
             get
             {
-                return GetUnlockedLevel() % 8 + 1;
+                return GetUnlockedLevel() % ButtonLoader.levelsPerChapter + 1;
             }
         }
 
@@ -200,7 +200,7 @@ namespace Zenrovan
             {
                 int levelsCompleted = GameSaveManager.Instance.GetInt(ChapterReverseCompletedPrefsKey + chapter, 0);
 
-                for (int level = 0; level < 8; level++)
+                for (int level = 0; level < ButtonLoader.levelsPerChapter; level++)
                 {
                     if ((levelsCompleted & 1 << level) != 0)
                         inverseCompletedCount++;

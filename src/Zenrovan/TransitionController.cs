@@ -17,7 +17,7 @@ namespace Zenrovan
         {
             int levelNumber = sceneControls.GetSceneProperty<int>((SceneData)contextManager.Context, "LevelNumber");
             GameObject obj = null;
-            if ((levelNumber - 1) % 8 == 0)
+            if ((levelNumber - 1) % ButtonLoader.levelsPerChapter == 0)
             {
                 obj = chapterTransition;
             }
