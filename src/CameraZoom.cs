@@ -14,7 +14,7 @@ public class CameraZoom : MonoBehaviour
 
     private void Start()
     {
-        if(sceneControls.GetSceneProperty<int>(sceneControls.CurrentScene, "LevelNumber") % 8 == 1)
+        if(sceneControls.GetSceneProperty<int>(sceneControls.CurrentScene, "LevelNumber") % ButtonLoader.levelsPerChapter == 1)
         {
             StartCoroutine(StartZooming());
         }

@@ -37,8 +37,8 @@ public class ChapterWheelController : MonoBehaviour
     {
         var currentUnlockedLevel = Zenrovan.LevelUnlocker.GetUnlockedLevel();
         
-        if (currentUnlockedLevel > chapterNumber * 8 ||
-            (currentUnlockedLevel == chapterNumber * 8 &&
+        if (currentUnlockedLevel > chapterNumber * ButtonLoader.levelsPerChapter ||
+            (currentUnlockedLevel == chapterNumber * ButtonLoader.levelsPerChapter &&
              (ButtonLoader.LastLevelPlayed != currentUnlockedLevel || HubNextLevel.enterHubFromMenu)))
         {
             // don't do anything if already switched or if level has not been switched but entered hub from any other screen
@@ -50,7 +50,7 @@ public class ChapterWheelController : MonoBehaviour
 
             portalAnimator.SetBool("Open", true);
         }
-        else if (currentUnlockedLevel == chapterNumber * 8 &&
+        else if (currentUnlockedLevel == chapterNumber * ButtonLoader.levelsPerChapter &&
             ButtonLoader.LastLevelPlayed == currentUnlockedLevel &&
             !HubNextLevel.enterHubFromMenu)
         {
@@ -101,7 +101,7 @@ public class ChapterWheelController : MonoBehaviour
     public void OnWheelFocus()
     {
         // Don't do anything if the chapter is not unlocked yet
-        if (Zenrovan.LevelUnlocker.GetUnlockedLevel() >= chapterNumber * 8)
+        if (Zenrovan.LevelUnlocker.GetUnlockedLevel() >= chapterNumber * ButtonLoader.levelsPerChapter)
         {
             // Can't show chapter 1 portal yet, hasn't been introduced everything the game has to offer yet.
             if (!(chapterNumber == 1 && FirstTimeInHubController.IsFirstTimeInHub()))

@@ -51,7 +51,7 @@ public class HubController : MonoBehaviour
 
         int unlockedLevel = LevelUnlocker.GetUnlockedLevel();
 
-        int unlockedChapter = unlockedLevel / 8;
+        int unlockedChapter = unlockedLevel / ButtonLoader.levelsPerChapter;
 
         int maxChapter = unlockedChapter - 1;
 
