@@ -42,7 +42,7 @@ namespace Zenrovan.Behavioural
         /// </summary>
         public override void Attack()
         {
-            int damage = attackData.Get<int>(DAMAGE_KEY, 10);
+            int damage = attackData.Get<int>(DAMAGE_KEY, DEFAULT_DAMAGE);
             float force = attackData.Get<float>(FORCE_KEY, 0f);
 
             StartCoroutine(ScheduleDamage(Delay, damage, force));
