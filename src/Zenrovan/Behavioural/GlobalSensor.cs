@@ -39,7 +39,7 @@ namespace Zenrovan.Behavioural
             {
                 InterestObject[] detections = sensors[key].Detections;
 
-                float longestDistance = float.MaxValue;
+                float closestDistance = float.MaxValue;
 
                 IIdentity closestIdentity = null;
 
@@ -47,10 +47,10 @@ namespace Zenrovan.Behavioural
                 {
                     float distance = Vector3.Distance(position, detections[i].identity.RepresentedObject.transform.position);
 
-                    if (distance < longestDistance)
+                    if (distance < closestDistance)
                     {
                         closestIdentity = detections[i].identity;
-                        longestDistance = distance;
+                        closestDistance = distance;
                     }
                 }
 
