@@ -67,7 +67,7 @@ namespace Zenrovan.Behavioural
         {
             if (sensors.ContainsKey(key))
             {
-                return ((Sensor)sensors[key]).GetPriorityInterest(incrementPriorityWithDistance);
+                return sensors[key].GetPriorityInterest(incrementPriorityWithDistance);
             }
             else
             {
