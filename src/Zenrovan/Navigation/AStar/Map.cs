@@ -92,8 +92,8 @@ namespace Zenrovan.Navigation.AStar {
 			get {
 				// An all-zero mask counts as not yet built, so a map whose regions combine to zero
 				// recomputes on every access.
-				if(mapMask == (LayerMask)0 || !Application.isPlaying) {
-					mapMask = (LayerMask)0;
+				if(mapMask == 0 || !Application.isPlaying) {
+					mapMask = 0;
 				
 					foreach(MapTerrainType region in mapRegions) {
 						mapMask.value |= region.layer.value;
