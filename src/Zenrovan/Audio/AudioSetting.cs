@@ -45,7 +45,7 @@ namespace Zenrovan.Audio {
     /// </summary>
     [Tooltip("If the audio should play in 3D or 2D")]
     [Range(0, 1)]
-    public float spatialBlend = 0;
+    public float spatialBlend = SPATIAL_BLEND_2D;
 
     [SerializeField]
     [Tooltip("The effects to implement when playing audio on this setting IAudioEffect")]
