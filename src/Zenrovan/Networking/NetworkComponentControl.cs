@@ -51,11 +51,9 @@ namespace Zenrovan.Networking
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool objectWritten = false;
-                
             // Returning false tells UNET that nothing was written, so this behaviour sends no sync
             // data.
-            return objectWritten;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
